@@ -1,0 +1,7 @@
+using System.Windows;
+namespace DVCapture
+{
+        public partial class App : Application
+    {
+    }
+}
