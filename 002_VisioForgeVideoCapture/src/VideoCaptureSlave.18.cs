@@ -29,7 +29,7 @@ namespace VisioForge.VideoCapture
             dsIPHTTPCam = new DSNetworkSource();
             if (string.IsNullOrEmpty(this.IP_Camera_URL))
             {
-                LogError(this.Logger, Resources.Resources.IP_Camera_URL_is_incorrect);
+                LogError(Logger, Resources.Resources.IP_Camera_URL_is_incorrect);
                 return;
             }
 
@@ -40,7 +40,7 @@ namespace VisioForge.VideoCapture
             dsIPHTTPCam.DebugFilename = this.IP_Camera_Debug_Filename;
             if (!InitNetworkSource(dsIPHTTPCam, dsFilterGraph))
             {
-                this.Logger.Error(string.Concat(new object[] { GetIpCaptureAddFilterError(), '(', this.IP_Camera_Type, ')' }));
+                Logger.Error(string.Concat(new object[] { GetIpCaptureAddFilterError(), '(', this.IP_Camera_Type, ')' }));
                 return;
             }
 
@@ -85,7 +85,7 @@ namespace VisioForge.VideoCapture
 
             if (!dsIPHTTPCam.InitIntf())
             {
-                this.Logger.Error((string)ConcatStrings(new object[] { Resources.Resources.Unable_to_init_IP_capture_source_filter_interface, '(', this.IP_Camera_Type, ')' }));
+                Logger.Error((string)ConcatStrings(new object[] { Resources.Resources.Unable_to_init_IP_capture_source_filter_interface, '(', this.IP_Camera_Type, ')' }));
                 return;
             }
 
@@ -102,7 +102,7 @@ namespace VisioForge.VideoCapture
             // off or no audio pin was found. A camera with audio but no video still continues.
             if (dsVideoOutputPin == null && (!this.IP_Camera_Audio_Capture || dsAudioOutputPin == null))
             {
-                LogError(this.Logger, GetIpCameraVideoPinError());
+                LogError(Logger, GetIpCameraVideoPinError());
                 return;
             }
 
@@ -123,7 +123,7 @@ namespace VisioForge.VideoCapture
                     // output.
                     if (!dsVideoDecoder.Init(dsFilterGraph))
                     {
-                        this.Logger.Error(Resources.Resources.Unable_to_create_video_decoder_filter);
+                        Logger.Error(Resources.Resources.Unable_to_create_video_decoder_filter);
                     }
                     else if (dsVideoDecoder.ConnectInByMediaType(dsFilterGraph, dsVideoOutputPin, MediaType.Video) == 0)
                     {
@@ -134,7 +134,7 @@ namespace VisioForge.VideoCapture
                     }
                     else if (ConnectPipFilterIn(dsVideoDecoder, dsFilterGraph, dsVideoOutputPin) != 0)
                     {
-                        this.Logger.Error(Resources.Resources.Unable_to_connect_video_decoder_to_IP_camera);
+                        Logger.Error(Resources.Resources.Unable_to_connect_video_decoder_to_IP_camera);
                     }
                     else
                     {
@@ -173,7 +173,7 @@ namespace VisioForge.VideoCapture
                 }
                 else
                 {
-                    LogError(this.Logger, GetColorConverterConnectError());
+                    LogError(Logger, GetColorConverterConnectError());
                 }
             }
 
@@ -192,7 +192,7 @@ namespace VisioForge.VideoCapture
             SetCatFilterName(dsAudioDecoder, this.Audio_Decoder);
             if (!InitCatFilter(dsAudioDecoder, dsFilterGraph))
             {
-                LogError(this.Logger, GetAudioDecoderCreateError());
+                LogError(Logger, GetAudioDecoderCreateError());
                 return;
             }
 
@@ -205,7 +205,7 @@ namespace VisioForge.VideoCapture
             }
             else if (dsAudioDecoder.ConnectIn(dsFilterGraph, dsAudioOutputPin) != 0)
             {
-                LogError(this.Logger, GetAudioDecoderConnectError());
+                LogError(Logger, GetAudioDecoderConnectError());
             }
             else
             {
@@ -225,7 +225,7 @@ namespace VisioForge.VideoCapture
             this.dsIPHTTPCamDirectCapture = new DSNetworkSource();
             if (IsStringNullOrEmpty(this.IP_Camera_URL))
             {
-                this.Logger.Error(Resources.Resources.IP_Camera_URL_is_incorrect);
+                Logger.Error(Resources.Resources.IP_Camera_URL_is_incorrect);
                 return;
             }
 
@@ -253,7 +253,7 @@ namespace VisioForge.VideoCapture
             // before this call rather than in the per-type settings below.
             if (!InitNetworkDirectCapture(this.dsIPHTTPCamDirectCapture))
             {
-                LogError(this.Logger, ConcatStrings(new object[] { GetIpCaptureAddFilterError(), '(', this.IP_Camera_Type, ')' }));
+                LogError(Logger, ConcatStrings(new object[] { GetIpCaptureAddFilterError(), '(', this.IP_Camera_Type, ')' }));
                 return;
             }
 
@@ -301,7 +301,7 @@ namespace VisioForge.VideoCapture
 
             if (!InitNetworkInterface(this.dsIPHTTPCamDirectCapture))
             {
-                this.Logger.Error((string)ConcatStrings(new object[] { Resources.Resources.Unable_to_init_IP_capture_source_filter_interface, '(', this.IP_Camera_Type, ')' }));
+                Logger.Error((string)ConcatStrings(new object[] { Resources.Resources.Unable_to_init_IP_capture_source_filter_interface, '(', this.IP_Camera_Type, ')' }));
                 return;
             }
 

@@ -119,7 +119,7 @@ namespace VisioForge.VideoCapture
             }
             else
             {
-                Logger.Error("DSProperties.ID(\"Video source build failed.\")");
+                Logger.Error(DSProperties.ID("Video source build failed."));
             }
         }
 
@@ -150,7 +150,7 @@ namespace VisioForge.VideoCapture
                 AudioSBEEnabled = false,
                 VideoSBEFormat = default(VFSBEOutputFormat)
             };
-            this.Video_Codec = "DSProperties.ID(\"SBE MPEG-2\")";
+            this.Video_Codec = DSProperties.ID("SBE MPEG-2");
             this.dsSBEEncoder.VideoCodec = this.Video_Codec;
             if (this.Audio_RecordAudio)
             {
@@ -161,7 +161,7 @@ namespace VisioForge.VideoCapture
                 this.dsSBEEncoder.InitIntf();
                 if (ConnectSbeVideoInput(this.dsSBEEncoder, this.dsSharedCaptureGraph, this.dsVideoOutputPin) != 0)
                 {
-                    Logger.Error("DSProperties.ID(\"Video encoder build failed.\") !!!!");
+                    Logger.Error(DSProperties.ID("Video encoder build failed.") + " !!!!");
                 }
                 DSHelper.PinDisconnectAndRelease(this.dsVideoOutputPin);
                 this.dsVideoOutputPin = null;

@@ -57,7 +57,7 @@ namespace VisioForge.VideoCapture
 
                 string r = t.Substring(10, 2);
 
-                byte b = GetSdByte(i, 1, 154, 161);
+                byte b = GetSDByte(i, 1, 154, 161);
 
                 if (r != b.ToString("x2"))
                 {
@@ -66,7 +66,7 @@ namespace VisioForge.VideoCapture
 
                 r = t.Substring(12, 2);
 
-                b = GetSdByte(i, 11, 242, 121);
+                b = GetSDByte(i, 11, 242, 121);
 
                 if (r != b.ToString("x2"))
                 {
@@ -75,7 +75,7 @@ namespace VisioForge.VideoCapture
 
                 r = t.Substring(16, 2);
 
-                b = GetSdByte(i, 13, 14, 211);
+                b = GetSDByte(i, 13, 14, 211);
 
                 if (r != b.ToString("x2").ToUpper(CultureInfo.InvariantCulture))
                 {
@@ -109,15 +109,15 @@ namespace VisioForge.VideoCapture
         [Localizable(false)]
         private static int ChkStrEx(string s)
         {
-            // Uses the same result codes as ChkStr, but the key is validated by IsValidString and
-            // colons are removed instead of dashes.
+            // Uses the same result codes and key validation as ChkStr, but colons are removed
+            // instead of dashes.
             int ret;
 
             try
             {
                 ret = 1;
 
-                if (!IsValidString(s))
+                if (!ValidateKey(s))
                 {
                     return ret;
                 }
@@ -138,7 +138,7 @@ namespace VisioForge.VideoCapture
 
                 string r = t.Substring(10, 2);
 
-                byte b = GetSdByte(i, 1, 15, 161);
+                byte b = GetSDByte(i, 1, 15, 161);
 
                 if (r != b.ToString("x2"))
                 {
@@ -165,7 +165,7 @@ namespace VisioForge.VideoCapture
 
                 r = t.Substring(18, 2);
 
-                b = GetSdByte(i, 1, 13, 127);
+                b = GetSDByte(i, 1, 13, 127);
 
                 if (r != b.ToString("x2").ToUpper(CultureInfo.InvariantCulture))
                 {
@@ -219,7 +219,7 @@ namespace VisioForge.VideoCapture
 
                 string r = t.Substring(10, 2);
 
-                byte b = GetSdByte(i, 12, 15, 161);
+                byte b = GetSDByte(i, 12, 15, 161);
 
                 if (r != b.ToString("x2"))
                 {
@@ -228,7 +228,7 @@ namespace VisioForge.VideoCapture
 
                 r = t.Substring(14, 2);
 
-                b = GetSdByte(i, 121, 22, 121);
+                b = GetSDByte(i, 121, 22, 121);
 
                 if (r != b.ToString("x2"))
                 {
@@ -246,7 +246,7 @@ namespace VisioForge.VideoCapture
 
                 r = t.Substring(18, 2);
 
-                b = GetSdByte(i, 19, 13, 127);
+                b = GetSDByte(i, 19, 13, 127);
 
                 if (r != b.ToString("x2").ToUpper(CultureInfo.InvariantCulture))
                 {

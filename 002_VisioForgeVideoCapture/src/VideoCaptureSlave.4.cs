@@ -359,7 +359,7 @@ namespace VisioForge.VideoCapture
             TVTuner_FM_Tuning_Step = 50000;
             // The value is in hertz, so 80000000 is 80 MHz.
             TVTuner_FM_Tuning_StartFrequency = 80000000;
-            TVTuner_FM_Tuning_Step = 160000000;
+            TVTuner_FM_Tuning_StopFrequency = 160000000;
 
             WMV_Internal_Profile_Name = "Windows Media Video V8 512K";
 

@@ -119,7 +119,7 @@ namespace VisioForge.VideoCapture
                 // DefaultEffect fills every field first, so fields this effect type does not set
                 // still hold their defaults rather than leftovers.
                 VFVideoEffect effect2 = new VFVideoEffect();
-                this.DefaultEffect(ref effect2);
+                DefaultEffect(ref effect2);
                 effect2.smp.ID = id;
                 effect2.smp.StartTime = startTime;
                 effect2.smp.StopTime = stopTime;
@@ -211,7 +211,7 @@ namespace VisioForge.VideoCapture
                 }
 
                 VFVideoEffect effect2 = new VFVideoEffect();
-                this.DefaultEffect(ref effect2);
+                DefaultEffect(ref effect2);
                 effect2.smp.ID = id;
                 effect2.smp.StartTime = startTime;
                 effect2.smp.StopTime = stopTime;
@@ -304,7 +304,7 @@ namespace VisioForge.VideoCapture
                 }
 
                 VFVideoEffect effect2 = new VFVideoEffect();
-                this.DefaultEffect(ref effect2);
+                DefaultEffect(ref effect2);
                 effect2.smp.ID = id;
                 effect2.smp.StartTime = startTime;
                 effect2.smp.StopTime = stopTime;
@@ -393,7 +393,7 @@ namespace VisioForge.VideoCapture
                 }
 
                 VFVideoEffect effect2 = new VFVideoEffect();
-                this.DefaultEffect(ref effect2);
+                DefaultEffect(ref effect2);
                 effect2.smp.ID = id;
                 effect2.smp.StartTime = startTime;
                 effect2.smp.StopTime = stopTime;
@@ -475,7 +475,7 @@ namespace VisioForge.VideoCapture
                 }
 
                 VFVideoEffect effect2 = new VFVideoEffect();
-                this.DefaultEffect(ref effect2);
+                DefaultEffect(ref effect2);
                 effect2.smp.ID = id;
                 effect2.smp.StartTime = startTime;
                 effect2.smp.StopTime = stopTime;
@@ -550,7 +550,7 @@ namespace VisioForge.VideoCapture
                 }
 
                 VFVideoEffect effect2 = new VFVideoEffect();
-                this.DefaultEffect(ref effect2);
+                DefaultEffect(ref effect2);
                 effect2.smp.ID = id;
                 effect2.smp.StartTime = startTime;
                 effect2.smp.StopTime = stopTime;

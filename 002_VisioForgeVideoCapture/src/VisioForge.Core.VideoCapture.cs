@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using VisioForge.MediaFramework.AudioEffects;
 using VisioForge.MediaFramework.Classes;
 using VisioForge.Types;
-using VisioForge.Types.Events;
 using VisioForge.MediaFramework;
 using VisioForge.VideoCapture.Resources;
 using DirectShowLib;

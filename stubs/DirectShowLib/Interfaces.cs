@@ -1,6 +1,7 @@
 // Stand-in for the DirectShow interop: the COM interfaces the project calls, as plain C# interfaces
 // (there is no COM here). Members are the ones the project's code calls.
 using System;
+using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
 
 namespace DirectShowLib
@@ -44,6 +45,7 @@ namespace DirectShowLib
         int GetState(int milliSecsTimeout, out FilterState state);
     }
 
+    [Guid("56a86895-0ad4-11ce-b03a-0020af0ba770")]
     public interface IBaseFilter : IMediaFilter
     {
         int EnumPins(out IEnumPins enumerator);
@@ -79,6 +81,10 @@ namespace DirectShowLib
     {
         int SetFiltergraph(IGraphBuilder graph);
         int GetFiltergraph(out IGraphBuilder graph);
+        int SetOutputFileName(Guid type, string fileName, out IBaseFilter mux, out IFileSinkFilter sink);
+        int FindInterface(DsGuid category, DsGuid type, IBaseFilter filter, Guid riid, out object found);
+        int RenderStream(DsGuid category, DsGuid type, object source, IBaseFilter compressor, IBaseFilter renderer);
+        int FindPin(object source, PinDirection direction, DsGuid category, DsGuid type, bool unconnected, int index, out IPin pin);
     }
 
     public interface IMediaControl

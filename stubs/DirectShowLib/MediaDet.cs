@@ -13,6 +13,7 @@ namespace DirectShowLib.DES
         int get_StreamMediaType(AMMediaType mediaType);
         int get_StreamLength(out double length);
         int get_FrameRate(out double frameRate);
+        int GetBitmapBits(double streamTime, out int bufferSize, IntPtr buffer, int width, int height);
     }
 
     public class MediaDet : IMediaDet
@@ -60,6 +61,13 @@ namespace DirectShowLib.DES
         {
             frameRate = file?.Streams[current].FrameRate ?? 0;
             return file == null || file.Streams[current].Type.majorType != MediaType.Video ? HResults.Fail : 0;
+        }
+
+        /// <summary>A frame needs a video decoder, which this host has not: the call fails.</summary>
+        public int GetBitmapBits(double streamTime, out int bufferSize, IntPtr buffer, int width, int height)
+        {
+            bufferSize = 0;
+            return HResults.Fail;
         }
     }
 }

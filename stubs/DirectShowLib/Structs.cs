@@ -1,6 +1,7 @@
 // Stand-in for the DirectShow interop: media type and format structures, with the layouts of the
 // Windows SDK headers, so that format blocks marshal as they would on Windows.
 using System;
+using System.Drawing;
 using System.Runtime.InteropServices;
 
 namespace DirectShowLib
@@ -54,6 +55,28 @@ namespace DirectShowLib
         public int top;
         public int right;
         public int bottom;
+
+        public DsRect()
+        {
+        }
+
+        public DsRect(int left, int top, int right, int bottom)
+        {
+            this.left = left;
+            this.top = top;
+            this.right = right;
+            this.bottom = bottom;
+        }
+
+        public DsRect(Rectangle rectangle) : this(rectangle.Left, rectangle.Top, rectangle.Right, rectangle.Bottom)
+        {
+        }
+
+        public static DsRect FromRectangle(Rectangle rectangle) => new DsRect(rectangle);
+
+        public Rectangle ToRectangle() => Rectangle.FromLTRB(left, top, right, bottom);
+
+        public static implicit operator DsRect(Rectangle rectangle) => new DsRect(rectangle);
     }
 
     [StructLayout(LayoutKind.Sequential, Pack = 2)]

@@ -6,6 +6,7 @@ using StandIns;
 
 namespace DirectShowLib
 {
+    [System.Runtime.InteropServices.Guid("55272a00-42cb-11ce-8135-00aa004bb851")]
     public interface IPropertyBag
     {
         int Read(string propertyName, out object value, object errorLog);

@@ -275,5 +275,9 @@ namespace StandIns
         public const int NoAcceptableTypes = unchecked((int)0x80040207);
         public const int CannotRender = unchecked((int)0x80040218);
         public const int DvdInvalidDomain = unchecked((int)0x80040277);
+        public const int WrongState = unchecked((int)0x80040227);
+        public const int Abort = unchecked((int)0x80004004);
+        public const int NotImplemented = unchecked((int)0x80004001);
+        public const int InvalidArgument = unchecked((int)0x80070057);
     }
 }

@@ -2,7 +2,10 @@
 // connections the code makes, renders files and pins with stand-in filters, and keeps the state.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Runtime.InteropServices.ComTypes;
+using System.Threading;
 using DirectShowLib;
 
 namespace StandIns
@@ -82,9 +85,13 @@ namespace DirectShowLib
 {
     using StandIns;
 
-    public class FilterGraph : IFilterGraph2, IMediaControl
+    public class FilterGraph : IFilterGraph2, IMediaControl, IMediaEventEx, IMediaSeeking
     {
         public readonly List<StandInFilter> Filters = new List<StandInFilter>();
+
+        private readonly Queue<KeyValuePair<EventCode, IntPtr>> events = new Queue<KeyValuePair<EventCode, IntPtr>>();
+        private readonly Stopwatch clock = new Stopwatch();
+        private long startPosition;
 
         public FilterState State { get; private set; }
 
@@ -222,7 +229,16 @@ namespace DirectShowLib
                 else
                     filter.Stop();
             }
-            State = state;
+
+            lock (events)
+            {
+                if (state == FilterState.Running)
+                    clock.Start();
+                else
+                    clock.Stop();
+                State = state;
+                Monitor.PulseAll(events);
+            }
             return 0;
         }
 
@@ -239,6 +255,125 @@ namespace DirectShowLib
             state = State;
             return 0;
         }
+
+        /// <summary>The window and message that graph events are announced to (kept; there is no message loop here).</summary>
+        public IntPtr NotifyWindow { get; private set; }
+
+        public int NotifyMessage { get; private set; }
+
+        /// <summary>Queues an event for GetEvent and WaitForCompletion (what a filter reports to the graph).</summary>
+        public void Notify(EventCode eventCode, IntPtr param1)
+        {
+            lock (events)
+            {
+                events.Enqueue(new KeyValuePair<EventCode, IntPtr>(eventCode, param1));
+                Monitor.PulseAll(events);
+            }
+        }
+
+        public int GetEvent(out EventCode eventCode, out IntPtr param1, out IntPtr param2, int msTimeout)
+        {
+            eventCode = 0;
+            param1 = param2 = IntPtr.Zero;
+            lock (events)
+            {
+                if (events.Count == 0 && msTimeout != 0)
+                    Monitor.Wait(events, msTimeout);
+                if (events.Count == 0)
+                    return HResults.Abort;
+
+                KeyValuePair<EventCode, IntPtr> next = events.Dequeue();
+                eventCode = next.Key;
+                param1 = next.Value;
+                return 0;
+            }
+        }
+
+        /// <summary>Waits while the graph runs for completion (or an abort); a graph that does not run returns at once.</summary>
+        public int WaitForCompletion(int msTimeout, out EventCode eventCode)
+        {
+            eventCode = 0;
+            var deadline = Stopwatch.StartNew();
+            lock (events)
+            {
+                while (true)
+                {
+                    if (State != FilterState.Running)
+                        return HResults.WrongState;
+
+                    foreach (KeyValuePair<EventCode, IntPtr> e in events)
+                    {
+                        if (e.Key == EventCode.Complete || e.Key == EventCode.UserAbort || e.Key == EventCode.ErrorAbort)
+                        {
+                            eventCode = e.Key;
+                            return 0;
+                        }
+                    }
+
+                    int left = msTimeout < 0 ? Timeout.Infinite : msTimeout - (int)deadline.ElapsedMilliseconds;
+                    if (msTimeout >= 0 && left <= 0)
+                        return HResults.Abort;
+                    Monitor.Wait(events, left);
+                }
+            }
+        }
+
+        public int FreeEventParams(EventCode eventCode, IntPtr param1, IntPtr param2) => 0;
+
+        public int SetNotifyWindow(IntPtr hwnd, int message, IntPtr instanceData)
+        {
+            NotifyWindow = hwnd;
+            NotifyMessage = message;
+            return 0;
+        }
+
+        public int GetCapabilities(out AMSeekingSeekingCapabilities capabilities)
+        {
+            capabilities = AMSeekingSeekingCapabilities.CanGetCurrentPos | AMSeekingSeekingCapabilities.CanSeekAbsolute;
+            if (GetDuration(out long _) == 0)
+                capabilities |= AMSeekingSeekingCapabilities.CanGetDuration;
+            return 0;
+        }
+
+        /// <summary>The longest stream of the files in the graph, in 100 ns units; a graph without files has none.</summary>
+        public int GetDuration(out long duration)
+        {
+            double seconds = -1;
+            foreach (StandInFilter filter in Filters)
+            {
+                if (filter is FileSourceFilter source && source.File != null)
+                    source.File.Streams.ForEach(s => seconds = Math.Max(seconds, s.Length));
+            }
+
+            duration = seconds < 0 ? 0 : (long)(seconds * 10000000);
+            return seconds < 0 ? HResults.NotImplemented : 0;
+        }
+
+        /// <summary>The time the graph has run since the last seek, in 100 ns units.</summary>
+        public int GetCurrentPosition(out long current)
+        {
+            lock (events)
+                current = startPosition + clock.Elapsed.Ticks;
+            return 0;
+        }
+
+        public int SetPositions(DsLong current, AMSeekingSeekingFlags currentFlags, DsLong stop, AMSeekingSeekingFlags stopFlags)
+        {
+            if (current == null || (currentFlags & AMSeekingSeekingFlags.PositioningBitsMask) == AMSeekingSeekingFlags.NoPositioning)
+                return 0;
+
+            lock (events)
+            {
+                long now = startPosition + clock.Elapsed.Ticks;
+                AMSeekingSeekingFlags mode = currentFlags & AMSeekingSeekingFlags.PositioningBitsMask;
+                startPosition = mode == AMSeekingSeekingFlags.AbsolutePositioning ? (long)current : now + (long)current;
+                if (clock.IsRunning)
+                    clock.Restart();
+                else
+                    clock.Reset();
+            }
+            return 0;
+        }
     }
 
     public class CaptureGraphBuilder2 : ICaptureGraphBuilder2
@@ -253,8 +388,136 @@ namespace DirectShowLib
 
         public int GetFiltergraph(out IGraphBuilder graph)
         {
+            if (this.graph == null)
+                this.graph = new FilterGraph();
             graph = this.graph;
-            return graph == null ? HResults.Fail : 0;
+            return 0;
+        }
+
+        /// <summary>Adds a multiplexer (the AVI mux, or the filter of the given CLSID) and a file writer for the file, connected.</summary>
+        public int SetOutputFileName(Guid type, string fileName, out IBaseFilter mux, out IFileSinkFilter sink)
+        {
+            mux = null;
+            sink = null;
+            GetFiltergraph(out IGraphBuilder g);
+            StandInFilter multiplexer = FilterRegistry.Create(type == MediaSubType.Avi ? FilterRegistry.AviMuxClsid : type);
+            if (multiplexer == null || string.IsNullOrEmpty(fileName))
+                return HResults.InvalidArgument;
+
+            g.AddFilter(multiplexer, null);
+            var writer = multiplexer as IFileSinkFilter;
+            if (writer == null)
+            {
+                var fileWriter = (FileWriterFilter)FilterRegistry.Create(FilterRegistry.FileWriterClsid);
+                g.AddFilter(fileWriter, null);
+                int hr = g.Connect(multiplexer.Pins.Find(p => p.Direction == PinDirection.Output), fileWriter.Pins[0]);
+                if (hr != 0)
+                    return hr;
+                writer = fileWriter;
+            }
+
+            writer.SetFileName(fileName, null);
+            mux = multiplexer;
+            sink = writer;
+            return 0;
+        }
+
+        /// <summary>
+        /// Finds the interface on the filter, on its pins of the category and type, then on the filters up- and
+        /// downstream of it, then anywhere in the graph (the whole graph when no filter is given).
+        /// </summary>
+        public int FindInterface(DsGuid category, DsGuid type, IBaseFilter filter, Guid riid, out object found)
+        {
+            found = null;
+            var start = filter as StandInFilter;
+            var candidates = new List<object>();
+            if (start != null)
+            {
+                candidates.Add(start);
+                candidates.AddRange(start.Pins.FindAll(p => Matches(p, category, type)));
+                candidates.AddRange(Neighbours(start, PinDirection.Input));
+                candidates.AddRange(Neighbours(start, PinDirection.Output));
+            }
+            if (graph is FilterGraph all)
+                candidates.AddRange(all.Filters);
+
+            found = riid == Guid.Empty ? null : candidates.Find(c => Array.Exists(c.GetType().GetInterfaces(), i => i.GUID == riid));
+            return found == null ? HResults.NoInterface : 0;
+        }
+
+        /// <summary>
+        /// Connects the source's output pin of the category and type (or the given pin) to the renderer, through the
+        /// compressor when one is given; without a renderer the stream is rendered with the default one.
+        /// </summary>
+        public int RenderStream(DsGuid category, DsGuid type, object source, IBaseFilter compressor, IBaseFilter renderer)
+        {
+            GetFiltergraph(out IGraphBuilder g);
+            var pin = source as StandInPin ?? Free(source as StandInFilter, PinDirection.Output, category, type);
+            if (pin == null)
+                return HResults.NoInterface;
+
+            int hr;
+            if (compressor is StandInFilter codec)
+            {
+                hr = g.Connect(pin, Free(codec, PinDirection.Input, null, null));
+                if (hr != 0)
+                    return hr;
+                pin = Free(codec, PinDirection.Output, null, null);
+                if (pin == null)
+                    return renderer == null ? 0 : HResults.NoInterface;
+            }
+
+            if (renderer == null)
+                return g.Render(pin);
+
+            StandInPin input = (renderer as StandInFilter)?.Pins.Find(p => p.Direction == PinDirection.Input && p.Peer == null && (pin.MediaTypes.Count == 0 || pin.MediaTypes.Exists(p.Accepts)));
+            return input == null ? HResults.NoAcceptableTypes : g.Connect(pin, input);
+        }
+
+        public int FindPin(object source, PinDirection direction, DsGuid category, DsGuid type, bool unconnected, int index, out IPin pin)
+        {
+            var filter = source as StandInFilter;
+            pin = null;
+            if (filter == null)
+                return HResults.NoInterface;
+
+            List<StandInPin> pins = filter.Pins.FindAll(p => p.Direction == direction && Matches(p, category, type) && (!unconnected || p.Peer == null));
+            if (index < 0 || index >= pins.Count)
+                return HResults.NotFound;
+
+            pin = pins[index];
+            return 0;
+        }
+
+        private static StandInPin Free(StandInFilter filter, PinDirection direction, DsGuid category, DsGuid type)
+        {
+            return filter?.Pins.Find(p => p.Direction == direction && p.Peer == null && Matches(p, category, type));
+        }
+
+        /// <summary>A pin matches the capture category unless it is the preview pin, and the preview category unless it is the capture pin.</summary>
+        private static bool Matches(StandInPin pin, DsGuid category, DsGuid type)
+        {
+            Guid cat = category, major = type;
+            if (cat == PinCategory.Capture && pin.Name == "Preview" || cat == PinCategory.Preview && pin.Name == "Capture")
+                return false;
+            return major == Guid.Empty || pin.MediaTypes.Count == 0 || pin.MediaTypes.Exists(t => t.majorType == major);
+        }
+
+        private static IEnumerable<StandInFilter> Neighbours(StandInFilter filter, PinDirection direction)
+        {
+            var seen = new HashSet<StandInFilter> { filter };
+            var queue = new Queue<StandInFilter>(seen);
+            while (queue.Count > 0)
+            {
+                foreach (StandInPin pin in queue.Dequeue().Pins)
+                {
+                    if (pin.Direction == direction && pin.Peer != null && seen.Add(pin.Peer.Owner))
+                    {
+                        queue.Enqueue(pin.Peer.Owner);
+                        yield return pin.Peer.Owner;
+                    }
+                }
+            }
         }
     }
 }

@@ -11,6 +11,7 @@ namespace StandIns
         public string Name;
         public Guid Category;
         public Guid ClassId;
+        public int Merit = (int)DirectShowLib.Merit.Normal;
         public Func<StandInFilter> Create;
     }
 
@@ -23,6 +24,8 @@ namespace StandIns
         public static readonly Guid AudioRendererClsid = new Guid("79376820-07d0-11cf-a24d-0020afd79767");
         public static readonly Guid Vmr9Clsid = new Guid("51b4abf3-748f-4e3b-a276-c828330e926a");
         public static readonly Guid EvrClsid = new Guid("fa10746c-9b63-4b6c-bc49-fc300ea5f256");
+        public static readonly Guid AviMuxClsid = new Guid("e2510970-f137-11ce-8b67-00aa00a3f1a6");
+        public static readonly Guid FileWriterClsid = new Guid("8596e5f0-0da5-11d0-bd21-00a0c911ce86");
 
         public static readonly List<Registration> Entries = new List<Registration>();
 
@@ -32,8 +35,10 @@ namespace StandIns
             Add("AVI Splitter", FilterCategory.LegacyAmFilterCategory, AviSplitterClsid, (n, id) => new SplitterFilter(n, id));
             Add("Wave Parser", FilterCategory.LegacyAmFilterCategory, WaveParserClsid, (n, id) => new SplitterFilter(n, id));
             Add("Video Renderer", FilterCategory.LegacyAmFilterCategory, VideoRendererClsid, (n, id) => Sink(n, id, MediaType.Video));
-            Add("Video Mixing Renderer 9", FilterCategory.LegacyAmFilterCategory, Vmr9Clsid, (n, id) => Sink(n, id, MediaType.Video));
-            Add("Enhanced Video Renderer", FilterCategory.LegacyAmFilterCategory, EvrClsid, (n, id) => Sink(n, id, MediaType.Video));
+            Add("Video Mixing Renderer 9", FilterCategory.LegacyAmFilterCategory, Vmr9Clsid, (n, id) => new Vmr9Filter(n, id));
+            Add("Enhanced Video Renderer", FilterCategory.LegacyAmFilterCategory, EvrClsid, (n, id) => new EvrFilter(n, id));
+            Add("AVI Mux", FilterCategory.LegacyAmFilterCategory, AviMuxClsid, (n, id) => new MuxFilter(n, id));
+            Add("File writer", FilterCategory.LegacyAmFilterCategory, FileWriterClsid, (n, id) => new FileWriterFilter(n, id));
             Add("Default DirectSound Device", FilterCategory.AudioRendererCategory, AudioRendererClsid, (n, id) => Sink(n, id, MediaType.Audio));
             Add("MJPEG Compressor", FilterCategory.VideoCompressorCategory, new Guid("b80ab0a0-7416-11d2-9eeb-006008039e37"), (n, id) => Codec(n, id, MediaType.Video));
             Add("DV Video Encoder", FilterCategory.VideoCompressorCategory, new Guid("13aa3650-bb6f-11d0-afb9-00aa00b67a42"), (n, id) => Codec(n, id, MediaType.Video));

@@ -49,6 +49,12 @@ namespace VisioForge.VideoCapture.Resources
             }
         }
         
+        internal static string Add_VEP {
+            get {
+                return ResourceManager.GetString("Add VEP", resourceCulture);
+            }
+        }
+        
         internal static string Adding_audio_output {
             get {
                 return ResourceManager.GetString("Adding audio output", resourceCulture);
@@ -73,6 +79,12 @@ namespace VisioForge.VideoCapture.Resources
             }
         }
         
+        internal static string Adding_audio_sources {
+            get {
+                return ResourceManager.GetString("Adding audio sources", resourceCulture);
+            }
+        }
+        
         internal static string Adding_audio_stream {
             get {
                 return ResourceManager.GetString("Adding audio stream", resourceCulture);
@@ -91,9 +103,45 @@ namespace VisioForge.VideoCapture.Resources
             }
         }
         
+        internal static string Adding_audio_stream_to_output_format {
+            get {
+                return ResourceManager.GetString("Adding audio stream to output format", resourceCulture);
+            }
+        }
+        
+        internal static string Adding_audio_stream_to_output_format___Done {
+            get {
+                return ResourceManager.GetString("Adding audio stream to output format... Done", resourceCulture);
+            }
+        }
+        
+        internal static string Adding_capture_sources {
+            get {
+                return ResourceManager.GetString("Adding capture sources", resourceCulture);
+            }
+        }
+        
+        internal static string Adding_capture_sources___Done {
+            get {
+                return ResourceManager.GetString("Adding capture sources... Done", resourceCulture);
+            }
+        }
+        
         internal static string Applying_video_format {
             get {
                 return ResourceManager.GetString("Applying video format", resourceCulture);
+            }
+        }
+        
+        internal static string Audio_Effects_added {
+            get {
+                return ResourceManager.GetString("Audio Effects added", resourceCulture);
+            }
+        }
+        
+        internal static string Audio_Effects_connection {
+            get {
+                return ResourceManager.GetString("Audio Effects connection", resourceCulture);
             }
         }
         
@@ -103,27 +151,81 @@ namespace VisioForge.VideoCapture.Resources
             }
         }
         
+        internal static string Call_OnStart {
+            get {
+                return ResourceManager.GetString("Call OnStart", resourceCulture);
+            }
+        }
+        
         internal static string Can_t_add_audio_output_filter_ {
             get {
-                return ResourceManager.GetString("Can&apos;t add audio output filter!", resourceCulture);
+                return ResourceManager.GetString("Can't add audio output filter!", resourceCulture);
             }
         }
         
         internal static string Can_t_connect_additional_video_renderer {
             get {
-                return ResourceManager.GetString("Can&apos;t connect additional video renderer!", resourceCulture);
+                return ResourceManager.GetString("Can't connect additional video renderer!", resourceCulture);
             }
         }
         
         internal static string Can_t_connect_main_video_renderer_to_Inf_Tee {
             get {
-                return ResourceManager.GetString("Can&apos;t connect main video renderer to Inf Tee", resourceCulture);
+                return ResourceManager.GetString("Can't connect main video renderer to Inf Tee", resourceCulture);
             }
         }
         
         internal static string Can_t_connect_video_renderer_Inf_Tee_to_output_video_pin {
             get {
-                return ResourceManager.GetString("Can&apos;t connect video renderer Inf Tee to output video pin!", resourceCulture);
+                return ResourceManager.GetString("Can't connect video renderer Inf Tee to output video pin!", resourceCulture);
+            }
+        }
+        
+        internal static string CaptureMain__Begin {
+            get {
+                return ResourceManager.GetString("CaptureMain, Begin", resourceCulture);
+            }
+        }
+        
+        internal static string Check_separate_capture {
+            get {
+                return ResourceManager.GetString("Check separate capture", resourceCulture);
+            }
+        }
+        
+        internal static string Configuring_audio_smart_tee___Done {
+            get {
+                return ResourceManager.GetString("Configuring audio smart tee... Done", resourceCulture);
+            }
+        }
+        
+        internal static string Configuring_audio_volume_and_balance {
+            get {
+                return ResourceManager.GetString("Configuring audio volume and balance", resourceCulture);
+            }
+        }
+        
+        internal static string Configuring_audio_volume_and_balance___Done {
+            get {
+                return ResourceManager.GetString("Configuring audio volume and balance... Done", resourceCulture);
+            }
+        }
+        
+        internal static string Configuring_graph {
+            get {
+                return ResourceManager.GetString("Configuring graph", resourceCulture);
+            }
+        }
+        
+        internal static string Configuring_network_streaming {
+            get {
+                return ResourceManager.GetString("Configuring network streaming", resourceCulture);
+            }
+        }
+        
+        internal static string Configuring_network_streaming___Done {
+            get {
+                return ResourceManager.GetString("Configuring network streaming... Done", resourceCulture);
             }
         }
         
@@ -139,9 +241,75 @@ namespace VisioForge.VideoCapture.Resources
             }
         }
         
+        internal static string Configuring_smart_tee___Done {
+            get {
+                return ResourceManager.GetString("Configuring smart tee... Done", resourceCulture);
+            }
+        }
+        
+        internal static string Configuring_video_effects {
+            get {
+                return ResourceManager.GetString("Configuring video effects", resourceCulture);
+            }
+        }
+        
+        internal static string Connect_of_AudioOutput_to_video_and_video_smart_tee__Video_is_encoding_ {
+            get {
+                return ResourceManager.GetString("Connect of AudioOutput to video and video smart tee, Video is encoding", resourceCulture);
+            }
+        }
+        
+        internal static string Connect_video_renderer_to_video_output_pin__Main_screen {
+            get {
+                return ResourceManager.GetString("Connect video renderer to video output pin, Main screen", resourceCulture);
+            }
+        }
+        
+        internal static string Connect_video_renderer_to_video_output_reference_pin__Main_screen {
+            get {
+                return ResourceManager.GetString("Connect video renderer to video output reference pin, Main screen", resourceCulture);
+            }
+        }
+        
+        internal static string Connected_Screencapture {
+            get {
+                return ResourceManager.GetString("Connected Screencapture", resourceCulture);
+            }
+        }
+        
+        internal static string Create_Screencapture {
+            get {
+                return ResourceManager.GetString("Create Screencapture", resourceCulture);
+            }
+        }
+        
+        internal static string Creating_filter_graph {
+            get {
+                return ResourceManager.GetString("Creating filter graph", resourceCulture);
+            }
+        }
+        
+        internal static string DebugGrf_Filename {
+            get {
+                return ResourceManager.GetString("DebugGrf_Filename", resourceCulture);
+            }
+        }
+        
+        internal static string DebugTXT_Filename {
+            get {
+                return ResourceManager.GetString("DebugTXT_Filename", resourceCulture);
+            }
+        }
+        
         internal static string Done {
             get {
                 return ResourceManager.GetString("Done", resourceCulture);
+            }
+        }
+        
+        internal static string DXRunned {
+            get {
+                return ResourceManager.GetString("DXRunned", resourceCulture);
             }
         }
         
@@ -196,6 +364,12 @@ namespace VisioForge.VideoCapture.Resources
         internal static string E_Video_Effects_Denoise_Mosquito {
             get {
                 return ResourceManager.GetString("E_Video_Effects_Denoise_Mosquito", resourceCulture);
+            }
+        }
+        
+        internal static string E_Video_Effects_Ex_Add {
+            get {
+                return ResourceManager.GetString("E_Video_Effects_Ex_Add", resourceCulture);
             }
         }
         
@@ -439,9 +613,21 @@ namespace VisioForge.VideoCapture.Resources
             }
         }
         
+        internal static string MonikerPrefix {
+            get {
+                return ResourceManager.GetString("MonikerPrefix", resourceCulture);
+            }
+        }
+        
         internal static string nable_to_add_Video_Effects_Pro_filter {
             get {
                 return ResourceManager.GetString("nable to add Video Effects Pro filter!", resourceCulture);
+            }
+        }
+        
+        internal static string Network_Streaming {
+            get {
+                return ResourceManager.GetString("Network Streaming", resourceCulture);
             }
         }
         
@@ -460,6 +646,24 @@ namespace VisioForge.VideoCapture.Resources
         internal static string Run {
             get {
                 return ResourceManager.GetString("Run", resourceCulture);
+            }
+        }
+        
+        internal static string Run11 {
+            get {
+                return ResourceManager.GetString("Run11", resourceCulture);
+            }
+        }
+        
+        internal static string Run__Done {
+            get {
+                return ResourceManager.GetString("Run, Done", resourceCulture);
+            }
+        }
+        
+        internal static string Run__End {
+            get {
+                return ResourceManager.GetString("Run, End", resourceCulture);
             }
         }
         
@@ -553,6 +757,12 @@ namespace VisioForge.VideoCapture.Resources
             }
         }
         
+        internal static string Unable_to_configure_balance_control__Device_not_initialized {
+            get {
+                return ResourceManager.GetString("Unable to configure balance control, Device not initialized", resourceCulture);
+            }
+        }
+        
         internal static string Unable_to_connect_3rd_party_DirectShow_filter {
             get {
                 return ResourceManager.GetString("Unable to connect 3rd party DirectShow filter!", resourceCulture);
@@ -574,6 +784,18 @@ namespace VisioForge.VideoCapture.Resources
         internal static string Unable_to_connect_audio_sample_grabber {
             get {
                 return ResourceManager.GetString("Unable to connect audio sample grabber", resourceCulture);
+            }
+        }
+        
+        internal static string Unable_to_connect_AudioOutput_pin_to_AudioInfTee_input {
+            get {
+                return ResourceManager.GetString("Unable to connect AudioOutput pin to AudioInfTee input", resourceCulture);
+            }
+        }
+        
+        internal static string Unable_to_connect_AudioOutput_pin_to_AudioInfTee_input__NS {
+            get {
+                return ResourceManager.GetString("Unable to connect AudioOutput pin to AudioInfTee input, NS", resourceCulture);
             }
         }
         
@@ -694,6 +916,12 @@ namespace VisioForge.VideoCapture.Resources
         internal static string Unable_to_connect_VideoOutput_pin_to_VideoInfTee_input__NS {
             get {
                 return ResourceManager.GetString("Unable to connect \"VideoOutput\" pin to \"VideoInfTee\" input, \"NS\"!", resourceCulture);
+            }
+        }
+        
+        internal static string Unable_to_connect_VideoOutput_to_SmartTee__NS {
+            get {
+                return ResourceManager.GetString("Unable to connect VideoOutput to SmartTee, NS", resourceCulture);
             }
         }
         
@@ -949,6 +1177,12 @@ namespace VisioForge.VideoCapture.Resources
             }
         }
         
+        internal static string Unable_to_select_audio_output_device__Device_not_selected {
+            get {
+                return ResourceManager.GetString("Unable to select audio output device, Device not selected", resourceCulture);
+            }
+        }
+        
         internal static string Unable_to_set_audio_recording_volume {
             get {
                 return ResourceManager.GetString("Unable to set audio recording volume", resourceCulture);
@@ -970,6 +1204,12 @@ namespace VisioForge.VideoCapture.Resources
         internal static string Unable_to_set_FM_Radio_frequency {
             get {
                 return ResourceManager.GetString("Unable to set FM Radio frequency", resourceCulture);
+            }
+        }
+        
+        internal static string Unable_to_set_OSD_alpha_bitmap {
+            get {
+                return ResourceManager.GetString("Unable to set OSD alpha bitmap", resourceCulture);
             }
         }
         
@@ -1006,6 +1246,12 @@ namespace VisioForge.VideoCapture.Resources
         internal static string Unable_to_start_separate_capture {
             get {
                 return ResourceManager.GetString("Unable to start separate capture", resourceCulture);
+            }
+        }
+        
+        internal static string Unable_to_start_streaming__ {
+            get {
+                return ResourceManager.GetString("Unable to start streaming: ", resourceCulture);
             }
         }
         
@@ -1051,6 +1297,12 @@ namespace VisioForge.VideoCapture.Resources
             }
         }
         
+        internal static string Updating_main_screen {
+            get {
+                return ResourceManager.GetString("Updating main screen", resourceCulture);
+            }
+        }
+        
         internal static string Updating_video_renderer {
             get {
                 return ResourceManager.GetString("Updating video renderer", resourceCulture);
@@ -1072,6 +1324,12 @@ namespace VisioForge.VideoCapture.Resources
         internal static string Video_capture_device_InitDevice___done {
             get {
                 return ResourceManager.GetString("Video capture device InitDevice... done.", resourceCulture);
+            }
+        }
+        
+        internal static string VideoInputDoneLA {
+            get {
+                return ResourceManager.GetString("VideoInputDoneLA", resourceCulture);
             }
         }
         

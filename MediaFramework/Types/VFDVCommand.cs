@@ -1,0 +1,46 @@
+namespace VisioForge.Types
+{
+    /// <summary>Transport commands of a DV device (and the mode it reports).</summary>
+    public enum VFDVCommand
+    {
+        Stop,
+        Play,
+        Pause,
+        Record,
+        RecordPause,
+        FF,
+        Rew,
+        StepFwd,
+        StepRev,
+        RevPlay,
+        RevPause,
+        PlayFastestFwd,
+        PlaySlowestFwd,
+        PlayFastestRev,
+        PlaySlowestRev,
+        PlaySlowFwd1,
+        PlaySlowFwd2,
+        PlaySlowFwd3,
+        PlaySlowFwd4,
+        PlaySlowFwd5,
+        PlaySlowFwd6,
+        PlayFastFwd1,
+        PlayFastFwd2,
+        PlayFastFwd3,
+        PlayFastFwd4,
+        PlayFastFwd5,
+        PlayFastFwd6,
+        PlaySlowRev1,
+        PlaySlowRev2,
+        PlaySlowRev3,
+        PlaySlowRev4,
+        PlaySlowRev5,
+        PlaySlowRev6,
+        PlayFastRev1,
+        PlayFastRev2,
+        PlayFastRev3,
+        PlayFastRev4,
+        PlayFastRev5,
+        PlayFastRev6
+    }
+}

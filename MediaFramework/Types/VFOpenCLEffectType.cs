@@ -1,0 +1,10 @@
+namespace VisioForge.Types
+{
+    /// <summary>GPU (OpenCL) video effects.</summary>
+    public enum VFOpenCLEffectType
+    {
+        Brightness,
+        Grayscale,
+        Invert
+    }
+}

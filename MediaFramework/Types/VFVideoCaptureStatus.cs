@@ -1,0 +1,22 @@
+namespace VisioForge.Types
+{
+    /// <summary>Whether the engine's graph is running.</summary>
+    public enum VFVideoCaptureStatus
+    {
+        // Start sets Preview and Stop sets vcsStopped; the constructor sets Usual. Every other name the engine reads means
+        // one of the two: the live-update checks (effects, crossbar, tuner) use vcsWorking, vcsStarted, Started, vcsStart,
+        // vcsCapturing, NoSource, Free and the number 0 for "running", and the OpenCL kernel rebuild uses Stopped for
+        // "not running".
+        Preview = 0,
+        vcsWorking = Preview,
+        vcsStarted = Preview,
+        Started = Preview,
+        vcsStart = Preview,
+        vcsCapturing = Preview,
+        NoSource = Preview,
+        Free = Preview,
+        Stopped = 1,
+        vcsStopped = Stopped,
+        Usual = Stopped
+    }
+}

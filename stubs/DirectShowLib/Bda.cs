@@ -1,0 +1,23 @@
+// Stand-in for the DirectShow BDA (digital TV) interop: tuning a network provider through a tune
+// request whose locator holds the carrier frequency.
+
+namespace DirectShowLib.BDA
+{
+    public interface ILocator
+    {
+        int get_CarrierFrequency(out int frequency);
+        int put_CarrierFrequency(int frequency);
+    }
+
+    public interface ITuneRequest
+    {
+        int get_Locator(out ILocator locator);
+        int put_Locator(ILocator locator);
+    }
+
+    public interface ITuner
+    {
+        int get_TuneRequest(out ITuneRequest tuneRequest);
+        int put_TuneRequest(ITuneRequest tuneRequest);
+    }
+}
