@@ -12,6 +12,12 @@ namespace VisioForge.VideoCapture
     /// </summary>
     public sealed partial class VideoCaptureSlave : IDisposable
     {
+        /// <summary>Creates the engine: logging, default settings and the device lists.</summary>
+        public VideoCaptureSlave()
+        {
+            VideoCaptureSlaveInit();
+        }
+
         #region State and output
 
         /// <summary>Current state of the engine.</summary>

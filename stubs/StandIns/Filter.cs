@@ -92,6 +92,33 @@ namespace StandIns
         protected internal virtual void OnInputConnected(StandInPin pin)
         {
         }
+
+        /// <summary>A sample reached an input pin while the graph runs; by default it passes on downstream.</summary>
+        protected internal virtual void Receive(StandInPin input, Sample sample)
+        {
+            Deliver(sample);
+        }
+
+        /// <summary>Sends a sample through every connected output pin to the filter downstream.</summary>
+        public void Deliver(Sample sample)
+        {
+            foreach (StandInPin pin in Pins.ToArray())
+            {
+                StandInPin peer = pin.Peer;
+                if (pin.Direction == PinDirection.Output && peer != null && peer.Owner.State != FilterState.Stopped)
+                    peer.Owner.Receive(peer, sample);
+            }
+        }
+    }
+
+    /// <summary>One media sample: its data, its time stamps (100 ns units) and the type of the connection it travels on.</summary>
+    public class Sample
+    {
+        public byte[] Data;
+        public int Length;
+        public long Start;
+        public long Stop;
+        public AMMediaType Type;
     }
 
     public class StandInPin : IPin

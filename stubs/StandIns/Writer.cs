@@ -50,10 +50,11 @@ namespace StandIns
             return FileName == null ? HResults.Fail : 0;
         }
 
-        /// <summary>Appends data that reached the writer while the graph runs.</summary>
-        public void Write(byte[] data, int count)
+        /// <summary>Appends the data that reaches the writer while the graph runs.</summary>
+        protected internal override void Receive(StandInPin input, Sample sample)
         {
-            stream?.Write(data, 0, count);
+            lock (this)
+                stream?.Write(sample.Data, 0, sample.Length);
         }
 
         public override int Pause()
@@ -70,8 +71,11 @@ namespace StandIns
 
         public override int Stop()
         {
-            stream?.Dispose();
-            stream = null;
+            lock (this)
+            {
+                stream?.Dispose();
+                stream = null;
+            }
             return base.Stop();
         }
 
