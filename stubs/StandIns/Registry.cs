@@ -15,7 +15,7 @@ namespace StandIns
         public Func<StandInFilter> Create;
     }
 
-    public static class FilterRegistry
+    public static partial class FilterRegistry
     {
         public static readonly Guid AsyncReaderClsid = new Guid("e436ebb5-524f-11ce-9f53-0020af0ba770");
         public static readonly Guid AviSplitterClsid = new Guid("1b544c20-fd0b-11ce-8c63-00aa0044b51e");
@@ -46,7 +46,19 @@ namespace StandIns
             Add("MPEG Layer-3", FilterCategory.AudioCompressorCategory, new Guid("6a08cf80-0e18-11cf-a24d-0020afd79768"), (n, id) => Codec(n, id, MediaType.Audio));
             Add("Stand-in Video Capture", FilterCategory.VideoInputDevice, new Guid("17cca71b-ecd7-11d0-b908-00a0c9223196"), (n, id) => Sink(n, id, MediaType.Video));
             Add("Stand-in Audio Capture", FilterCategory.AudioInputDevice, new Guid("e30629d2-27e5-11ce-875d-00608cb78066"), (n, id) => Sink(n, id, MediaType.Audio));
+            RegisterDevices();
+            RegisterWriters();
+
+            // The stand-ins of the engine's own filters implement the engine's interfaces, so they
+            // live in their own assembly beside the engine; it registers them when it is there.
+            Type.GetType("StandIns.EngineFilters.Registration, StandIns.EngineFilters")?.GetMethod("Register")?.Invoke(null, null);
         }
+
+        /// <summary>The capture devices, tees, grabbers and converters (Devices.cs).</summary>
+        static partial void RegisterDevices();
+
+        /// <summary>The encoders, multiplexers and file writers (Writers.cs).</summary>
+        static partial void RegisterWriters();
 
         public static void Add(string name, Guid category, Guid classId, Func<string, Guid, StandInFilter> create)
         {
