@@ -1,17 +1,20 @@
 using System;
+using System.IO;
+using System.Threading;
 using VisioForge.MediaInfo;
 using VisioForge.Types;
+using VisioForge.VideoCapture;
 
 namespace Example
 {
-    /// <summary>Prints a media file's streams, whether it plays, and the devices.</summary>
+    /// <summary>Prints a media file's streams, whether it plays, and the devices; with an output file, captures two seconds to it.</summary>
     public static class Program
     {
         public static int Main(string[] args)
         {
             if (args.Length < 1)
             {
-                Console.WriteLine("usage: Example.exe <media file>");
+                Console.WriteLine("usage: Example.exe <media file> [output file]");
                 return 2;
             }
 
@@ -30,7 +33,32 @@ namespace Example
             Console.WriteLine("Video capture devices: " + string.Join(", ", info.List_VideoCaptureDevices()));
             Console.WriteLine("Audio capture devices: " + string.Join(", ", info.List_AudioCaptureDevices()));
             Console.WriteLine("Audio outputs: " + string.Join(", ", info.List_AudioOutputDevices()));
+            if (args.Length > 1)
+                Capture(args[1]);
             return playable ? 0 : 1;
+        }
+
+        /// <summary>Captures two seconds from the first video device to the file (AVI) and saves one frame beside it.</summary>
+        private static void Capture(string output)
+        {
+            var capture = new VideoCaptureSlave();
+            Console.WriteLine("Capture devices: " + string.Join(", ", capture.Video_CaptureDevices()) + "; " + string.Join(", ", capture.Audio_CaptureDevices()));
+            capture.Video_CaptureDevice = capture.Video_CaptureDevices()[0];
+            capture.Audio_CaptureDevice = capture.Audio_CaptureDevices()[0];
+            capture.Mode = VFVideoCaptureMode.VideoCapture;
+            capture.Output_Format = VFVideoCaptureOutputFormat.AVI;
+            capture.Output_Filename = Path.GetFullPath(output);
+            capture.Audio_RecordAudio = true;
+            capture.Start();
+            Console.WriteLine("Status while capturing: " + (capture.Status == VFVideoCaptureStatus.Stopped ? "stopped" : "running"));
+            Thread.Sleep(2000);
+            string frame = Path.ChangeExtension(capture.Output_Filename, ".png");
+            capture.Frame_Save(frame, VFImageFormat.PNG, 90);
+            Console.WriteLine("Frame_Save: " + (File.Exists(frame) ? "saved" : "no frame saved"));
+            capture.Stop();
+            Console.WriteLine("Status after Stop: " + (capture.Status == VFVideoCaptureStatus.Stopped ? "stopped" : "running"));
+            foreach (string file in new[] { capture.Output_Filename, frame })
+                Console.WriteLine("{0}: {1}", file, File.Exists(file) ? new FileInfo(file).Length + " bytes" : "not written");
         }
     }
 }

@@ -502,11 +502,11 @@ namespace VisioForge.VideoCapture
 
                 int ret;
 
-                // The four preview modes each add a muxed video stream to the bridge.
-                if (Mode == VFVideoCaptureMode.VideoPreview ||
-                    Mode == VFVideoCaptureMode.ScreenPreview ||
-                    Mode == VFVideoCaptureMode.BDASourcePreview ||
-                    Mode == VFVideoCaptureMode.IPPreview)
+                // The four capture modes each add a muxed video stream to the bridge.
+                if (Mode == VFVideoCaptureMode.VideoCapture ||
+                    Mode == VFVideoCaptureMode.ScreenCapture ||
+                    Mode == VFVideoCaptureMode.DecklinkSourceCapture ||
+                    Mode == VFVideoCaptureMode.IPCapture)
                 {
                     ret = dsGMFBridge.AddStream(true, eFormatType.eMuxInputs, true);
                     if (ret != 0)
@@ -548,11 +548,11 @@ namespace VisioForge.VideoCapture
             {
                 int ret;
 
-                // Each branch connects to sink input 1 with the same call; IP preview is handled
+                // Each branch connects to sink input 1 with the same call; IP capture is handled
                 // in its own branch.
-                if (Mode == VFVideoCaptureMode.VideoPreview
-                    || Mode == VFVideoCaptureMode.ScreenPreview
-                    || Mode == VFVideoCaptureMode.BDASourcePreview)
+                if (Mode == VFVideoCaptureMode.VideoCapture
+                    || Mode == VFVideoCaptureMode.ScreenCapture
+                    || Mode == VFVideoCaptureMode.DecklinkSourceCapture)
                 {
                     ret = dsGMFSourceGraphSink.ConnectInX(dsFilterGraph, 1, dsVideoOutputPin);
                     if (ret != 0)
@@ -560,7 +560,7 @@ namespace VisioForge.VideoCapture
                         Logger.Error((string)UnableToConnectGmfVideoOutputPinText());
                     }
                 }
-                else if (Mode == VFVideoCaptureMode.IPPreview)
+                else if (Mode == VFVideoCaptureMode.IPCapture)
                 {
                     ret = dsGMFSourceGraphSink.ConnectInX(dsFilterGraph, 1, dsVideoOutputPin);
                     if (ret != 0)

@@ -159,7 +159,7 @@ namespace VisioForge.VideoCapture
                 dsColorConv = new DSCatFilter();
                 // The colour converter is located by this identifier within the legacy filter
                 // category, not by a display name.
-                string colorConverterName = "51b4abf3-748f-4e3b-a276-c828330e926a";
+                string colorConverterName = "1643e180-90f5-11ce-97d5-00aa0055595a";
                 SetSimpleBaseFilterName(dsColorConv, colorConverterName);
                 dsColorConv.FilterName = colorConverterName;
                 dsColorConv.FilterCategory = FilterCategory.LegacyAmFilterCategory;

@@ -18,6 +18,12 @@ namespace VisioForge.VideoCapture
             VideoCaptureSlaveInit();
         }
 
+        /// <summary>Creates the engine that shows its video (and OSD) in the host control.</summary>
+        public VideoCaptureSlave(System.Windows.Forms.Control host) : this()
+        {
+            FHost = host;
+        }
+
         #region State and output
 
         /// <summary>Current state of the engine.</summary>
@@ -573,6 +579,13 @@ namespace VisioForge.VideoCapture
         {
             add { this.afMotionDetectionHandler += value; }
             remove { this.afMotionDetectionHandler -= value; }
+        }
+
+        /// <summary>Raised with the audio level of each channel while the VU meter is enabled.</summary>
+        public event EventHandler<VUMeterEventArgs> OnAudioVUMeter
+        {
+            add { this.audioVuMeterHandler += value; }
+            remove { this.audioVuMeterHandler -= value; }
         }
 
         #endregion

@@ -175,7 +175,7 @@ namespace VisioForge.VideoCapture
         /// <summary>
         /// Readonly like FHost. The instance always holds the same merit manager.
         /// </summary>
-        private readonly VFMeritManager FMeritManager;
+        private readonly VFMeritManager FMeritManager = new VFMeritManager();
         /// <summary>
         /// This is the only public field in this part. Code outside the class can replace it at any
         /// time, so it cannot be assumed to match an entry of FScreens.

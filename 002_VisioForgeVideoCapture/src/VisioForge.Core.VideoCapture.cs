@@ -454,7 +454,7 @@ namespace VisioForge.VideoCapture
                     vmR9AlphaBitmap.hdc = IntPtr.Zero;
                     vmR9AlphaBitmap.pDDS = (IDirect3DSurface9)osdLayer.OSD_Surface;
                     vmR9AlphaBitmap.clrSrcKey = Color.GreenYellow.ToArgb();
-                    vmR9AlphaBitmap.fAlpha = osdLayer.Transparency/255;
+                    vmR9AlphaBitmap.fAlpha = osdLayer.Transparency / 255f;
                     vmR9AlphaBitmap.rSrc = new System.Drawing.Rectangle(0, 0, 0, 0);
                     vmR9AlphaBitmap.rDest.left = 0;
                     vmR9AlphaBitmap.rDest.top = 0;
@@ -483,7 +483,7 @@ namespace VisioForge.VideoCapture
                     bitmap.paras = new MFVideoAlphaBitmapParams();
                     bitmap.surface = (IDirect3DSurface9) osdLayer.OSD_Surface;
                     bitmap.paras.clrSrcKey = Color.White.ToArgb();
-                    bitmap.paras.fAlpha = osdLayer.Transparency/255;
+                    bitmap.paras.fAlpha = osdLayer.Transparency / 255f;
 
                     bitmap.paras.rcSrc = new System.Drawing.Rectangle(0, 0, 0, 0);
 

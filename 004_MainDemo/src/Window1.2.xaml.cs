@@ -2,46 +2,6 @@ namespace Main_Demo
 {
 	public partial class Window1 : System.Windows.Window, System.Windows.Markup.IComponentConnector
 	{
-		internal System.Windows.Controls.Slider slOCLBrightness;
-		internal System.Windows.Controls.CheckBox cbOCLGrayscale;
-		internal System.Windows.Controls.CheckBox cbOCLInvert;
-		internal System.Windows.Controls.CheckBox cbAFMotionDetection;
-		internal System.Windows.Controls.CheckBox cbAFMotionHighlight;
-		internal System.Windows.Controls.RadioButton rbScreenFullScreen;
-		internal System.Windows.Controls.TextBox edScreenLeft;
-		internal System.Windows.Controls.TextBox edScreenRight;
-		internal System.Windows.Controls.TextBox edScreenTop;
-		internal System.Windows.Controls.TextBox edScreenBottom;
-		internal System.Windows.Controls.TextBox edScreenFrameRate;
-		internal System.Windows.Controls.CheckBox cbScreenCapture_GrabMouseCursor;
-		internal System.Windows.Controls.ComboBox cbScreenCaptureDisplayIndex;
-		internal System.Windows.Controls.TextBox edIPUrl;
-		internal System.Windows.Controls.CheckBox cbIPAudioCapture;
-		internal System.Windows.Controls.TextBox edIPLogin;
-		internal System.Windows.Controls.TextBox edIPPassword;
-		internal System.Windows.Controls.ComboBox cbIPCameraType;
-		internal System.Windows.Controls.TextBox edIPWidth;
-		internal System.Windows.Controls.TextBox edIPHeight;
-		internal System.Windows.Controls.RadioButton rbIPFFMPEGDecoding;
-		internal System.Windows.Controls.ComboBox cbIPVideoDecoder;
-		internal System.Windows.Controls.Button btIPVideoDecoderSettings;
-		internal System.Windows.Controls.ComboBox cbIPAudioDecoder;
-		internal System.Windows.Controls.Button btIPAudioDecoderSettings;
-		internal System.Windows.Controls.TextBox edDVBTFrequency;
-		internal System.Windows.Controls.TextBox edDVBTONID;
-		internal System.Windows.Controls.TextBox edDVBTTSID;
-		internal System.Windows.Controls.TextBox edDVBTSID;
-		internal System.Windows.Controls.TextBox edPIPScreenCapLeft;
-		internal System.Windows.Controls.TextBox edPIPScreenCapWidth;
-		internal System.Windows.Controls.TextBox edPIPScreenCapTop;
-		internal System.Windows.Controls.TextBox edPIPScreenCapHeight;
-		internal System.Windows.Controls.ComboBox cbPIPDevices;
-		internal System.Windows.Controls.TextBox edPIPOutputWidth;
-		internal System.Windows.Controls.TextBox edPIPOutputHeight;
-		internal System.Windows.Controls.Slider tbPIPTransparency;
-		internal System.Windows.Controls.TextBox edNewFilename;
-		internal VisioForge.VideoCapture.WPF.VideoCapture VideoCapture1;
-		private bool _contentLoaded;
 		private void VideoCapture1_OnAForgeMotionDetection(object sender, VisioForge.Types.AFMotionDetectionEventArgs e)
 		{
 			// The motion event can arrive off the UI thread, so the level is marshalled to the
@@ -296,21 +256,6 @@ namespace Main_Demo
 				// unapplied.
 				this.VideoCapture1.BDA_SetParameters();
 			}
-		}
-		/// <summary>
-		/// The _contentLoaded flag makes repeat calls return early, so the XAML is loaded only once
-		/// per instance.
-		/// </summary>
-		[System.Diagnostics.DebuggerNonUserCode, System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (this._contentLoaded)
-			{
-				return;
-			}
-			this._contentLoaded = true;
-			System.Uri resourceLocater = new System.Uri("/WPF Main Demo;component/window1.xaml", System.UriKind.Relative);
-			System.Windows.Application.LoadComponent(this, resourceLocater);
 		}
 	}
 }

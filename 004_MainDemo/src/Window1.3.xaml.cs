@@ -3,18 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using VisioForge.VideoCapture.WPF;
 using VisioForge.Types;
-using VisioForge.Types.OutputFormat;
-using VisioForge.Libs.DirectShow.Filters;
-using VisioForge.Types.Events;
-using VisioForge.Types.Filters;
-using VisioForge.Types.Resizer;
-using VisioForge.Types.VideoEffects;
-using VisioForge.Types.VideoRenderer;
-using VisioForge.Types.D3DEffects;
-using VisioForge.Types.Sources;
-using VisioForge.Types.WindowsMediaPlayer;
-using VisioForge.Types.CustomDevices;
-using VisioForge.Types.DirectShow;
 
 namespace Main_Demo
 {

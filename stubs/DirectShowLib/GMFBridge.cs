@@ -45,7 +45,7 @@ namespace DirectShowLib
             if (graph == null || Streams.Count == 0)
                 return HResults.Fail;
 
-            var sink = new StandInFilter("GMFBridge Sink", Guid.Empty);
+            var sink = new BridgeSink(this);
             for (int i = 0; i < Streams.Count; i++)
                 sink.AddPin("Input " + (i + 1), PinDirection.Input, new AMMediaType { majorType = Streams[i] ? MediaType.Video : MediaType.Audio });
 
@@ -83,6 +83,30 @@ namespace DirectShowLib
             BridgedSink = sinkFilter;
             BridgedSource = sourceFilter;
             return 0;
+        }
+
+        /// <summary>The bridge's sink: while bridged, what reaches its input n leaves the bridged source's output n.</summary>
+        private class BridgeSink : StandInFilter
+        {
+            private readonly GMFBridgeController bridge;
+
+            public BridgeSink(GMFBridgeController bridge) : base("GMFBridge Sink", Guid.Empty)
+            {
+                this.bridge = bridge;
+            }
+
+            protected internal override void Receive(StandInPin input, Sample sample)
+            {
+                var source = bridge.BridgedSource as StandInFilter;
+                if (bridge.BridgedSink != this || source == null)
+                    return;
+
+                int index = Pins.FindAll(p => p.Direction == PinDirection.Input).IndexOf(input);
+                List<StandInPin> outputs = source.Pins.FindAll(p => p.Direction == PinDirection.Output);
+                StandInPin peer = index < outputs.Count ? outputs[index].Peer : null;
+                if (peer != null && peer.Owner.State != FilterState.Stopped)
+                    peer.Owner.Receive(peer, sample);
+            }
         }
     }
 }

@@ -8,6 +8,7 @@ namespace StandIns.EngineFilters
         {
             RegisterEffects();
             RegisterSources();
+            RegisterEncoders();
         }
 
         /// <summary>The video and audio effects filters (Effects.cs).</summary>
@@ -15,5 +16,8 @@ namespace StandIns.EngineFilters
 
         /// <summary>The screen, network, PIP, resize and BDA filters (Sources.cs).</summary>
         static partial void RegisterSources();
+
+        /// <summary>The LAME, WebM, FFMPEG encoders and the RTSP sink (Encoders.cs).</summary>
+        static partial void RegisterEncoders();
     }
 }

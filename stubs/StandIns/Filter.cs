@@ -93,6 +93,23 @@ namespace StandIns
         {
         }
 
+        /// <summary>Called when an output pin of this filter gets connected; the Infinite Pin Tee adds a free output here.</summary>
+        protected internal virtual void OnOutputConnected(StandInPin pin)
+        {
+        }
+
+        private long samplesReceived;
+
+        /// <summary>How many samples have reached this filter's input pins (what a renderer has shown).</summary>
+        public long SamplesReceived => System.Threading.Interlocked.Read(ref samplesReceived);
+
+        /// <summary>Hands a sample to an input pin of this filter, counting it.</summary>
+        public void Take(StandInPin input, Sample sample)
+        {
+            System.Threading.Interlocked.Increment(ref samplesReceived);
+            Receive(input, sample);
+        }
+
         /// <summary>A sample reached an input pin while the graph runs; by default it passes on downstream.</summary>
         protected internal virtual void Receive(StandInPin input, Sample sample)
         {
@@ -106,7 +123,7 @@ namespace StandIns
             {
                 StandInPin peer = pin.Peer;
                 if (pin.Direction == PinDirection.Output && peer != null && peer.Owner.State != FilterState.Stopped)
-                    peer.Owner.Receive(peer, sample);
+                    peer.Owner.Take(peer, sample);
             }
         }
     }
@@ -165,6 +182,7 @@ namespace StandIns
             input.Peer = this;
             ConnectedType = input.ConnectedType = type;
             input.Owner.OnInputConnected(input);
+            Owner.OnOutputConnected(this);
             return 0;
         }
 

@@ -433,6 +433,7 @@ namespace DirectShowLib
             var candidates = new List<object>();
             if (start != null)
             {
+                (start as VideoCaptureDevice)?.AddUpstream(start.Graph);
                 candidates.Add(start);
                 candidates.AddRange(start.Pins.FindAll(p => Matches(p, category, type)));
                 candidates.AddRange(Neighbours(start, PinDirection.Input));

@@ -22,6 +22,9 @@ namespace StandIns
         /// <summary>Media subtype of the whole file (Avi or WAVE).</summary>
         public Guid Container;
 
+        /// <summary>The file the headers were read from.</summary>
+        public string Path;
+
         /// <summary>Reads the file's headers; the HRESULT tells a missing, unknown or broken file.</summary>
         public static int Open(string path, out MediaFile file)
         {
@@ -49,6 +52,7 @@ namespace StandIns
                     if (result.Streams.Count == 0)
                         return HResults.InvalidFileFormat;
 
+                    result.Path = path;
                     file = result;
                     return 0;
                 }
@@ -105,6 +109,37 @@ namespace StandIns
         private static AMMediaType AudioType(WaveFormatEx format)
         {
             return StandInPin.MakeType(MediaType.Audio, Fourcc.Make(format.wFormatTag), FormatType.WaveEx, format);
+        }
+
+        /// <summary>The data of the AVI stream's chunk of the index (its frame), walking the movi list; null when there is none.</summary>
+        public byte[] ReadAviChunk(int stream, int index)
+        {
+            using (var reader = new BinaryReader(File.OpenRead(Path)))
+            {
+                reader.BaseStream.Position = 12;
+                return FindChunk(reader, reader.BaseStream.Length, stream.ToString("00"), ref index);
+            }
+        }
+
+        private static byte[] FindChunk(BinaryReader reader, long end, string prefix, ref int index)
+        {
+            while (end - reader.BaseStream.Position >= 8)
+            {
+                string id = Tag(reader);
+                int size = reader.ReadInt32();
+                long next = reader.BaseStream.Position + size + (size & 1);
+                if (id == "LIST")
+                {
+                    reader.ReadInt32();
+                    byte[] found = FindChunk(reader, next, prefix, ref index);
+                    if (found != null)
+                        return found;
+                }
+                else if (id.StartsWith(prefix) && (id.EndsWith("db") || id.EndsWith("dc")) && index-- == 0)
+                    return reader.ReadBytes(size);
+                reader.BaseStream.Position = next;
+            }
+            return null;
         }
 
         private void ReadAvi(BinaryReader reader, long end)

@@ -44,8 +44,6 @@ namespace StandIns
             Add("DV Video Encoder", FilterCategory.VideoCompressorCategory, new Guid("13aa3650-bb6f-11d0-afb9-00aa00b67a42"), (n, id) => Codec(n, id, MediaType.Video));
             Add("PCM", FilterCategory.AudioCompressorCategory, new Guid("6a08cf80-0e18-11cf-a24d-0020afd79767"), (n, id) => Codec(n, id, MediaType.Audio));
             Add("MPEG Layer-3", FilterCategory.AudioCompressorCategory, new Guid("6a08cf80-0e18-11cf-a24d-0020afd79768"), (n, id) => Codec(n, id, MediaType.Audio));
-            Add("Stand-in Video Capture", FilterCategory.VideoInputDevice, new Guid("17cca71b-ecd7-11d0-b908-00a0c9223196"), (n, id) => Sink(n, id, MediaType.Video));
-            Add("Stand-in Audio Capture", FilterCategory.AudioInputDevice, new Guid("e30629d2-27e5-11ce-875d-00608cb78066"), (n, id) => Sink(n, id, MediaType.Audio));
             RegisterDevices();
             RegisterWriters();
 

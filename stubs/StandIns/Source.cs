@@ -18,6 +18,9 @@ namespace StandIns
         {
         }
 
+        /// <summary>How many frame times the source has pushed since it was made.</summary>
+        public long FramesPushed { get; private set; }
+
         /// <summary>Video frames per second the source pushes when the format gives no rate.</summary>
         public double FrameRate { get; set; } = 25;
 
@@ -67,11 +70,12 @@ namespace StandIns
                     byte[] data = type.majorType == MediaType.Audio
                         ? TestPattern.Audio(type, audioPosition, duration)
                         : TestPattern.Video(type, (int)frame);
-                    peer.Owner.Receive(peer, new Sample { Data = data, Length = data.Length, Start = start, Stop = start + duration, Type = type });
+                    peer.Owner.Take(peer, new Sample { Data = data, Length = data.Length, Start = start, Stop = start + duration, Type = type });
                 }
 
                 audioPosition += duration;
                 frame++;
+                FramesPushed++;
             }
             catch (ObjectDisposedException)
             {

@@ -1,6 +1,7 @@
 // Stand-in for the multiplexer and file writer Windows would use for a capture file: the mux takes
 // any number of streams (a new input appears as each is connected) and gives one byte stream; the
-// file writer creates the file it is given when the graph starts and appends the data that reaches it.
+// file writer takes any stream, creates the file it is given when the graph starts and appends the data
+// that reaches it.
 using System;
 using System.IO;
 using DirectShowLib;
@@ -9,10 +10,15 @@ namespace StandIns
 {
     public class MuxFilter : StandInFilter
     {
-        public MuxFilter(string name, Guid classId) : base(name, classId)
+        public MuxFilter(string name, Guid classId) : this(name, classId, "AVI Out", new AMMediaType { majorType = MediaType.Stream, subType = MediaSubType.Avi })
+        {
+        }
+
+        /// <summary>A muxer whose output gives the type (a byte stream, or an interleaved stream for the DV muxer).</summary>
+        public MuxFilter(string name, Guid classId, string output, AMMediaType type) : base(name, classId)
         {
             AddPin("Input 01", PinDirection.Input);
-            AddPin("AVI Out", PinDirection.Output, new AMMediaType { majorType = MediaType.Stream, subType = MediaSubType.Avi });
+            AddPin(output, PinDirection.Output, type);
         }
 
         protected internal override void OnInputConnected(StandInPin pin)
@@ -28,7 +34,7 @@ namespace StandIns
 
         public FileWriterFilter(string name, Guid classId) : base(name, classId)
         {
-            AddPin("in", PinDirection.Input, new AMMediaType { majorType = MediaType.Stream });
+            AddPin("in", PinDirection.Input);
         }
 
         public string FileName { get; private set; }

@@ -1,0 +1,245 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using DirectShowLib;
+using VisioForge.Types;
+using VisioForge.VideoCapture;
+using Xunit;
+
+namespace Tests.Engine
+{
+    /// <summary>The screen, IP camera and BDA sources, PIP, resize, third-party filters, extra audio devices, VU meter and time-shift player.</summary>
+    [Collection("Engine")]
+    public class SourceTests
+    {
+        private static VideoCaptureSlave Start(VFVideoCaptureMode mode, Action<VideoCaptureSlave> setup = null, int ms = 600)
+        {
+            VideoCaptureSlave engine = Engine.Create();
+            engine.Mode = mode;
+            engine.Output_Format = VFVideoCaptureOutputFormat.AVI;
+            engine.Output_Filename = MediaFiles.TempPath(".avi");
+            engine.Screen_Capture_Right = 320;
+            engine.Screen_Capture_Bottom = 240;
+            engine.BDA_Source_Name = DsDevice.GetDevicesOfCat(FilterCategory.BDASourceFiltersCategory)[0].Name;
+            setup?.Invoke(engine);
+            engine.Start();
+            Thread.Sleep(ms);
+            return engine;
+        }
+
+        private static long Grows(VideoCaptureSlave engine)
+        {
+            long first = new FileInfo(engine.Output_Filename).Length;
+            Thread.Sleep(400);
+            return new FileInfo(engine.Output_Filename).Length - first;
+        }
+
+        /// <summary>The samples the main renderer has received.</summary>
+        private static long Rendered(VideoCaptureSlave engine)
+        {
+            var graph = (FilterGraph)typeof(VideoCaptureSlave).GetField("dsFilterGraph", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(engine);
+            return graph.Filters.Find(f => f.Name == "Video Mixing Renderer 9").SamplesReceived;
+        }
+
+        /// <summary>An IP camera on 127.0.0.1 that answers each request with a generated 160x120 JPEG picture.</summary>
+        private static HttpListener Camera(out string url)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            url = "http://127.0.0.1:" + port + "/image.jpg";
+            var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (listener.IsListening)
+                    {
+                        HttpListenerContext context = listener.GetContext();
+                        using (var picture = new Bitmap(160, 120))
+                        using (var jpeg = new MemoryStream())
+                        {
+                            Graphics.FromImage(picture).Clear(Color.Red);
+                            picture.Save(jpeg, ImageFormat.Jpeg);
+                            context.Response.ContentType = "image/jpeg";
+                            context.Response.OutputStream.Write(jpeg.ToArray(), 0, (int)jpeg.Length);
+                            context.Response.Close();
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                }
+            }) { IsBackground = true }.Start();
+            return listener;
+        }
+
+        [Fact]
+        public void ScreenPreview_SourceFeedsTheRenderer_AndUpdateMovesTheRegion()
+        {
+            VideoCaptureSlave engine = Start(VFVideoCaptureMode.ScreenPreview, e => { e.Screen_Capture_Left = 10; e.Screen_Capture_Right = 330; });
+            string graph = Engine.Graph(engine);
+            long rendered = Rendered(engine);
+            engine.Screen_Capture_UpdateParameters(100, 50, true);
+            engine.Stop();
+            Assert.Contains("[Screen Capture]", graph);
+            Assert.True(rendered > 3, graph);
+            Assert.Equal(new[] { 100, 50, 420, 290 }, new[] { engine.Screen_Capture_Left, engine.Screen_Capture_Top, engine.Screen_Capture_Right, engine.Screen_Capture_Bottom });
+        }
+
+        [Fact]
+        public void ScreenCapture_WritesTheFile()
+        {
+            VideoCaptureSlave engine = Start(VFVideoCaptureMode.ScreenCapture);
+            string graph = Engine.Graph(engine);
+            long growth = Grows(engine);
+            engine.Stop();
+            Assert.Contains("[Screen Capture]", graph);
+            Assert.Contains("[File writer]", graph);
+            Assert.True(growth > 0, graph);
+        }
+
+        [Theory]
+        [InlineData(VFVideoCaptureMode.IPPreview)]
+        [InlineData(VFVideoCaptureMode.IPCapture)]
+        public void IPCamera_FramesFromTheUrlReachRendererAndFile(VFVideoCaptureMode mode)
+        {
+            using (HttpListener camera = Camera(out string url))
+            {
+                VideoCaptureSlave engine = Start(mode, e => { e.IP_Camera_URL = url; e.IP_Camera_Type = VFIPSource.HTTP; e.Audio_RecordAudio = false; }, 1000);
+                string graph = Engine.Graph(engine);
+                long growth = mode == VFVideoCaptureMode.IPCapture ? Grows(engine) : 1, rendered = Rendered(engine);
+                engine.Stop();
+                Assert.Contains("[Network Source]", graph);
+                Assert.Contains("-> [Video Mixing Renderer 9]", graph);
+                Assert.True(growth > 0 && rendered > 3, graph);
+                Assert.Contains("out Video -> [1643e180-90f5-11ce-97d5-00aa0055595a]", graph); // the colour converter, named by its CLSID
+            }
+        }
+
+        [Theory]
+        [InlineData(VFVideoCaptureMode.BDAPreview)]
+        [InlineData(VFVideoCaptureMode.BDACapture)]
+        public void BDA_ChainReachesRendererAndFile_AndParametersReadTheTuner(VFVideoCaptureMode mode)
+        {
+            VideoCaptureSlave engine = Start(mode, e => { e.BDA_TuningParameters = new VFBDATuningParameters { Frequency = 586000 }; e.Audio_RecordAudio = false; });
+            string graph = Engine.Graph(engine);
+            long growth = mode == VFVideoCaptureMode.BDACapture ? Grows(engine) : 1, rendered = Rendered(engine);
+            engine.BDA_TuningParameters = new VFBDATuningParameters { Frequency = 650000 };
+            engine.BDA_SetParameters(); // returns at once under Mono (Helper.IsMono)
+            engine.BDA_GetParameters();
+            engine.Stop();
+            Assert.Contains("[Network Provider] {216c62df-6d7f-4e9a-8571-05f14edb766a}\n    out Antenna Out -> [Stand-in BDA DVB-T Tuner]", graph.Replace("\r", ""));
+            Assert.Contains("out MPEG2 Transport -> [MPEG-2 Demultiplexer]", graph);
+            Assert.Contains("-> [Video Mixing Renderer 9]", graph);
+            Assert.True(growth > 0 && rendered > 3, graph);
+            Assert.Equal(586000, engine.BDA_TuningParameters.Frequency);
+        }
+
+        [Fact]
+        public void PIP_SourcesAdded_StopAtTheHiddenFeatureFlag()
+        {
+            VideoCaptureSlave engine = Start(VFVideoCaptureMode.VideoPreview, e => e.PIP_Sources_Add_VideoCaptureDevice(e.Video_CaptureDevice, string.Empty, true, 25, 10, 10, 80, 60));
+            string graph = Engine.Graph(engine);
+            engine.Stop();
+            Assert.DoesNotContain("[PIP]", graph); // AddPIPDevices returns when FeatureFlags.eWgirByVv(24) is false
+            Assert.Contains("-> [Video Mixing Renderer 9]", graph);
+        }
+
+        [Fact]
+        public void VideoFilters_AddedAndDeleted_AreChainedOnTheVideo()
+        {
+            VideoCaptureSlave engine = Start(VFVideoCaptureMode.VideoPreview, e =>
+            {
+                e.Video_Filters_Add("AVI Decompressor");
+                e.Video_Filters_Add("Color Space Converter");
+                Assert.True(e.Video_Filters_Delete("AVI Decompressor"));
+                Assert.False(e.Video_Filters_Delete("AVI Decompressor"));
+            });
+            string graph = Engine.Graph(engine);
+            engine.Stop();
+            Assert.Contains("-> [Moniker: Color Space Converter] Input", graph);
+            Assert.Contains("out Output -> [Video Mixing Renderer 9]", graph);
+            Assert.DoesNotContain("AVI Decompressor", graph);
+        }
+
+        [Fact]
+        public void FilterMerit_DecidesTheProblemFiltersList()
+        {
+            var engine = new VideoCaptureSlave();
+            uint merit = engine.DirectShow_Filter_Merit_Get("Resize");
+            engine.DirectShow_Filters_ProblemFilters_Fill();
+            bool listed = engine.DirectShow_Filters_ProblemFilters().Contains("Resize");
+            Assert.True(engine.DirectShow_Filter_Merit_Set("Resize", 0x200000));
+            uint lowered = engine.DirectShow_Filter_Merit_Get("Resize");
+            engine.DirectShow_Filters_ProblemFilters_Fill();
+            bool listedLow = engine.DirectShow_Filters_ProblemFilters().Contains("Resize");
+            engine.DirectShow_Filter_Merit_Set("Resize", merit);
+            Assert.Equal(new object[] { 0x600000u, true, 0x200000u, false }, new object[] { merit, listed, lowered, listedLow });
+            Assert.False(engine.DirectShow_Filter_Merit_Set("No such filter", 0));
+        }
+
+        [Fact]
+        public void AdditionalAudioDevice_VUMeter_AndTimeShiftPlayer()
+        {
+            var levels = new List<int>();
+            VideoCaptureSlave engine = Start(VFVideoCaptureMode.VideoCapture, e =>
+            {
+                e.Output_Format = VFVideoCaptureOutputFormat.Sony_SE_Encoder;
+                e.Audio_RecordAudio = e.Audio_PlayAudio = e.Audio_VUMeter_Enabled = true;
+                e.Additional_Audio_CaptureDevice_Add(e.Audio_CaptureDevice);
+                e.OnAudioVUMeter += (s, a) => { lock (levels) levels.AddRange(a.Levels); };
+            });
+            string graph = Engine.Graph(engine);
+            bool paused = engine.SBE_Player_Pause(), resumed = engine.SBE_Player_Resume();
+            engine.Stop();
+            Assert.Contains("[Stand-in Audio Capture 0001]", graph);
+            Assert.Contains(levels, l => l > 0);
+            Assert.True(paused && resumed);
+        }
+
+        [Theory]
+        [InlineData(VFResizeMode.Bilinear, 200, 100)]
+        [InlineData(VFResizeMode.NearestNeighbor, 620, 440)]
+        public void Resize_CropThenScale(VFResizeMode resizeMode, int width, int height)
+        {
+            VideoCaptureSlave engine = Start(VFVideoCaptureMode.VideoPreview, e =>
+            {
+                e.Video_ResizeOrCrop_Enabled = true;
+                e.Video_Resize_Mode = resizeMode;
+                e.Video_Resize_NewWidth = 200;
+                e.Video_Resize_NewHeight = 100;
+                e.Video_Crop_Left = e.Video_Crop_Right = 10;
+                e.Video_Crop_Top = 40;
+            });
+            string graph = Engine.Graph(engine);
+            engine.Stop();
+            Assert.Contains("-> [Resize]", graph);
+            Assert.Equal(new Size(width, height), new Size(engine.VideoInWidth, engine.VideoInHeight));
+        }
+
+        [Theory]
+        [InlineData(VFVideoCaptureMode.VideoPreview, "[Stand-in Video Capture]")]
+        [InlineData(VFVideoCaptureMode.ScreenPreview, "[Screen Capture]")]
+        [InlineData(VFVideoCaptureMode.IPPreview, "[Network Source]")]
+        [InlineData(VFVideoCaptureMode.BDAPreview, "[Network Provider]")]
+        public void Mode_ChoosesTheSource(VFVideoCaptureMode mode, string source)
+        {
+            VideoCaptureSlave engine = Start(mode, e => e.IP_Camera_URL = "http://127.0.0.1:9/none.jpg", 100);
+            string graph = Engine.Graph(engine);
+            engine.Stop();
+            Assert.Contains(source, graph);
+            foreach (string other in new[] { "[Stand-in Video Capture]", "[Screen Capture]", "[Network Source]", "[Network Provider]" })
+                Assert.True(other == source || !graph.Contains(other), graph);
+        }
+    }
+}
