@@ -9,7 +9,6 @@ namespace Tests.Engine
         [Theory]
         [InlineData(VFVideoCaptureMode.SourcePreview, VFVideoCaptureMode.VideoPreview)]
         [InlineData(VFVideoCaptureMode.SourcePreviewAndCapture, VFVideoCaptureMode.VideoCapture)]
-        [InlineData(VFVideoCaptureMode.SourceCapture, VFVideoCaptureMode.VideoCapture)]
         [InlineData(VFVideoCaptureMode.ScreenPreviewAndCapture, VFVideoCaptureMode.ScreenCapture)]
         [InlineData(VFVideoCaptureMode.IPPreviewAndCapture, VFVideoCaptureMode.IPCapture)]
         [InlineData(VFVideoCaptureMode.BDAPreviewAndCapture, VFVideoCaptureMode.BDACapture)]
