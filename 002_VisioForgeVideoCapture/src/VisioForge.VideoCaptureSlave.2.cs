@@ -137,11 +137,11 @@ namespace VisioForge.VideoCapture
 
 
         /// <summary> Gets or sets the height of the video in. </summary>
-        public int VideoInHeight { get; set; }
+        public int VideoInHeight { get => FVideoInHeight; set => FVideoInHeight = value; }
 
         /// <summary> Gets or sets the width of the video in. </summary>
         /// <value> The width of the video in. </value>
-        public int VideoInWidth { get; set; }
+        public int VideoInWidth { get => FVideoInWidth; set => FVideoInWidth = value; }
 
         /// <summary>
         /// Every helper in this group takes its target as object and casts it to one concrete type,
