@@ -59,16 +59,7 @@ namespace VisioForge.MediaFramework.DS
         /// <summary>The first pin of the filter in the given direction, or null.</summary>
         public static IPin GetPin(IBaseFilter filter, PinDirection direction)
         {
-            filter.EnumPins(out IEnumPins pins);
-            var pin = new IPin[1];
-            while (pins.Next(1, pin, IntPtr.Zero) == 0)
-            {
-                pin[0].QueryDirection(out PinDirection pinDirection);
-                if (pinDirection == direction)
-                    return pin[0];
-            }
-
-            return null;
+            return FindPin(filter, direction, pin => true);
         }
 
         /// <summary>Creates the named filter of the category, or returns null when no such filter exists.</summary>
