@@ -39,16 +39,34 @@ namespace StandIns
             Add("Smart Tee", FilterCategory.LegacyAmFilterCategory, SmartTeeClsid, (n, id) => new TeeFilter(n, id, true));
             Add("Null Renderer", FilterCategory.LegacyAmFilterCategory, NullRendererClsid, (n, id) => Sink(n, id, Guid.Empty));
             Add("SampleGrabber", FilterCategory.LegacyAmFilterCategory, SampleGrabberClsid, (n, id) => new SampleGrabberFilter(n, id));
-            Add("Color Space Converter", FilterCategory.LegacyAmFilterCategory, ColorSpaceConverterClsid, (n, id) => Transform(n, id, MediaType.Video));
-            Add("AVI Decompressor", FilterCategory.LegacyAmFilterCategory, AviDecompressorClsid, (n, id) => Transform(n, id, MediaType.Video));
+            Add("Color Space Converter", FilterCategory.LegacyAmFilterCategory, ColorSpaceConverterClsid, (n, id) => new TransformFilter(n, id, MediaType.Video));
+            Add("AVI Decompressor", FilterCategory.LegacyAmFilterCategory, AviDecompressorClsid, (n, id) => new TransformFilter(n, id, MediaType.Video));
+        }
+    }
+
+    /// <summary>A filter with one input and one output of a major type; the output offers what the input got.</summary>
+    public class TransformFilter : StandInFilter
+    {
+        public TransformFilter(string name, Guid classId, Guid majorType) : base(name, classId)
+        {
+            Input = AddPin("Input", PinDirection.Input, new AMMediaType { majorType = majorType });
+            Output = AddPin("Output", PinDirection.Output, new AMMediaType { majorType = majorType });
         }
 
-        private static StandInFilter Transform(string name, Guid classId, Guid majorType)
+        public StandInPin Input { get; }
+
+        public StandInPin Output { get; }
+
+        protected internal override void OnInputConnected(StandInPin pin)
         {
-            var filter = new StandInFilter(name, classId);
-            filter.AddPin("Input", PinDirection.Input, new AMMediaType { majorType = majorType });
-            filter.AddPin("Output", PinDirection.Output, new AMMediaType { majorType = majorType });
-            return filter;
+            Output.MediaTypes.Clear();
+            Output.MediaTypes.Add(pin.ConnectedType);
+        }
+
+        /// <summary>Passes the processed copy of the sample on.</summary>
+        protected void Deliver(Sample sample, byte[] data)
+        {
+            Deliver(new Sample { Data = data, Length = data.Length, Start = sample.Start, Stop = sample.Stop, Type = sample.Type });
         }
     }
 

@@ -47,7 +47,7 @@ namespace Tests.Engine
             return graph.Filters.Find(f => f.Name == "Video Mixing Renderer 9").SamplesReceived;
         }
 
-        /// <summary>An IP camera on 127.0.0.1 that answers each request with a generated 160x120 JPEG picture.</summary>
+        /// <summary>An IP camera on 127.0.0.1 that answers each request with a generated 96x64 JPEG picture.</summary>
         private static HttpListener Camera(out string url)
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
@@ -65,7 +65,7 @@ namespace Tests.Engine
                     while (listener.IsListening)
                     {
                         HttpListenerContext context = listener.GetContext();
-                        using (var picture = new Bitmap(160, 120))
+                        using (var picture = new Bitmap(96, 64))
                         using (var jpeg = new MemoryStream())
                         {
                             Graphics.FromImage(picture).Clear(Color.Red);
@@ -118,7 +118,9 @@ namespace Tests.Engine
                 VideoCaptureSlave engine = Start(mode, e => { e.IP_Camera_URL = url; e.IP_Camera_Type = VFIPSource.HTTP; e.Audio_RecordAudio = false; }, 1000);
                 string graph = Engine.Graph(engine);
                 long growth = mode == VFVideoCaptureMode.IPCapture ? Grows(engine) : 1, rendered = Rendered(engine);
+                Size? frame = engine.Frame_GetCurrent()?.Size;
                 engine.Stop();
+                Assert.Equal(new Size(96, 64), frame);
                 Assert.Contains("[Network Source]", graph);
                 Assert.Contains("-> [Video Mixing Renderer 9]", graph);
                 Assert.True(growth > 0 && rendered > 3, graph);
