@@ -10,7 +10,7 @@ namespace Tests.Engine
 {
     /// <summary>Capture to a file: the encoder, muxer and writer the engine builds for each output format, and the file they write.</summary>
     [Collection("Engine")]
-    public class CaptureTests : IDisposable
+    public partial class CaptureTests : IDisposable
     {
         private readonly System.Collections.Generic.List<string> files = new System.Collections.Generic.List<string>();
 

@@ -12,7 +12,7 @@ namespace Tests.Engine
 {
     /// <summary>The capture devices as a caller finds, previews, tunes, routes and adjusts them.</summary>
     [Collection("Engine")]
-    public class DeviceTests
+    public partial class DeviceTests
     {
         private static FilterGraph Graph(VideoCaptureSlave engine) =>
             (FilterGraph)typeof(VideoCaptureSlave).GetField("dsFilterGraph", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(engine);

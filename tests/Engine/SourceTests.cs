@@ -16,7 +16,7 @@ namespace Tests.Engine
 {
     /// <summary>The screen, IP camera and BDA sources, PIP, resize, third-party filters, extra audio devices, VU meter and time-shift player.</summary>
     [Collection("Engine")]
-    public class SourceTests
+    public partial class SourceTests
     {
         private static VideoCaptureSlave Start(VFVideoCaptureMode mode, Action<VideoCaptureSlave> setup = null, int ms = 600)
         {

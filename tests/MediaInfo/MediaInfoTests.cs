@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests.MediaInfo
 {
-    public class MediaInfoTests
+    public partial class MediaInfoTests
     {
         /// <summary>Opens the library's protected rules to the tests.</summary>
         private class Rules : MediaInfoNV
