@@ -66,12 +66,14 @@ namespace VisioForge.MediaFramework.Classes
             }
         }
 
+        /// <summary>Connects the video to the DV encoder and, for type 1, the encoder to the DV muxer, whose first input is the video.</summary>
         public int ConnectVideoIn(IFilterGraph2 graph, IPin pin)
         {
             AMMediaType type = ForceVideoFormat ? ForcedVideoType(pin, ForcedVideoFrameRate, ForcedVideoWidth, ForcedVideoHeight) : null;
             try
             {
-                return ConnectPin(graph, pin, dvEncoder, type);
+                int hr = ConnectPin(graph, pin, dvEncoder, type);
+                return hr != 0 || dvMux == null ? hr : ConnectFilters(graph, dvEncoder, dvMux);
             }
             finally
             {
@@ -85,12 +87,10 @@ namespace VisioForge.MediaFramework.Classes
             return AudioEnabled ? ConnectPin(graph, pin, dvMux ?? Filter) : 0;
         }
 
-        /// <summary>Connects the DV encoder through the muxers to the file writer.</summary>
+        /// <summary>Connects the DV muxer (type 1) or the DV encoder (type 2) through the AVI muxer to the file writer.</summary>
         public bool Build(IFilterGraph2 graph)
         {
-            int hr = dvMux != null
-                ? ConnectFilters(graph, dvEncoder, dvMux) | ConnectFilters(graph, dvMux, Filter)
-                : ConnectFilters(graph, dvEncoder, Filter);
+            int hr = ConnectFilters(graph, dvMux ?? dvEncoder, Filter);
             return hr == 0 && ConnectFilters(graph, Filter, Writer) == 0;
         }
 
