@@ -8,5 +8,11 @@ namespace VisioForge.VideoCapture
     {
         /// <summary>Raised for each error reported.</summary>
         internal static event EventHandler<ErrorsEventArgs> OnError;
+
+        /// <summary>Raises OnError with the message; ConfigureNLog's rule calls it for each error logged.</summary>
+        internal static void Raise(string message)
+        {
+            OnError?.Invoke(null, new ErrorsEventArgs(message));
+        }
     }
 }

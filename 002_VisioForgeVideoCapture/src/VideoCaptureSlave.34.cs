@@ -349,7 +349,8 @@ namespace VisioForge.VideoCapture
 
         /// <summary>
         /// Sets up logging from Debug_Mode and Debug_Dir: in debug mode with a directory, every
-        /// message goes to a log file there; otherwise nothing is logged.
+        /// message goes to a log file there. In every mode each error logged is raised through
+        /// VFErrorProvider.OnError.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ConfigureNLog()
@@ -364,6 +365,8 @@ namespace VisioForge.VideoCapture
                 };
                 configuration.AddRule(LogLevel.Debug, LogLevel.Fatal, file);
             }
+
+            configuration.AddRule(LogLevel.Error, LogLevel.Fatal, new MethodCallTarget("errors", (e, args) => VFErrorProvider.Raise(e.FormattedMessage)));
 
             SetLoggingConfiguration(configuration);
         }
