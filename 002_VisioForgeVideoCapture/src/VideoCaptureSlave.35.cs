@@ -66,10 +66,10 @@ namespace VisioForge.VideoCapture
 
         public List<string> DirectShow_Filters() => FDSFilters;
 
-        /// <summary>Volume of the audio renderer; set on the running renderer as well.</summary>
-        public int Audio_OutputDevice_Volume { get { return FAudioVolume; } set { FAudioVolume = value; if (dsAudioOut != null) dsAudioOut.Volume = value; } }
+        /// <summary>Volume of the audio renderer; while it runs, read from and set on it.</summary>
+        public int Audio_OutputDevice_Volume { get { return dsAudioOut != null ? GetAudioVolume(dsAudioOut) : FAudioVolume; } set { FAudioVolume = value; if (dsAudioOut != null) SetAudioVolume(dsAudioOut, value); } }
 
-        public int Audio_OutputDevice_Balance { get { return FAudioBalance; } set { FAudioBalance = value; if (dsAudioOut != null) dsAudioOut.Balance = value; } }
+        public int Audio_OutputDevice_Balance { get { return dsAudioOut != null ? GetAudioBalance(dsAudioOut) : FAudioBalance; } set { FAudioBalance = value; if (dsAudioOut != null) dsAudioOut.Balance = value; } }
 
         public static bool Audio_Codec_Has_Dialog(string name, VFPropertyPage pageType)
         {
