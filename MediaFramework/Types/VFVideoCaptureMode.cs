@@ -35,7 +35,7 @@ namespace VisioForge.Types
         IPPreview,
         IPCapture,
         IPPreviewAndCapture = IPCapture,
-        // BDASourcePreview stands where BDAPreview does in the engine's lists of preview modes; TimeShiftPreview sets the
+        // BDASourcePreview is another name for BDAPreview that nothing in the engine reads; TimeShiftPreview sets the
         // BDA source's VideoCaptureMode flag, which the video source gets from VideoPreview.
         BDAPreview,
         BDASourcePreview = BDAPreview,
