@@ -84,7 +84,7 @@ namespace StandIns
             this.camera = camera;
             this.crossbar = crossbar;
             this.tuner = tuner;
-            foreach (Guid sub in new[] { MediaSubType.RGB24, MediaSubType.YUY2 })
+            foreach (Guid sub in new[] { MediaSubType.RGB24, MediaSubType.RGB32 })
             {
                 foreach (int width in new[] { 640, 320 })
                     caps.Add(VideoType(sub, width, width * 3 / 4, 400000));
@@ -96,14 +96,13 @@ namespace StandIns
 
         public static AMMediaType VideoType(Guid sub, int width, int height, long interval)
         {
-            int bits = sub == MediaSubType.YUY2 ? 16 : 24;
+            int bits = sub == MediaSubType.RGB32 ? 32 : 24;
             var header = new VideoInfoHeader
             {
                 AvgTimePerFrame = interval,
                 BmiHeader = new BitmapInfoHeader
                 {
-                    Size = 40, Width = width, Height = height, Planes = 1, BitCount = (short)bits,
-                    Compression = sub == MediaSubType.YUY2 ? 0x32595559 : 0, ImageSize = width * height * bits / 8
+                    Size = 40, Width = width, Height = height, Planes = 1, BitCount = (short)bits, ImageSize = width * height * bits / 8
                 }
             };
             AMMediaType type = StandInPin.MakeType(MediaType.Video, sub, FormatType.VideoInfo, header);

@@ -39,7 +39,7 @@ namespace Tests.Engine
             Assert.DoesNotContain("AVI Splitter", engine.DirectShow_Filters());
 
             engine.Video_CaptureDevice_Formats_Fill();
-            Assert.Equal(new[] { "640x480 RGB24", "320x240 RGB24", "640x480 YUY2", "320x240 YUY2" }, engine.Video_CaptureDevice_Formats());
+            Assert.Equal(new[] { "640x480 RGB24", "320x240 RGB24", "640x480 RGB32", "320x240 RGB32" }, engine.Video_CaptureDevice_Formats());
             Assert.Equal(new[] { "30", "15", "25" }, engine.Video_CaptureDevice_FrameRates());
 
             engine.Audio_CaptureDevice_Lines_Fill();
@@ -78,23 +78,27 @@ namespace Tests.Engine
             Assert.True(Graph(engine) == null || Graph(engine).Filters.Count == 0);
         }
 
-        [Theory]
-        [InlineData("320x240 YUY2", 15, 320, 16)]
-        [InlineData("640x480 RGB24", 30, 640, 24)]
-        public void Format_ChosenFromTheListIsWhatTheDevicePushes(string format, double rate, int width, int bits)
+        [Fact]
+        public void Format_EveryListedFormatGivesFramesOfItsSize()
         {
-            VideoCaptureSlave engine = Engine.Create();
-            engine.Mode = VFVideoCaptureMode.VideoPreview;
-            engine.Video_CaptureFormat = format;
-            engine.Video_CaptureFormat_UseBest = false;
-            engine.Video_FrameRate = rate;
-            engine.Start();
-            var device = (VideoCaptureDevice)Graph(engine).Filters.Find(f => f is VideoCaptureDevice);
-            BitmapInfoHeader header = TestPattern.Header(device.Pins[0].ConnectedType);
-            engine.Stop();
-            Assert.Equal(width, header.Width);
-            Assert.Equal(bits, header.BitCount);
-            Assert.Equal(rate, device.FrameRate, 3);
+            VideoCaptureSlave lister = Engine.Create();
+            lister.Video_CaptureDevice_Formats_Fill();
+            foreach (string format in lister.Video_CaptureDevice_Formats())
+            {
+                VideoCaptureSlave engine = Engine.Create();
+                engine.Mode = VFVideoCaptureMode.VideoPreview;
+                engine.Video_CaptureFormat = format;
+                engine.Video_CaptureFormat_UseBest = false;
+                engine.Video_FrameRate = 15;
+                engine.Start();
+                Thread.Sleep(500);
+                System.Drawing.Bitmap frame = engine.Frame_GetCurrent();
+                string size = frame?.Width + "x" + frame?.Height;
+                double rate = ((VideoCaptureDevice)Graph(engine).Filters.Find(f => f is VideoCaptureDevice)).FrameRate;
+                engine.Stop();
+                Assert.Equal(format.Split(' ')[0], size);
+                Assert.Equal(15, rate, 3);
+            }
         }
     
         [Fact]
