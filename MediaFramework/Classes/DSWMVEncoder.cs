@@ -163,7 +163,10 @@ namespace VisioForge.MediaFramework.Classes
             }
         }
 
-        /// <summary>Configures the writer with the profile the settings select; false when it cannot be applied.</summary>
+        /// <summary>
+        /// Configures the writer with the profile WMV_Mode selects: the external (or transcoding) profile file, the
+        /// system (V8) or internal profile of the name, or the custom profile; false when it cannot be applied.
+        /// </summary>
         public bool ApplyParameters()
         {
             var config = Filter as IConfigAsfWriter;
@@ -173,18 +176,20 @@ namespace VisioForge.MediaFramework.Classes
             string data;
             int internalIndex = WMVInternalProfilesNames?.IndexOf(WMV_Internal_Profile_Name) ?? -1;
             DSWMV8Profile v8 = WMV8Profiles?.Find(p => p.Name == WMV_V8_Profile_Name);
-            if (WMV_Mode == VFWMVMode.VFWMV_TRANSCODING_PROFILE)
+            if (WMV_Mode == VFWMVMode.VFWMV_EXTERNAL_PROFILE || WMV_Mode == VFWMVMode.VFWMV_TRANSCODING_PROFILE)
             {
                 if (!File.Exists(WMV_External_Profile_File_Name))
                     return false;
                 data = File.ReadAllText(WMV_External_Profile_File_Name);
             }
-            else if (v8 != null)
+            else if (WMV_Mode == VFWMVMode.VFWMV_V8_PROFILE)
             {
-                return config.ConfigureFilterUsingProfileGuid(v8.ID) == 0;
+                return v8 != null && config.ConfigureFilterUsingProfileGuid(v8.ID) == 0;
             }
-            else if (internalIndex >= 0 && WMVInternalProfilesData != null && internalIndex < WMVInternalProfilesData.Count)
+            else if (WMV_Mode == VFWMVMode.VFWMV_INTERNAL_PROFILE)
             {
+                if (internalIndex < 0 || WMVInternalProfilesData == null || internalIndex >= WMVInternalProfilesData.Count)
+                    return false;
                 data = WMVInternalProfilesData[internalIndex];
             }
             else

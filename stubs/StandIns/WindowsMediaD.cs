@@ -1,8 +1,7 @@
-// Stand-in for the Windows Media Format runtime: a profile manager that loads and saves profiles
-// as their PRX text (no Windows Media codecs are installed here, so it lists none).
+// Stand-in for the Windows Media Format runtime: a profile manager that loads profiles from their
+// PRX text, which the profile keeps (no Windows Media codecs are installed here, so it lists none).
 using System;
 using System.Text;
-using System.Text.RegularExpressions;
 using WindowsMediaLib;
 
 namespace StandIns
@@ -15,29 +14,6 @@ namespace StandIns
         }
 
         public string Data { get; }
-
-        public int GetName(StringBuilder name, ref int length)
-        {
-            Match match = Regex.Match(Data ?? string.Empty, "name=\"([^\"]*)\"");
-            return CopyString(match.Success ? match.Groups[1].Value : string.Empty, name, ref length);
-        }
-
-        /// <summary>Copies the text as the Windows Media functions do: a null buffer asks for the length.</summary>
-        internal static int CopyString(string text, StringBuilder target, ref int length)
-        {
-            if (target == null)
-            {
-                length = text.Length + 1;
-                return 0;
-            }
-
-            if (length < text.Length + 1)
-                return unchecked((int)0x8007007A);
-
-            target.Clear().Append(text);
-            length = text.Length + 1;
-            return 0;
-        }
     }
 
     public class WMProfileManager : IWMProfileManager, IWMCodecInfo3
@@ -50,11 +26,6 @@ namespace StandIns
 
             profile = new WMProfile(profileData);
             return 0;
-        }
-
-        public int SaveProfile(IWMProfile profile, StringBuilder profileData, ref int length)
-        {
-            return WMProfile.CopyString((profile as WMProfile)?.Data ?? string.Empty, profileData, ref length);
         }
 
         public int GetCodecInfoCount(Guid majorType, out int count)

@@ -7,13 +7,11 @@ namespace WindowsMediaLib
 {
     public interface IWMProfile
     {
-        int GetName(StringBuilder name, ref int length);
     }
 
     public interface IWMProfileManager
     {
         int LoadProfileByData(string profileData, out IWMProfile profile);
-        int SaveProfile(IWMProfile profile, StringBuilder profileData, ref int length);
     }
 
     /// <summary>The codecs and formats the profile manager knows of, per major type.</summary>
