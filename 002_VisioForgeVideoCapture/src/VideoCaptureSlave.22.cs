@@ -562,6 +562,8 @@ namespace VisioForge.VideoCapture
                         AddGMFBridgeGetVideoOutput();
                     }
 
+                    // DirectStream_DV and DirectStream_MPEG get no writer here: the source writes its own
+                    // stream to Output_Filename (DSVideoCaptureSource.InitDevice, DSBDASource.Init).
                     switch (Output_Format)
                     {
                         case VFVideoCaptureOutputFormat.AVI_MPEG4:

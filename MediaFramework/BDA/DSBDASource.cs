@@ -9,7 +9,8 @@ namespace VisioForge.MediaFramework.BDA
 {
     /// <summary>
     /// A digital TV (BDA) source: the network provider of the source type, the named tuner and receiver, and the MPEG-2
-    /// demultiplexer whose video and audio outputs start the capture chains; tuned through the network provider.
+    /// demultiplexer whose video and audio outputs start the capture chains; tuned through the network provider. In
+    /// direct-stream capture (DIRECT_SHOW_TS_MPEG) the transport stream is written to Filename beside the demultiplexer.
     /// </summary>
     public class DSBDASource
     {
@@ -73,8 +74,14 @@ namespace VisioForge.MediaFramework.BDA
                     last = receiver;
             }
 
+            // VideoCaptureMode is set for preview (Mode == BDAPreview), which writes no file.
+            if (!last.GetOut(out IPin stream))
+                return false;
+            if (DirectStreamMPEG && !VideoCaptureMode && !string.IsNullOrEmpty(Filename))
+                stream = DSVideoCaptureSource.WriteStream(graph, stream, Filename);
+
             dsMPEGDemux = new DSBaseFilter { Name = "MPEG-2 Demultiplexer" };
-            if (!dsMPEGDemux.InitCLSID(graph, CLSID_MPEG2Demultiplexer) || !Connect(graph, last, dsMPEGDemux))
+            if (!dsMPEGDemux.InitCLSID(graph, CLSID_MPEG2Demultiplexer) || dsMPEGDemux.ConnectIn(graph, stream) != 0)
                 return false;
 
             TuneSet(graph);
@@ -105,7 +112,7 @@ namespace VisioForge.MediaFramework.BDA
             TuneSet(graph);
         }
 
-        /// <summary>Puts the frequency of TuningParameters into the network provider's tune request.</summary>
+        /// <summary>Puts the frequency and, for DVB, the ONID, TSID and SID of TuningParameters into the network provider's tune request.</summary>
         public void TuneSet(IFilterGraph2 graph)
         {
             if (TuningParameters == null || !(networkProvider?.Filter is ITuner providerTuner))
@@ -116,6 +123,13 @@ namespace VisioForge.MediaFramework.BDA
 
             locator.put_CarrierFrequency(TuningParameters.Frequency);
             request.put_Locator(locator);
+            if (request is IDVBTuneRequest dvb)
+            {
+                dvb.put_ONID(TuningParameters.ONID);
+                dvb.put_TSID(TuningParameters.TSID);
+                dvb.put_SID(TuningParameters.SID);
+            }
+
             providerTuner.put_TuneRequest(request);
         }
 

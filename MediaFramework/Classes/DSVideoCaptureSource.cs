@@ -11,7 +11,8 @@ namespace VisioForge.MediaFramework.Classes
     /// <summary>
     /// A video capture device: the device filter (dsVideoIn) in the graph, its output pins, formats and frame rates
     /// (IAMStreamConfig), video adjustments (IAMVideoProcAmp), and the crossbar and TV tuner found through the capture
-    /// graph builder.
+    /// graph builder. In direct-stream capture (DV or MPEG) the device's own stream is written to Filename beside the
+    /// chain that goes on from the output pin.
     /// </summary>
     public class DSVideoCaptureSource : DSBaseFilter
     {
@@ -114,7 +115,10 @@ namespace VisioForge.MediaFramework.Classes
             return Init(graph, own, out _);
         }
 
-        /// <summary>Applies the format (when one is named) and finds the output pins; returns the device's DV transport, if any.</summary>
+        /// <summary>
+        /// Applies the format (when one is named), finds the output pins and, for direct-stream capture, joins the file
+        /// writer (throws when it cannot); returns the device's DV transport, if any.
+        /// </summary>
         public bool InitDevice(IFilterGraph2 graph, out IAMExtTransport transport, string format)
         {
             transport = Filter as IAMExtTransport;
@@ -127,7 +131,28 @@ namespace VisioForge.MediaFramework.Classes
             FindVideoOutputPin();
             if (DVAvailable)
                 FindAudioOutput();
+
+            // VideoCaptureMode is set for preview (Mode == VideoPreview), which writes no file.
+            if ((DirectStreamDV || DirectStreamMPEG) && !VideoCaptureMode && !string.IsNullOrEmpty(Filename) && dsVideoOutputPin != null)
+                dsVideoOutputPin = WriteStream(graph, dsVideoOutputPin, Filename);
             return dsVideoOutputPin != null;
+        }
+
+        /// <summary>
+        /// Writes the pin's stream as it comes to the file: an Infinite Pin Tee on the pin feeds a file writer; returns
+        /// the tee's next output, from which the stream goes on.
+        /// </summary>
+        internal static IPin WriteStream(IFilterGraph2 graph, IPin pin, string fileName)
+        {
+            var tee = new DSInfTee { Name = "Direct stream tee" };
+            IBaseFilter writer = FilterGraphTools.AddFilterFromClsid(graph, DSEncoderBase.FileWriterClsid, "Direct stream writer");
+            DsError.ThrowExceptionForHR(((IFileSinkFilter)writer).SetFileName(fileName, null));
+            tee.Init(graph);
+            DsError.ThrowExceptionForHR(tee.ConnectIn(graph, pin));
+            tee.GetOut(out IPin output);
+            DsError.ThrowExceptionForHR(graph.Connect(output, DSHelper.GetFreePin(writer, PinDirection.Input)));
+            tee.GetOut(out output);
+            return output;
         }
 
         public bool InitDeviceSimple(IFilterGraph2 graph)

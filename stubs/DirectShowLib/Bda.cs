@@ -1,5 +1,5 @@
 // Stand-in for the DirectShow BDA (digital TV) interop: tuning a network provider through a tune
-// request whose locator holds the carrier frequency.
+// request whose locator holds the carrier frequency, and which for DVB holds the ONID, TSID and SID.
 
 namespace DirectShowLib.BDA
 {
@@ -13,6 +13,13 @@ namespace DirectShowLib.BDA
     {
         int get_Locator(out ILocator locator);
         int put_Locator(ILocator locator);
+    }
+
+    public interface IDVBTuneRequest : ITuneRequest
+    {
+        int put_ONID(int onid);
+        int put_TSID(int tsid);
+        int put_SID(int sid);
     }
 
     public interface ITuner

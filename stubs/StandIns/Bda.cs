@@ -1,6 +1,8 @@
 // Stand-in for the digital TV (BDA) filters Windows provides: the network provider (tuned through a tune
-// request whose locator holds the carrier frequency), the tuner and receiver (pass the transport stream
-// on), and the MPEG-2 demultiplexer, whose video and audio outputs give the programme while the graph runs.
+// request whose locator holds the carrier frequency, and which holds the DVB ONID, TSID and SID; while
+// the graph runs it gives the tuner a generated signal), the tuner (packs the signal into 188-byte
+// transport stream packets) and receiver (passes them on), and the MPEG-2 demultiplexer, whose video and
+// audio outputs give the programme while the graph runs (it does not read the packets).
 using System;
 using DirectShowLib;
 using DirectShowLib.BDA;
@@ -24,9 +26,10 @@ namespace StandIns
         }
     }
 
-    public class BdaTuneRequest : ITuneRequest
+    public class BdaTuneRequest : IDVBTuneRequest
     {
         public ILocator Locator = new BdaLocator();
+        public int ONID = -1, TSID = -1, SID = -1;
 
         public int get_Locator(out ILocator locator)
         {
@@ -39,10 +42,37 @@ namespace StandIns
             Locator = locator;
             return 0;
         }
+
+        public int put_ONID(int onid)
+        {
+            ONID = onid;
+            return 0;
+        }
+
+        public int put_TSID(int tsid)
+        {
+            TSID = tsid;
+            return 0;
+        }
+
+        public int put_SID(int sid)
+        {
+            SID = sid;
+            return 0;
+        }
+
+        /// <summary>A copy with a locator of its own, as the network provider keeps and gives a request.</summary>
+        public BdaTuneRequest Copy()
+        {
+            var copy = (BdaTuneRequest)MemberwiseClone();
+            Locator.get_CarrierFrequency(out int frequency);
+            copy.Locator = new BdaLocator { Frequency = frequency };
+            return copy;
+        }
     }
 
     /// <summary>The network provider: holds the tune request it was given, and feeds the tuner.</summary>
-    public class BdaNetworkProvider : StandInFilter, ITuner
+    public class BdaNetworkProvider : SourceFilter, ITuner
     {
         private BdaTuneRequest request = new BdaTuneRequest();
 
@@ -54,21 +84,16 @@ namespace StandIns
         /// <summary>A copy of the current tune request, as the provider gives it.</summary>
         public int get_TuneRequest(out ITuneRequest tuneRequest)
         {
-            request.Locator.get_CarrierFrequency(out int frequency);
-            var copy = new BdaTuneRequest();
-            copy.Locator.put_CarrierFrequency(frequency);
-            tuneRequest = copy;
+            tuneRequest = request.Copy();
             return 0;
         }
 
         public int put_TuneRequest(ITuneRequest tuneRequest)
         {
-            if (tuneRequest == null || tuneRequest.get_Locator(out ILocator locator) != 0 || locator == null)
+            if (!(tuneRequest is BdaTuneRequest given) || given.Locator == null)
                 return HResults.InvalidArgument;
 
-            locator.get_CarrierFrequency(out int frequency);
-            request = new BdaTuneRequest();
-            request.Locator.put_CarrierFrequency(frequency);
+            request = given.Copy();
             return 0;
         }
     }
@@ -81,10 +106,33 @@ namespace StandIns
         public static readonly Guid Clsid = new Guid("5b3f8e1a-2c4d-4e6f-8a9b-0c1d2e3f4a51");
         public static readonly Guid ReceiverClsid = new Guid("5b3f8e1a-2c4d-4e6f-8a9b-0c1d2e3f4a52");
 
+        private int counter;
+
         public BdaTuner(string name, Guid classId) : base(name, classId)
         {
             AddPin("Input0", PinDirection.Input, new AMMediaType { majorType = MediaType.Stream });
             AddPin("MPEG2 Transport", PinDirection.Output, new AMMediaType { majorType = MediaType.Stream, subType = MediaSubType.Mpeg2Transport });
+        }
+
+        /// <summary>The tuner packs the signal into transport stream packets (sync byte, PID 0x100, continuity counter, 184 bytes of payload); the receiver passes them on.</summary>
+        protected internal override void Receive(StandInPin input, Sample sample)
+        {
+            if (ClassId != Clsid)
+            {
+                base.Receive(input, sample);
+                return;
+            }
+
+            var packets = new byte[(sample.Length + 183) / 184 * 188];
+            for (int i = 0, o = 0; i < sample.Length; i += 184, o += 188)
+            {
+                packets[o] = 0x47;
+                packets[o + 1] = 0x01;
+                packets[o + 3] = (byte)(0x10 | (counter++ & 0x0F));
+                Buffer.BlockCopy(sample.Data, i, packets, o + 4, Math.Min(184, sample.Length - i));
+            }
+
+            Deliver(new Sample { Data = packets, Length = packets.Length, Start = sample.Start, Stop = sample.Stop, Type = sample.Type });
         }
     }
 
@@ -98,6 +146,11 @@ namespace StandIns
             AddPin("Video", PinDirection.Output, StandInPin.MakeType(MediaType.Video, MediaSubType.Mpeg2Video, FormatType.VideoInfo, video));
             var audio = new WaveFormatEx { wFormatTag = 1, nChannels = 2, nSamplesPerSec = 48000, wBitsPerSample = 16, nBlockAlign = 4, nAvgBytesPerSec = 192000 };
             AddPin("Audio", PinDirection.Output, StandInPin.MakeType(MediaType.Audio, MediaSubType.Mpeg2Audio, FormatType.WaveEx, audio));
+        }
+
+        /// <summary>The packets stop here: the outputs give the programme themselves.</summary>
+        protected internal override void Receive(StandInPin input, Sample sample)
+        {
         }
     }
 }
