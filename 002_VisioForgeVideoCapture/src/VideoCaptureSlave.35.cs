@@ -53,6 +53,7 @@ namespace VisioForge.VideoCapture
             {
                 FPIPDevices[index - 1].Transparency = transparency;
                 FPIPDevices[index - 1].FlipX = flipX;
+                FPIPDevices[index - 1].FlipY = flipY;
             }
 
             dsPIP?.SetLayerSettings(index, transparency, flipX, flipY);

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 using DirectShowLib;
 using MediaFoundation.EVR;
 using VisioForge.MediaFramework.DS;
@@ -56,6 +57,7 @@ namespace VisioForge.MediaFramework.Classes
 
         public int ZoomShiftY { get; set; }
 
+        /// <summary>VMR-9 deinterlacing: the technology name of the mode to set, unless the renderer's default is used.</summary>
         public string DeinterlaceMode { get; set; }
 
         public bool DeinterlaceUseDefault { get; set; }
@@ -80,14 +82,18 @@ namespace VisioForge.MediaFramework.Classes
                     break;
                 case VFVideoRenderer.VMR9:
                     dsVideoRenderer = FilterGraphTools.AddFilterFromClsid(graph, CLSID_VMR9, "Video Mixing Renderer 9");
+                    // Deinterlacing is the mixer's, which SetNumberOfStreams loads.
+                    bool deinterlace = !DeinterlaceUseDefault && !string.IsNullOrEmpty(DeinterlaceMode);
                     if (dsVideoRenderer is IVMRFilterConfig9 config)
                     {
-                        if (extraStreams > 0)
+                        if (extraStreams > 0 || deinterlace)
                             config.SetNumberOfStreams(extraStreams + 1);
                         config.SetRenderingMode(VMR9Mode.Windowless);
                     }
 
                     (dsVideoRenderer as IVMRWindowlessControl9)?.SetVideoClippingWindow(ScreenHandle);
+                    if (deinterlace && dsVideoRenderer is IVMRDeinterlaceControl9 control)
+                        SetDeinterlaceMode(control);
                     break;
                 case VFVideoRenderer.EVR:
                     dsVideoRenderer = FilterGraphTools.AddFilterFromClsid(graph, CLSID_EVR, "Enhanced Video Renderer");
@@ -97,6 +103,34 @@ namespace VisioForge.MediaFramework.Classes
                 default:
                     Init_None(graph);
                     break;
+            }
+        }
+
+        /// <summary>
+        /// VMR-9: sets on the main stream the deinterlacing mode whose technology DeinterlaceMode names, as the engine's
+        /// Video_Renderer_Deinterlace_Modes lists them (for the same PAL interlaced sample).
+        /// </summary>
+        private void SetDeinterlaceMode(IVMRDeinterlaceControl9 control)
+        {
+            var sample = new VMR9VideoDesc
+            {
+                dwSize = Marshal.SizeOf(typeof(VMR9VideoDesc)), dwSampleWidth = 768, dwSampleHeight = 576, dwFourCC = DSHelper.MakeFOURCC("YV12"),
+                SampleFormat = VMR9SampleFormat.FieldInterleavedEvenFirst,
+                InputSampleFreq = new VMR9Frequency { dwNumerator = 25000, dwDenominator = 1000 },
+                OutputFrameFreq = new VMR9Frequency { dwNumerator = 50000, dwDenominator = 1000 }
+            };
+            int count = 0;
+            control.GetNumberOfDeinterlaceModes(ref sample, ref count, null);
+            var modes = new Guid[Math.Max(0, count)];
+            control.GetNumberOfDeinterlaceModes(ref sample, ref count, modes);
+            var caps = new VMR9DeinterlaceCaps { dwSize = Marshal.SizeOf(typeof(VMR9DeinterlaceCaps)) };
+            foreach (Guid mode in modes)
+            {
+                if (control.GetDeinterlaceModeCaps(mode, ref sample, ref caps) == 0 && DSHelper.VMR9DeinterlaceModeToStr(caps.DeinterlaceTechnology) == DeinterlaceMode)
+                {
+                    control.SetDeinterlaceMode(0, mode);
+                    return;
+                }
             }
         }
 

@@ -19,6 +19,8 @@ namespace VisioForge.MediaFramework.Classes
 
         public bool FlipX { get; set; }
 
+        public bool FlipY { get; set; }
+
         public string Video_Capture_Device_Name { get; set; }
 
         public string Video_Capture_Device_Format { get; set; }
