@@ -342,8 +342,9 @@ namespace VisioForge.VideoCapture
         {
             try
             {
-                // This reads the list filled by Video_CaptureDevice_Formats_Fill. If that has not
-                // run, the list describes whatever the temporary source last held.
+                // The list is filled for the chosen device first (Video_CaptureDevice_Formats_Fill
+                // rebuilds the temporary source only when the device changed).
+                this.Video_CaptureDevice_Formats_Fill();
                 return this.dsTempVidCap.VideoFormats;
             }
             catch
@@ -415,8 +416,9 @@ namespace VisioForge.VideoCapture
         {
             try
             {
-                // If the temporary source is missing, the error is caught and an empty list is
-                // returned.
+                // The list is filled for the chosen device first. If the temporary source is
+                // missing, the error is caught and an empty list is returned.
+                this.Video_CaptureDevice_FrameRates_Fill();
                 return this.dsTempVidCap.VideoFrameRates;
             }
             catch

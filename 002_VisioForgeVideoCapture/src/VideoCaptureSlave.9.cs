@@ -674,8 +674,8 @@ namespace VisioForge.VideoCapture
         {
             try
             {
-                // Returns the stored list that Audio_CaptureDevice_Lines_Fill refreshes, so it is
-                // only current after that method has run.
+                // The stored list is refreshed for the chosen device before it is returned.
+                this.Audio_CaptureDevice_Lines_Fill();
                 return this.FAudioCaptureDeviceLines;
             }
             catch

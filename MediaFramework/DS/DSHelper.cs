@@ -78,17 +78,17 @@ namespace VisioForge.MediaFramework.DS
             return null;
         }
 
-        /// <summary>Whether the named filter of the category has the page: its property pages, or a codec's configuration or about dialog.</summary>
+        /// <summary>Whether the named filter of the category has the page: its property pages (Dialog, Basic), or a codec's configuration dialog (Format).</summary>
         public static bool HaveFilterPropertyPage(string name, Guid category, VFPropertyPage page)
         {
             IBaseFilter filter = CreateFilter(name, category);
             try
             {
-                if (page == VFPropertyPage.Dialog)
+                if (page != VFPropertyPage.Format)
                     return filter is ISpecifyPropertyPages pages && pages.GetPages(out Guid[] ids) == 0 && ids.Length > 0;
 
                 var dialogs = filter as IAMVfwCompressDialogs;
-                return dialogs != null && dialogs.ShowDialog(page == VFPropertyPage.Format ? VfwCompressDialogs.QueryConfig : VfwCompressDialogs.QueryAbout, IntPtr.Zero) == 0;
+                return dialogs != null && dialogs.ShowDialog(VfwCompressDialogs.QueryConfig, IntPtr.Zero) == 0;
             }
             finally
             {
@@ -102,14 +102,14 @@ namespace VisioForge.MediaFramework.DS
             IBaseFilter filter = CreateFilter(name, category);
             try
             {
-                if (page == VFPropertyPage.Dialog)
+                if (page != VFPropertyPage.Format)
                 {
                     if (filter is ISpecifyPropertyPages pages && pages.GetPages(out Guid[] ids) == 0)
                         ComFactory.OleCreatePropertyFrame(parent, name, new object[] { filter }, ids);
                 }
                 else
                 {
-                    (filter as IAMVfwCompressDialogs)?.ShowDialog(page == VFPropertyPage.Format ? VfwCompressDialogs.Config : VfwCompressDialogs.About, parent);
+                    (filter as IAMVfwCompressDialogs)?.ShowDialog(VfwCompressDialogs.Config, parent);
                 }
             }
             finally
