@@ -18,7 +18,7 @@ namespace Main_Demo
     public partial class Window1 : Window
     {
         // Audio effect IDs: the order AddAudioEffects adds them in.
-        private const int AmplifyID = 0, EqualizerID = 1, DynAmplifyID = 2, EchoID = 3, TrueBassID = 4;
+        private const int AmplifyID = 0, EqualizerID = 1, DynAmplifyID = 2, EchoID = 3, TrueBassID = 4, Sound3DID = 5;
 
         // Text logo effect ID (1, 2, 11 to 16 and 18 are taken by btStart_Click).
         private const int TextLogoID = 17;
@@ -572,6 +572,7 @@ namespace Main_Demo
             VideoCapture1.Audio_Effects_Add(VFAudioEffectType.DynamicAmplify, cbAudDynamicAmplifyEnabled.IsChecked == true);
             VideoCapture1.Audio_Effects_Add(VFAudioEffectType.EchoDelay, cbAudEchoEnabled.IsChecked == true);
             VideoCapture1.Audio_Effects_Add(VFAudioEffectType.TrueBass, cbAudTrueBassEnabled.IsChecked == true);
+            VideoCapture1.Audio_Effects_Add(VFAudioEffectType.Sound3D, cbAudSound3DEnabled.IsChecked == true);
 
             tbAudAmplifyAmp_Scroll(null, null);
             tbAudDynAmp_Scroll(null, null);
@@ -580,6 +581,9 @@ namespace Main_Demo
             tbAud3DSound_Scroll(null, null);
             for (int i = 0; i < 10; i++)
                 SetEqualizerBand(i);
+
+            // The preset picked before the equalizer existed is applied now (the sliders then show its bands).
+            cbAudEqualizerPreset_SelectedIndexChanged(null, null);
         }
 
         private Slider EqualizerBand(int index)
@@ -673,12 +677,14 @@ namespace Main_Demo
         // The echo count list holds 1 to 10.
         private void edAudNumEchos_SelectedItemChanged(object sender, SelectionChangedEventArgs e) => tbAudDelay_Scroll(null, null);
 
-        // The engine has no 3D-sound effect type; its Sound3D setting is a value of any effect filter, here the amplifier.
-        private void cbAudSound3DEnabled_CheckedChanged(object sender, RoutedEventArgs e) => tbAud3DSound_Scroll(null, null);
+        private void cbAudSound3DEnabled_CheckedChanged(object sender, RoutedEventArgs e)
+        {
+            VideoCapture1.Audio_Effects_Enable(Sound3DID, cbAudSound3DEnabled.IsChecked == true);
+        }
 
         private void tbAud3DSound_Scroll(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            VideoCapture1.Audio_Effects_Sound3D(AmplifyID, cbAudSound3DEnabled.IsChecked == true ? (int)tbAud3DSound.Value : 0);
+            VideoCapture1.Audio_Effects_Sound3D(Sound3DID, (int)tbAud3DSound.Value);
         }
 
         private void cbAudTrueBassEnabled_CheckedChanged(object sender, RoutedEventArgs e)

@@ -6,7 +6,9 @@ namespace VisioForge.MediaFramework.AudioEffects
     /// <summary>
     /// One effect of the audio effects (DSP) filter: its type, when it is enabled, and the settings
     /// of each effect type (only those of FilterType are used). The filter reads the object it was
-    /// handed, so settings changed while it runs take effect on the next buffer.
+    /// handed, so settings changed while it runs take effect on the next buffer. The amplify volume, the dynamic
+    /// amplifier's maximum and the 3D sound and true bass volumes are in thousandths (an amplify volume of 1000
+    /// leaves the sound as it is).
     /// </summary>
     public class VFDSPFilter
     {

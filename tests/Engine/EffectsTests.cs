@@ -115,17 +115,17 @@ namespace Tests.Engine
                 e.Audio_Effects_Enabled = true;
                 e.Audio_PlayAudio = true;
                 e.Audio_Effects_Add(VFAudioEffectType.Amplify, true);
-                e.Audio_Effects_Amplify(0, 50, false);
+                e.Audio_Effects_Amplify(0, 500, false);
                 e.Audio_Effects_Add(VFAudioEffectType.Equalizer, true);
                 e.Audio_Effects_Equalizer_Preset_Set(1, "Rock");
                 e.Audio_Effects_Add(VFAudioEffectType.EchoDelay, true);
                 e.Audio_Effects_EchoDelay(2, 50, 10, false, false, 2);
                 e.Audio_Effects_Add(VFAudioEffectType.DynamicAmplify, false);
-                e.Audio_Effects_DynamicAmplify(3, 10, 400, 100);
+                e.Audio_Effects_DynamicAmplify(3, 10, 4000, 100);
                 e.Audio_Effects_Add(VFAudioEffectType.Sound3D, true);
-                e.Audio_Effects_Sound3D(4, 50);
+                e.Audio_Effects_Sound3D(4, 500);
                 e.Audio_Effects_Add(VFAudioEffectType.TrueBass, true);
-                e.Audio_Effects_TrueBass(5, 100, false, 20);
+                e.Audio_Effects_TrueBass(5, 100, false, 200);
                 e.Audio_Effects_Add(VFAudioEffectType.DS_Chorus, true);
                 e.Audio_Effects_DS_Chorus(6, 10, 20, 30, 1, 90, true, 50);
             });
@@ -138,6 +138,62 @@ namespace Tests.Engine
             engine.Audio_Effects_Clear();
             Assert.Equal(0, engine.Audio_Effects_Count());
             engine.Stop();
+        }
+
+        /// <summary>The largest 16-bit sample of a short audio capture to a WAV file, with the effects the set-up adds.</summary>
+        private static int CapturedPeak(Action<VideoCaptureSlave> setUp)
+        {
+            string file = MediaFiles.TempPath(".wav");
+            VideoCaptureSlave engine = Engine.Create();
+            engine.Mode = VFVideoCaptureMode.AudioCapture;
+            engine.Output_Format = VFVideoCaptureOutputFormat.WAV_PCM;
+            engine.Output_Filename = file;
+            engine.Audio_Codec_Name = "PCM";
+            engine.Audio_Effects_Enabled = true;
+            setUp(engine);
+            engine.Start();
+            Thread.Sleep(600);
+            engine.Stop();
+
+            byte[] data = File.ReadAllBytes(file);
+            File.Delete(file);
+            int start = Encoding.ASCII.GetString(data, 0, Math.Min(4, data.Length)) == "RIFF" ? Encoding.ASCII.GetString(data).IndexOf("data") + 8 : 0;
+            int peak = 0;
+            for (int i = start; i + 1 < data.Length; i += 2)
+                peak = Math.Max(peak, Math.Abs((int)BitConverter.ToInt16(data, i)));
+            return peak;
+        }
+
+        [Fact]
+        public void AudioSliders_AtTheirStartLeaveTheSamples_AndAmplifyScalesThem()
+        {
+            int source = CapturedPeak(e => { });
+
+            // The demo's AddAudioEffects with the sliders at their start values, the effects that change nothing there enabled.
+            int start = CapturedPeak(e =>
+            {
+                e.Audio_Effects_Add(VFAudioEffectType.Amplify, true);
+                e.Audio_Effects_Add(VFAudioEffectType.Equalizer, true);
+                e.Audio_Effects_Add(VFAudioEffectType.DynamicAmplify, true);
+                e.Audio_Effects_Add(VFAudioEffectType.EchoDelay, false);
+                e.Audio_Effects_Add(VFAudioEffectType.TrueBass, true);
+                e.Audio_Effects_Add(VFAudioEffectType.Sound3D, true);
+                e.Audio_Effects_Amplify(0, 1000, false);
+                e.Audio_Effects_DynamicAmplify(2, 10, 1000, 100);
+                e.Audio_Effects_EchoDelay(3, 50, 200, false, false, 1);
+                e.Audio_Effects_TrueBass(4, 200, false, 0);
+                e.Audio_Effects_Sound3D(5, 1000);
+                e.Audio_Effects_Equalizer_Preset_Set(1, "Flat");
+            });
+            int louder = CapturedPeak(e =>
+            {
+                e.Audio_Effects_Add(VFAudioEffectType.Amplify, true);
+                e.Audio_Effects_Amplify(0, 1500, false);
+            });
+
+            Assert.True(source > 10000, source.ToString());
+            Assert.Equal(source, start);
+            Assert.InRange(louder, source * 3 / 2 - 2, source * 3 / 2 + 2);
         }
     
         [Fact]
