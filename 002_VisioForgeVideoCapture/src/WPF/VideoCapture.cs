@@ -33,10 +33,10 @@ namespace VisioForge.VideoCapture.WPF
 
         public VideoCapture()
         {
-            // The 32-bit frames are bottom-up DIBs, so the picture is turned upright.
             FImage.RenderTransformOrigin = new Point(0.5, 0.5);
-            FImage.RenderTransform = new ScaleTransform(1, -1);
+            ShowScreenSettings();
             Content = FImage;
+            ClipToBounds = true;
 
             // The renderer is set up inside Start on the UI thread; frames arrive on the engine's thread.
             FSlave.OnWPFRendererReady += (sender, e) => Dispatcher.Invoke(new Action(CreateMap));
@@ -54,6 +54,15 @@ namespace VisioForge.VideoCapture.WPF
             FImage.Source = FBitmap;
             FMap = Marshal.AllocHGlobal(width * height * 4);
             FSlave.WPFMap = FMap;
+            ShowScreenSettings();
+        }
+
+        /// <summary>Shows the flips and the zoom (percent above 100, shift in pixels) handed on to the engine on the image.</summary>
+        private void ShowScreenSettings()
+        {
+            // The 32-bit frames are bottom-up DIBs, so the picture is turned upright unless flipped vertically.
+            double zoom = 1 + FSlave.Screen_Zoom_Ratio / 100.0;
+            FImage.RenderTransform = new TransformGroup { Children = { new ScaleTransform(FSlave.Screen_Flip_Horizontal ? -zoom : zoom, FSlave.Screen_Flip_Vertical ? zoom : -zoom), new TranslateTransform(FSlave.Screen_Zoom_ShiftX, FSlave.Screen_Zoom_ShiftY) } };
         }
 
         private void ShowFrame()
@@ -448,7 +457,11 @@ namespace VisioForge.VideoCapture.WPF
 
         public bool Screen_Flip_Vertical { get => FSlave.Screen_Flip_Vertical; set => FSlave.Screen_Flip_Vertical = value; }
 
-        public void Screen_Update() => FSlave.Screen_Update();
+        public void Screen_Update()
+        {
+            FSlave.Screen_Update();
+            ShowScreenSettings();
+        }
 
         public int Screen_Zoom_Ratio { get => FSlave.Screen_Zoom_Ratio; set => FSlave.Screen_Zoom_Ratio = value; }
 
