@@ -9,7 +9,7 @@ namespace VisioForge.Types
         /// <summary>The codec's configuration (format) dialog.</summary>
         Format,
 
-        /// <summary>The codec's basic (about) dialog.</summary>
+        /// <summary>The filter's own property pages, as Dialog.</summary>
         Basic
     }
 }
