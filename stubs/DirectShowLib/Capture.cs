@@ -228,7 +228,6 @@ namespace DirectShowLib
     public interface IAMStreamConfig
     {
         int SetFormat(AMMediaType mediaType);
-        int GetFormat(out AMMediaType mediaType);
         int GetNumberOfCapabilities(out int count, out int size);
         int GetStreamCaps(int index, out AMMediaType mediaType, IntPtr streamConfigCaps);
     }
@@ -260,7 +259,6 @@ namespace DirectShowLib
         int get_NumInputConnections(out int count);
         int put_InputType(int index, TunerInputType inputType);
         int get_InputType(int index, out TunerInputType inputType);
-        int put_ConnectInput(int index);
         int get_ConnectInput(out int index);
         int get_VideoFrequency(out int frequency);
         int get_AudioFrequency(out int frequency);
@@ -311,9 +309,5 @@ namespace DirectShowLib
     [Guid("54c39221-8380-11d0-b3f0-00aa003761c5")]
     public interface IAMAudioInputMixer
     {
-        int put_Enable(bool enable);
-        int get_Enable(out bool enable);
-        int put_MixLevel(double level);
-        int get_MixLevel(out double level);
     }
 }

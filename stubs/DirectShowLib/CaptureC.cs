@@ -73,6 +73,5 @@ namespace MediaFoundation.EVR
     {
         int SetVideoWindow(IntPtr hwndVideo);
         int SetVideoPosition(MFVideoNormalizedRect source, MFRect destination);
-        int RepaintVideo();
     }
 }

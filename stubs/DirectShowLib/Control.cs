@@ -1,7 +1,6 @@
 // Stand-in for the DirectShow interop: graph events, seeking, the GUID and position wrappers the
 // interfaces take, and the pin finder, as the project calls them.
 using System;
-using System.Collections.Generic;
 
 namespace DirectShowLib
 {
@@ -109,18 +108,6 @@ namespace DirectShowLib
     }
 
     [Flags]
-    public enum AMSeekingSeekingCapabilities
-    {
-        None = 0,
-        CanSeekAbsolute = 0x001,
-        CanSeekForwards = 0x002,
-        CanSeekBackwards = 0x004,
-        CanGetCurrentPos = 0x008,
-        CanGetStopPos = 0x010,
-        CanGetDuration = 0x020
-    }
-
-    [Flags]
     public enum AMSeekingSeekingFlags
     {
         NoPositioning = 0x00,
@@ -132,63 +119,27 @@ namespace DirectShowLib
 
     public interface IMediaSeeking
     {
-        int GetCapabilities(out AMSeekingSeekingCapabilities capabilities);
         int GetDuration(out long duration);
         int GetCurrentPosition(out long current);
         int SetPositions(DsLong current, AMSeekingSeekingFlags currentFlags, DsLong stop, AMSeekingSeekingFlags stopFlags);
     }
 
-    /// <summary>Finds the pins of a filter by direction, name or connection state.</summary>
+    /// <summary>Finds the pins of a filter by direction.</summary>
     public static class DsFindPin
     {
-        private static IEnumerable<IPin> Pins(IBaseFilter filter)
-        {
-            if (filter == null || filter.EnumPins(out IEnumPins pins) != 0)
-                yield break;
-
-            var one = new IPin[1];
-            while (pins.Next(1, one, IntPtr.Zero) == 0)
-                yield return one[0];
-        }
-
         /// <summary>The index-th pin of the given direction, or null.</summary>
         public static IPin ByDirection(IBaseFilter filter, PinDirection direction, int index)
         {
-            foreach (IPin pin in Pins(filter))
+            if (filter == null || filter.EnumPins(out IEnumPins pins) != 0)
+                return null;
+
+            var one = new IPin[1];
+            while (pins.Next(1, one, IntPtr.Zero) == 0)
             {
-                if (pin.QueryDirection(out PinDirection d) == 0 && d == direction && index-- == 0)
-                    return pin;
+                if (one[0].QueryDirection(out PinDirection d) == 0 && d == direction && index-- == 0)
+                    return one[0];
             }
             return null;
         }
-
-        /// <summary>The pin with the given name, or null.</summary>
-        public static IPin ByName(IBaseFilter filter, string name)
-        {
-            foreach (IPin pin in Pins(filter))
-            {
-                if (pin.QueryPinInfo(out PinInfo info) == 0 && info.name == name)
-                    return pin;
-            }
-            return null;
-        }
-
-        /// <summary>The index-th pin that is (or is not) connected, or null.</summary>
-        public static IPin ByConnectionStatus(IBaseFilter filter, PinConnectedStatus status, int index)
-        {
-            foreach (IPin pin in Pins(filter))
-            {
-                bool connected = pin.ConnectedTo(out IPin peer) == 0 && peer != null;
-                if (connected == (status == PinConnectedStatus.Connected) && index-- == 0)
-                    return pin;
-            }
-            return null;
-        }
-    }
-
-    public enum PinConnectedStatus
-    {
-        Unconnected,
-        Connected
     }
 }

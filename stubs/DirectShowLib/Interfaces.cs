@@ -61,7 +61,6 @@ namespace DirectShowLib
         int EnumFilters(out IEnumFilters enumerator);
         int FindFilterByName(string name, out IBaseFilter filter);
         int ConnectDirect(IPin pinOut, IPin pinIn, AMMediaType mediaType);
-        int Disconnect(IPin pin);
     }
 
     public interface IGraphBuilder : IFilterGraph
@@ -81,10 +80,8 @@ namespace DirectShowLib
     {
         int SetFiltergraph(IGraphBuilder graph);
         int GetFiltergraph(out IGraphBuilder graph);
-        int SetOutputFileName(Guid type, string fileName, out IBaseFilter mux, out IFileSinkFilter sink);
         int FindInterface(DsGuid category, DsGuid type, IBaseFilter filter, Guid riid, out object found);
         int RenderStream(DsGuid category, DsGuid type, object source, IBaseFilter compressor, IBaseFilter renderer);
-        int FindPin(object source, PinDirection direction, DsGuid category, DsGuid type, bool unconnected, int index, out IPin pin);
     }
 
     public interface IMediaControl

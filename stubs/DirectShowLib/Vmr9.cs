@@ -14,12 +14,6 @@ namespace DirectShowLib
         Renderless = 0x4
     }
 
-    public enum VMR9AspectRatioMode
-    {
-        None,
-        LetterBox
-    }
-
     [Flags]
     public enum VMR9AlphaBitmapFlags
     {
@@ -129,29 +123,22 @@ namespace DirectShowLib
     public interface IVMRFilterConfig9
     {
         int SetNumberOfStreams(int maxStreams);
-        int GetNumberOfStreams(out int maxStreams);
         int SetRenderingMode(VMR9Mode mode);
-        int GetRenderingMode(out VMR9Mode mode);
     }
 
     [Guid("8f537d09-f85e-4414-b23b-502e54c79927")]
     public interface IVMRWindowlessControl9
     {
-        int GetNativeVideoSize(out int width, out int height, out int aspectRatioWidth, out int aspectRatioHeight);
         int SetVideoPosition(DsRect source, DsRect destination);
-        int GetVideoPosition(DsRect source, DsRect destination);
-        int SetAspectRatioMode(VMR9AspectRatioMode mode);
         int SetVideoClippingWindow(IntPtr hwnd);
         int RepaintVideo(IntPtr hwnd, IntPtr hdc);
         int DisplayModeChanged();
-        int SetBorderColor(int color);
     }
 
     [Guid("ced175e5-1935-4820-81bd-ff6ad00c9108")]
     public interface IVMRMixerBitmap9
     {
         int SetAlphaBitmap(ref VMR9AlphaBitmap bitmap);
-        int UpdateAlphaBitmapParameters(ref VMR9AlphaBitmap bitmap);
         int GetAlphaBitmapParameters(out VMR9AlphaBitmap bitmap);
     }
 

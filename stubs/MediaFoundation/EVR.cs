@@ -68,7 +68,5 @@ namespace MediaFoundation.EVR
     {
         int SetAlphaBitmap(MFVideoAlphaBitmap bitmap);
         int ClearAlphaBitmap();
-        int UpdateAlphaBitmapParameters(MFVideoAlphaBitmapParams parameters);
-        int GetAlphaBitmapParameters(MFVideoAlphaBitmapParams parameters);
     }
 }

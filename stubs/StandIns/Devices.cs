@@ -29,9 +29,8 @@ namespace StandIns
             var camera = new CameraState();
             var crossbar = new CrossbarState();
             var tape = new TapeState();
-            var lines = new Dictionary<string, double> { { "Microphone", 1.0 }, { "Line In", 0.0 }, { "CD Audio", 0.0 } };
             Add("Stand-in Video Capture", FilterCategory.VideoInputDevice, new Guid("17cca71b-ecd7-11d0-b908-00a0c9223196"), (n, id) => new VideoCaptureDevice(n, id, camera, crossbar, tuner));
-            Add("Stand-in Audio Capture", FilterCategory.AudioInputDevice, new Guid("e30629d2-27e5-11ce-875d-00608cb78066"), (n, id) => new AudioCaptureDevice(n, id, lines));
+            Add("Stand-in Audio Capture", FilterCategory.AudioInputDevice, new Guid("e30629d2-27e5-11ce-875d-00608cb78066"), (n, id) => new AudioCaptureDevice(n, id));
             Add("Stand-in DV Camcorder", FilterCategory.VideoInputDevice, DVCamcorderClsid, (n, id) => new DVCamcorder(n, id, tape));
             Add("Stand-in TV Tuner", FilterCategory.AMKSTVTuner, TVTunerClsid, (n, id) => new TVTunerFilter(n, id, tuner));
             Add("Stand-in Crossbar", FilterCategory.AMKSCrossbar, CrossbarClsid, (n, id) => new CrossbarFilter(n, id, crossbar));
@@ -143,13 +142,6 @@ namespace StandIns
             capture.MediaTypes.Clear();
             capture.MediaTypes.Add(chosen);
             FrameRate = 10000000.0 / header.AvgTimePerFrame;
-            return 0;
-        }
-
-        public int GetFormat(out AMMediaType mediaType)
-        {
-            mediaType = new AMMediaType();
-            StandInPin.CopyType(capture.ConnectedType ?? capture.MediaTypes[0], mediaType);
             return 0;
         }
 
@@ -504,8 +496,6 @@ namespace StandIns
             return 0;
         }
 
-        public int put_ConnectInput(int index) => index == 0 ? 0 : HResults.InvalidArgument;
-
         public int get_ConnectInput(out int index)
         {
             index = 0;
@@ -531,13 +521,13 @@ namespace StandIns
         private readonly List<AMMediaType> caps = new List<AMMediaType>();
         private readonly StandInPin capture;
 
-        public AudioCaptureDevice(string name, Guid classId, Dictionary<string, double> lines) : base(name, classId)
+        public AudioCaptureDevice(string name, Guid classId) : base(name, classId)
         {
             foreach (int[] f in new[] { new[] { 44100, 16, 2 }, new[] { 48000, 16, 2 }, new[] { 22050, 16, 1 }, new[] { 8000, 8, 1 } })
                 caps.Add(AudioType(f[0], f[1], f[2]));
             capture = AddPin("Capture", PinDirection.Output, caps[0]);
-            foreach (string line in lines.Keys)
-                Pins.Add(new AudioLinePin(this, line, lines));
+            foreach (string line in new[] { "Microphone", "Line In", "CD Audio" })
+                AddPin(line, PinDirection.Input, new AMMediaType { majorType = MediaType.AnalogAudio });
         }
 
         public static AMMediaType AudioType(int rate, int bits, int channels)
@@ -561,13 +551,6 @@ namespace StandIns
             StandInPin.CopyType(mediaType, chosen);
             capture.MediaTypes.Clear();
             capture.MediaTypes.Add(chosen);
-            return 0;
-        }
-
-        public int GetFormat(out AMMediaType mediaType)
-        {
-            mediaType = new AMMediaType();
-            StandInPin.CopyType(capture.ConnectedType ?? capture.MediaTypes[0], mediaType);
             return 0;
         }
 
@@ -595,58 +578,6 @@ namespace StandIns
                     BitsPerSampleGranularity = 8, MinimumSampleFrequency = format.nSamplesPerSec, MaximumSampleFrequency = format.nSamplesPerSec, SampleFrequencyGranularity = 1
                 }, streamConfigCaps, false);
             }
-            return 0;
-        }
-    }
-
-    /// <summary>An input line of the audio device (its pin): enabled lines are mixed in at their level.</summary>
-    public class AudioLinePin : StandInPin, IAMAudioInputMixer
-    {
-        private readonly Dictionary<string, double> lines;
-
-        public AudioLinePin(StandInFilter owner, string name, Dictionary<string, double> lines)
-            : base(owner, name, PinDirection.Input, new[] { new AMMediaType { majorType = MediaType.AnalogAudio } })
-        {
-            this.lines = lines;
-        }
-
-        public int put_Enable(bool enable)
-        {
-            lock (lines)
-            {
-                if (enable)
-                {
-                    foreach (string line in new List<string>(lines.Keys))
-                        lines[line] = line == Name ? Math.Max(lines[line], 1.0) : 0.0;
-                }
-                else
-                {
-                    lines[Name] = 0;
-                }
-            }
-            return 0;
-        }
-
-        public int get_Enable(out bool enable)
-        {
-            lock (lines)
-                enable = lines[Name] > 0;
-            return 0;
-        }
-
-        public int put_MixLevel(double level)
-        {
-            if (level < 0 || level > 1)
-                return HResults.InvalidArgument;
-            lock (lines)
-                lines[Name] = level;
-            return 0;
-        }
-
-        public int get_MixLevel(out double level)
-        {
-            lock (lines)
-                level = lines[Name];
             return 0;
         }
     }
@@ -751,14 +682,13 @@ namespace StandIns
         }
     }
 
-    /// <summary>The Sample Grabber: passes samples on, keeps the last one when asked, and hands each buffer to the callback.</summary>
+    /// <summary>The Sample Grabber: passes samples on and hands each buffer to the callback.</summary>
     public class SampleGrabberFilter : StandInFilter, ISampleGrabber
     {
         private readonly StandInPin input;
         private ISampleGrabberCB callback;
         private int method;
-        private bool oneShot, bufferSamples, done;
-        private byte[] current;
+        private bool oneShot, done;
 
         public SampleGrabberFilter(string name, Guid classId) : base(name, classId)
         {
@@ -782,28 +712,12 @@ namespace StandIns
 
         public int GetConnectedMediaType(AMMediaType mediaType) => input.ConnectionMediaType(mediaType);
 
-        public int SetBufferSamples(bool bufferThem)
-        {
-            bufferSamples = bufferThem;
-            return 0;
-        }
+        public int SetBufferSamples(bool bufferThem) => 0;
 
         public int SetCallback(ISampleGrabberCB callback, int whichMethodToCallback)
         {
             this.callback = callback;
             method = whichMethodToCallback;
-            return 0;
-        }
-
-        /// <summary>Copies the last buffered sample (or gives its size when buffer is zero).</summary>
-        public int GetCurrentBuffer(ref int bufferSize, IntPtr buffer)
-        {
-            byte[] last = current;
-            if (last == null)
-                return HResults.WrongState;
-            if (buffer != IntPtr.Zero)
-                Marshal.Copy(last, 0, buffer, Math.Min(bufferSize, last.Length));
-            bufferSize = last.Length;
             return 0;
         }
 
@@ -819,8 +733,6 @@ namespace StandIns
             if (done)
                 return;
 
-            if (bufferSamples)
-                current = (byte[])sample.Data.Clone();
             ISampleGrabberCB cb = callback;
             if (cb != null)
             {

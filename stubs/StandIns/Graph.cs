@@ -142,11 +142,6 @@ namespace DirectShowLib
             return pinOut == null ? HResults.Fail : pinOut.Connect(pinIn, mediaType);
         }
 
-        public int Disconnect(IPin pin)
-        {
-            return pin == null ? HResults.Fail : pin.Disconnect();
-        }
-
         public int Connect(IPin pinOut, IPin pinIn)
         {
             return ConnectDirect(pinOut, pinIn, null);
@@ -256,21 +251,6 @@ namespace DirectShowLib
             return 0;
         }
 
-        /// <summary>The window and message that graph events are announced to (kept; there is no message loop here).</summary>
-        public IntPtr NotifyWindow { get; private set; }
-
-        public int NotifyMessage { get; private set; }
-
-        /// <summary>Queues an event for GetEvent and WaitForCompletion (what a filter reports to the graph).</summary>
-        public void Notify(EventCode eventCode, IntPtr param1)
-        {
-            lock (events)
-            {
-                events.Enqueue(new KeyValuePair<EventCode, IntPtr>(eventCode, param1));
-                Monitor.PulseAll(events);
-            }
-        }
-
         public int GetEvent(out EventCode eventCode, out IntPtr param1, out IntPtr param2, int msTimeout)
         {
             eventCode = 0;
@@ -320,20 +300,7 @@ namespace DirectShowLib
 
         public int FreeEventParams(EventCode eventCode, IntPtr param1, IntPtr param2) => 0;
 
-        public int SetNotifyWindow(IntPtr hwnd, int message, IntPtr instanceData)
-        {
-            NotifyWindow = hwnd;
-            NotifyMessage = message;
-            return 0;
-        }
-
-        public int GetCapabilities(out AMSeekingSeekingCapabilities capabilities)
-        {
-            capabilities = AMSeekingSeekingCapabilities.CanGetCurrentPos | AMSeekingSeekingCapabilities.CanSeekAbsolute;
-            if (GetDuration(out long _) == 0)
-                capabilities |= AMSeekingSeekingCapabilities.CanGetDuration;
-            return 0;
-        }
+        public int SetNotifyWindow(IntPtr hwnd, int message, IntPtr instanceData) => 0;
 
         /// <summary>The longest stream of the files in the graph, in 100 ns units; a graph without files has none.</summary>
         public int GetDuration(out long duration)
@@ -394,34 +361,6 @@ namespace DirectShowLib
             return 0;
         }
 
-        /// <summary>Adds a multiplexer (the AVI mux, or the filter of the given CLSID) and a file writer for the file, connected.</summary>
-        public int SetOutputFileName(Guid type, string fileName, out IBaseFilter mux, out IFileSinkFilter sink)
-        {
-            mux = null;
-            sink = null;
-            GetFiltergraph(out IGraphBuilder g);
-            StandInFilter multiplexer = FilterRegistry.Create(type == MediaSubType.Avi ? FilterRegistry.AviMuxClsid : type);
-            if (multiplexer == null || string.IsNullOrEmpty(fileName))
-                return HResults.InvalidArgument;
-
-            g.AddFilter(multiplexer, null);
-            var writer = multiplexer as IFileSinkFilter;
-            if (writer == null)
-            {
-                var fileWriter = (FileWriterFilter)FilterRegistry.Create(FilterRegistry.FileWriterClsid);
-                g.AddFilter(fileWriter, null);
-                int hr = g.Connect(multiplexer.Pins.Find(p => p.Direction == PinDirection.Output), fileWriter.Pins[0]);
-                if (hr != 0)
-                    return hr;
-                writer = fileWriter;
-            }
-
-            writer.SetFileName(fileName, null);
-            mux = multiplexer;
-            sink = writer;
-            return 0;
-        }
-
         /// <summary>
         /// Finds the interface on the filter, on its pins of the category and type, then on the filters up- and
         /// downstream of it, then anywhere in the graph (the whole graph when no filter is given).
@@ -473,21 +412,6 @@ namespace DirectShowLib
 
             StandInPin input = (renderer as StandInFilter)?.Pins.Find(p => p.Direction == PinDirection.Input && p.Peer == null && (pin.MediaTypes.Count == 0 || pin.MediaTypes.Exists(p.Accepts)));
             return input == null ? HResults.NoAcceptableTypes : g.Connect(pin, input);
-        }
-
-        public int FindPin(object source, PinDirection direction, DsGuid category, DsGuid type, bool unconnected, int index, out IPin pin)
-        {
-            var filter = source as StandInFilter;
-            pin = null;
-            if (filter == null)
-                return HResults.NoInterface;
-
-            List<StandInPin> pins = filter.Pins.FindAll(p => p.Direction == direction && Matches(p, category, type) && (!unconnected || p.Peer == null));
-            if (index < 0 || index >= pins.Count)
-                return HResults.NotFound;
-
-            pin = pins[index];
-            return 0;
         }
 
         private static StandInPin Free(StandInFilter filter, PinDirection direction, DsGuid category, DsGuid type)

@@ -1,4 +1,4 @@
-// Stand-in for a live source (a capture device, the screen, a camera on the network): while the graph
+// Stand-in for a live source (a capture device, the screen, the digital TV chain): while the graph
 // runs it pushes generated samples through each connected output pin — a moving test pattern in the
 // connection's video format, and a sine tone in its audio format.
 using System;
