@@ -139,7 +139,6 @@ namespace DirectShowLib
     public interface IVMRMixerBitmap9
     {
         int SetAlphaBitmap(ref VMR9AlphaBitmap bitmap);
-        int GetAlphaBitmapParameters(out VMR9AlphaBitmap bitmap);
     }
 
     [Guid("a215fb8d-13c2-4f7f-993c-003d6271a459")]

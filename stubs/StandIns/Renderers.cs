@@ -50,12 +50,6 @@ namespace StandIns
             return 0;
         }
 
-        public int GetAlphaBitmapParameters(out VMR9AlphaBitmap bitmap)
-        {
-            bitmap = AlphaBitmap;
-            return 0;
-        }
-
         public int GetNumberOfDeinterlaceModes(ref VMR9VideoDesc videoDescription, ref int numberOfModes, Guid[] modes)
         {
             if (modes != null && numberOfModes > 0)

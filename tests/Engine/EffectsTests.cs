@@ -278,16 +278,15 @@ namespace Tests.Engine
             Assert.True(engine.OSD_Layers_SetTransparency(0, 128));
             Assert.True(engine.OSD_Layers_Apply(0));
 
-            var mixer = (IVMRMixerBitmap9)engine.dsMainScreen.dsVideoRenderer;
-            mixer.GetAlphaBitmapParameters(out VMR9AlphaBitmap alpha);
+            var mixer = (StandIns.Vmr9Filter)engine.dsMainScreen.dsVideoRenderer;
+            VMR9AlphaBitmap alpha = mixer.AlphaBitmap;
             Assert.Equal(128 / 255f, alpha.fAlpha, 3);
             alpha.pDDS.LockRect(out D3DLOCKED_RECT locked, IntPtr.Zero, 0);
             Assert.Equal(Color.Blue.ToArgb(), System.Runtime.InteropServices.Marshal.ReadInt32(locked.pBits + 60 * locked.Pitch + 110 * 4));
             alpha.pDDS.UnlockRect();
 
             engine.OSD_Layers_Clear();
-            mixer.GetAlphaBitmapParameters(out alpha);
-            Assert.Equal(VMR9AlphaBitmapFlags.Disable, alpha.dwFlags);
+            Assert.Equal(VMR9AlphaBitmapFlags.Disable, mixer.AlphaBitmap.dwFlags);
             engine.Stop();
         }
 
