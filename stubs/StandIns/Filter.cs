@@ -136,6 +136,9 @@ namespace StandIns
         public long Start;
         public long Stop;
         public AMMediaType Type;
+
+        /// <summary>Where a file writer puts the data: -1 appends it, else the offset in the file (a muxer's header, rewritten at stop).</summary>
+        public long Position = -1;
     }
 
     public class StandInPin : IPin
