@@ -1,5 +1,7 @@
-// Stand-in for the DirectShow Stream Buffer Engine interop (time shifting): the sink writes the
-// streams it receives to a buffer named by its locked profile, the source plays them back.
+// Stand-in for the DirectShow Stream Buffer Engine interop (time shifting): the source's interface, and
+// the Stream Buffer sink, which keeps the name its profile is locked to and takes any number of streams.
+// The sink records them in StandIns/Writers.cs; the time-shift player's source (EngineFilters/TimeShift.cs)
+// plays the recording back.
 using System;
 using StandIns;
 
@@ -34,31 +36,6 @@ namespace DirectShowLib.SBE
         protected internal override void OnInputConnected(StandInPin pin)
         {
             AddPin("Input " + (Pins.Count + 1), PinDirection.Input);
-        }
-    }
-
-    /// <summary>The stream buffer source: gives one output for each stream connected to the sink it is set to.</summary>
-    public class StreamBufferSource : StandInFilter, IStreamBufferSource
-    {
-        public static readonly Guid Clsid = new Guid("c9f5fe02-f851-4eb5-99ee-ad602af1e619");
-
-        public StreamBufferSource() : base("StreamBufferSource", Clsid)
-        {
-        }
-
-        public int SetStreamSink(IStreamBufferSink sink)
-        {
-            var standIn = sink as StreamBufferSink;
-            if (standIn == null || Pins.Count > 0)
-                return HResults.Fail;
-
-            int n = 0;
-            foreach (StandInPin input in standIn.Pins)
-            {
-                if (input.ConnectedType != null)
-                    AddPin("Output " + ++n, PinDirection.Output, input.ConnectedType);
-            }
-            return 0;
         }
     }
 }

@@ -1,15 +1,24 @@
-// Stand-in for the Stream Buffer Source the time-shift player plays back with: set to a sink it gives an
-// output for each stream connected to the sink; loaded from the recording's name it gives its video and
-// audio; while the player graph runs it pushes them (generated) to the renderers.
+// Stand-in for the Stream Buffer Source the time-shift player plays back with: loaded from a recording's
+// name (or set to the sink that records it) it gives an output with each recorded stream's media type,
+// and while the player graph runs it pushes the recorded samples at their recorded times; a name with no
+// recording fails to load. The recording is the Stream Buffer sink's (StreamBufferWriter, StandIns/Writers.cs).
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
 using DirectShowLib;
 using DirectShowLib.SBE;
 
 namespace StandIns.EngineFilters
 {
-    public class TimeShiftSource : SourceFilter, IStreamBufferSource, IFileSourceFilter
+    public class TimeShiftSource : StandInFilter, IStreamBufferSource, IFileSourceFilter
     {
+        private readonly List<KeyValuePair<int, Sample>> samples = new List<KeyValuePair<int, Sample>>();
+        private readonly Stopwatch clock = new Stopwatch();
         private string fileName;
+        private Timer timer;
+        private int next;
 
         public TimeShiftSource(string name, Guid classId) : base(name, classId)
         {
@@ -17,24 +26,21 @@ namespace StandIns.EngineFilters
 
         public int SetStreamSink(IStreamBufferSink sink)
         {
-            var standIn = sink as StandInFilter;
-            if (standIn == null || Pins.Count > 0)
-                return HResults.Fail;
-
-            foreach (StandInPin input in standIn.Pins.FindAll(p => p.ConnectedType != null))
-                AddPin("Output " + (Pins.Count + 1), PinDirection.Output, input.ConnectedType);
-            return 0;
+            return Load((sink as StreamBufferSink)?.FileName, null);
         }
 
         public int Load(string fileName, AMMediaType mediaType)
         {
             if (string.IsNullOrEmpty(fileName) || Pins.Count > 0)
                 return HResults.InvalidArgument;
+            if (!File.Exists(fileName))
+                return HResults.NotFound;
 
+            var types = new List<AMMediaType>();
+            StreamBufferWriter.Read(fileName, types, samples);
             this.fileName = fileName;
-            AddPin("DVR Out - 1", PinDirection.Output, Frames.VideoType(320, 240, 24, FrameRate));
-            var audio = new WaveFormatEx { wFormatTag = 1, nChannels = 2, nSamplesPerSec = 44100, wBitsPerSample = 16, nBlockAlign = 4, nAvgBytesPerSec = 176400 };
-            AddPin("DVR Out - 2", PinDirection.Output, StandInPin.MakeType(MediaType.Audio, MediaSubType.PCM, FormatType.WaveEx, audio));
+            foreach (AMMediaType type in types)
+                AddPin("DVR Out - " + (Pins.Count + 1), PinDirection.Output, type);
             return 0;
         }
 
@@ -42,6 +48,51 @@ namespace StandIns.EngineFilters
         {
             fileName = this.fileName;
             return fileName == null ? HResults.Fail : 0;
+        }
+
+        public override int Run(long start)
+        {
+            int hr = base.Run(start);
+            clock.Start();
+            timer = timer ?? new Timer(_ => Push(), null, 0, 10);
+            return hr;
+        }
+
+        public override int Pause()
+        {
+            clock.Stop();
+            return base.Pause();
+        }
+
+        public override int Stop()
+        {
+            timer?.Dispose();
+            timer = null;
+            clock.Reset();
+            next = 0;
+            return base.Stop();
+        }
+
+        /// <summary>Pushes, each through its stream's output, the recorded samples whose time (from the first one's) has come.</summary>
+        private void Push()
+        {
+            if (State != FilterState.Running || !Monitor.TryEnter(this))
+                return;
+
+            try
+            {
+                while (next < samples.Count && samples[next].Value.Start - samples[0].Value.Start <= clock.Elapsed.Ticks)
+                {
+                    KeyValuePair<int, Sample> sample = samples[next++];
+                    StandInPin peer = Pins[sample.Key].Peer;
+                    if (peer != null && peer.Owner.State != FilterState.Stopped)
+                        peer.Owner.Take(peer, sample.Value);
+                }
+            }
+            finally
+            {
+                Monitor.Exit(this);
+            }
         }
     }
 }

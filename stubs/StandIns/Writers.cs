@@ -1,10 +1,13 @@
 // Stand-in for the encoders, multiplexers and writers Windows (and the SDK samples) give a capture
 // graph: the WM ASF Writer (writes what reaches its audio and video inputs to its file and keeps the
-// network sinks added to it), the DV muxer, WAV Dest, the WebM and MPEG muxers, the MPEG encoders and
-// the Stream Buffer sink. No real compression and no real container: encoders pass the samples on,
-// muxers join their inputs into one stream, writers append what reaches them.
+// network sinks added to it), the DV muxer, WAV Dest (writes a RIFF WAVE, Writer.cs), the WebM and MPEG
+// muxers, the MPEG encoders and the Stream Buffer sink (records its streams' types and samples, which the
+// time-shift player reads back). No real compression: encoders pass the samples on, the other muxers join
+// their inputs into one stream, writers append what reaches them.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Runtime.InteropServices;
 using DirectShowLib;
 using DirectShowLib.SBE;
 using WindowsMediaLib;
@@ -79,18 +82,45 @@ namespace StandIns
         }
     }
 
-    /// <summary>The Stream Buffer sink: records what reaches it to the file its profile was locked to.</summary>
+    /// <summary>
+    /// The Stream Buffer sink: records what reaches it to the file its profile was locked to, in a plain
+    /// layout of its own: the number of streams and each one's media type (major type, subtype, format
+    /// type, format block), then each sample: its stream's number, start and stop times, length and data.
+    /// </summary>
     public class StreamBufferWriter : StreamBufferSink
     {
-        private System.IO.FileStream stream;
+        private BinaryWriter writer;
 
         protected internal override void Receive(StandInPin input, Sample sample)
         {
             lock (this)
             {
-                if (stream == null && !string.IsNullOrEmpty(FileName))
-                    stream = new System.IO.FileStream(FileName, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.Read);
-                stream?.Write(sample.Data, 0, sample.Length);
+                List<StandInPin> streams = Pins.FindAll(p => p.ConnectedType != null);
+                if (writer == null && !string.IsNullOrEmpty(FileName))
+                {
+                    writer = new BinaryWriter(new FileStream(FileName, FileMode.Create, FileAccess.Write, FileShare.Read));
+                    writer.Write(streams.Count);
+                    foreach (StandInPin pin in streams)
+                    {
+                        AMMediaType type = pin.ConnectedType;
+                        var format = new byte[type.formatPtr == IntPtr.Zero ? 0 : type.formatSize];
+                        if (format.Length > 0)
+                            Marshal.Copy(type.formatPtr, format, 0, format.Length);
+                        writer.Write(type.majorType.ToByteArray());
+                        writer.Write(type.subType.ToByteArray());
+                        writer.Write(type.formatType.ToByteArray());
+                        writer.Write(format.Length);
+                        writer.Write(format);
+                    }
+                }
+                if (writer == null)
+                    return;
+
+                writer.Write(streams.IndexOf(input));
+                writer.Write(sample.Start);
+                writer.Write(sample.Stop);
+                writer.Write(sample.Length);
+                writer.Write(sample.Data, 0, sample.Length);
             }
         }
 
@@ -98,10 +128,38 @@ namespace StandIns
         {
             lock (this)
             {
-                stream?.Dispose();
-                stream = null;
+                writer?.Dispose();
+                writer = null;
             }
             return base.Stop();
+        }
+
+        /// <summary>Reads a recording: its streams' media types, and its samples with their streams' numbers.</summary>
+        public static void Read(string fileName, List<AMMediaType> types, List<KeyValuePair<int, Sample>> samples)
+        {
+            using (var reader = new BinaryReader(new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            {
+                for (int count = reader.ReadInt32(); types.Count < count;)
+                {
+                    var type = new AMMediaType { majorType = new Guid(reader.ReadBytes(16)), subType = new Guid(reader.ReadBytes(16)), formatType = new Guid(reader.ReadBytes(16)) };
+                    byte[] format = reader.ReadBytes(reader.ReadInt32());
+                    type.formatSize = format.Length;
+                    if (format.Length > 0)
+                    {
+                        type.formatPtr = Marshal.AllocCoTaskMem(format.Length);
+                        Marshal.Copy(format, 0, type.formatPtr, format.Length);
+                    }
+                    types.Add(type);
+                }
+                while (reader.BaseStream.Position < reader.BaseStream.Length)
+                {
+                    int stream = reader.ReadInt32();
+                    var sample = new Sample { Start = reader.ReadInt64(), Stop = reader.ReadInt64(), Type = types[stream] };
+                    sample.Data = reader.ReadBytes(reader.ReadInt32());
+                    sample.Length = sample.Data.Length;
+                    samples.Add(new KeyValuePair<int, Sample>(stream, sample));
+                }
+            }
         }
     }
 }

@@ -8,6 +8,7 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using DirectShowLib;
+using StandIns;
 using VisioForge.Types;
 using VisioForge.VideoCapture;
 using Xunit;
@@ -190,23 +191,47 @@ namespace Tests.Engine
             Assert.False(engine.DirectShow_Filter_Merit_Set("No such filter", 0));
         }
 
+        /// <summary>The renderer of the time-shift player's first output (the video); null when its source loaded nothing.</summary>
+        private static StandInFilter PlayerRenderer(VideoCaptureSlave engine)
+        {
+            object player = typeof(VideoCaptureSlave).GetField("dsSBESource", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(engine);
+            var graph = (FilterGraph)player.GetType().GetField("graph", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(player);
+            return graph.Filters.Find(f => f.Name == "StreamBufferSource").Pins.Find(p => p.Peer != null)?.Peer.Owner;
+        }
+
         [Fact]
-        public void AdditionalAudioDevice_VUMeter_AndTimeShiftPlayer()
+        public void AdditionalAudioDevice_VUMeter_AndTimeShiftPlayerPlaysTheRecording()
         {
             var levels = new List<int>();
-            VideoCaptureSlave engine = Start(VFVideoCaptureMode.VideoCapture, e =>
+            string recording = MediaFiles.TempPath(".grf"); // the player loads the output's name with the extension .grf
+            Action<VideoCaptureSlave> setup = e =>
             {
                 e.Output_Format = VFVideoCaptureOutputFormat.Sony_SE_Encoder;
+                e.Output_Filename = recording;
+                e.Video_CaptureFormat = "320x240 RGB32";
+                e.Video_CaptureFormat_UseBest = false;
                 e.Audio_RecordAudio = e.Audio_PlayAudio = e.Audio_VUMeter_Enabled = true;
                 e.Additional_Audio_CaptureDevice_Add(e.Audio_CaptureDevice);
                 e.OnAudioVUMeter += (s, a) => { lock (levels) levels.AddRange(a.Levels); };
-            });
+            };
+            VideoCaptureSlave engine = Start(VFVideoCaptureMode.VideoCapture, setup);
+            bool playedNothing = PlayerRenderer(engine) == null; // no recording under the name yet
+            engine.Stop();
+
+            // The next capture goes to another file of the folder, while the player plays the first one.
+            engine = Start(VFVideoCaptureMode.VideoCapture, e => { setup(e); e.Output_Filename = Path.ChangeExtension(recording, ".sbe"); });
             string graph = Engine.Graph(engine);
+            StandInFilter renderer = PlayerRenderer(engine);
+            BitmapInfoHeader played = TestPattern.Header(renderer.Pins[0].ConnectedType);
             bool paused = engine.SBE_Player_Pause(), resumed = engine.SBE_Player_Resume();
             engine.Stop();
+            File.Delete(recording);
+            File.Delete(Path.ChangeExtension(recording, ".sbe"));
             Assert.Contains("[Stand-in Audio Capture 0001]", graph);
             Assert.Contains(levels, l => l > 0);
-            Assert.True(paused && resumed);
+            Assert.True(paused && resumed && playedNothing);
+            Assert.Equal(new[] { 320, 240, 32 }, new[] { played.Width, played.Height, (int)played.BitCount });
+            Assert.True(renderer.SamplesReceived > 3, graph);
         }
 
         [Theory]
