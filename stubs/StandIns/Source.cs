@@ -1,6 +1,7 @@
 // Stand-in for a live source (a capture device, the screen, the digital TV chain): while the graph
 // runs it pushes generated samples through each connected output pin — a moving test pattern in the
-// connection's video format, and a sine tone in its audio format.
+// connection's video format, and a sine tone in its audio format, a quarter period later from channel
+// to channel.
 using System;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -133,9 +134,9 @@ namespace StandIns
             var data = new byte[count * channels * bytes];
             for (int i = 0; i < count; i++)
             {
-                double value = Math.Sin(2 * Math.PI * 440 * (first + i) / format.nSamplesPerSec) * 0.5;
                 for (int c = 0; c < channels; c++)
                 {
+                    double value = Math.Sin(2 * Math.PI * 440 * (first + i) / format.nSamplesPerSec - c * Math.PI / 2) * 0.5;
                     int offset = (i * channels + c) * bytes;
                     if (bytes == 1)
                         data[offset] = (byte)(128 + value * 127);

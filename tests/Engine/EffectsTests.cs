@@ -165,7 +165,7 @@ namespace Tests.Engine
         }
 
         [Fact]
-        public void AudioSliders_AtTheirStartLeaveTheSamples_AndAmplifyScalesThem()
+        public void AudioSliders_AtTheirStartLeaveTheSamples_AndAmplifyAnd3DSoundScaleThem()
         {
             int source = CapturedPeak(e => { });
 
@@ -191,9 +191,16 @@ namespace Tests.Engine
                 e.Audio_Effects_Amplify(0, 1500, false);
             });
 
+            int wider = CapturedPeak(e =>
+            {
+                e.Audio_Effects_Add(VFAudioEffectType.Sound3D, true);
+                e.Audio_Effects_Sound3D(0, 2000);
+            });
+
             Assert.True(source > 10000, source.ToString());
             Assert.Equal(source, start);
             Assert.InRange(louder, source * 3 / 2 - 2, source * 3 / 2 + 2);
+            Assert.True(wider > source * 3 / 2, wider + " " + source); // the channels' difference doubled: a quarter period apart, peak x1.58
         }
     
         [Fact]
