@@ -2,11 +2,9 @@
 // encoder, the WebM VP8 and Vorbis encoders (they keep their settings and pass the samples on: no
 // real compression), the engine's FFMPEG encoder (writes what reaches its video and audio inputs to
 // the file it is given) and its RTSP server sink (while the graph runs it listens on the port, on
-// 127.0.0.1 only, and sends the samples that reach it to each client that connected).
+// 127.0.0.1 only, and sends the samples that reach it to each client that connected, through the
+// shared StandIns/LoopbackServer.cs).
 using System;
-using System.Collections.Generic;
-using System.Net;
-using System.Net.Sockets;
 using DirectShowLib;
 using VisioForge.MediaFramework.VisioForge;
 using VisioForge.Types;
@@ -113,8 +111,7 @@ namespace StandIns.EngineFilters
     /// <summary>The RTSP server sink: one input per stream; serves what reaches it to the clients on 127.0.0.1:Port.</summary>
     public class RTSPSinkFilter : StandInFilter, IVFRTSPSink
     {
-        private readonly List<TcpClient> clients = new List<TcpClient>();
-        private TcpListener listener;
+        private readonly LoopbackServer server = new LoopbackServer();
 
         public RTSPSinkFilter(string name, Guid classId) : base(name, classId)
         {
@@ -123,12 +120,6 @@ namespace StandIns.EngineFilters
 
         public int Port { get; set; }
 
-        /// <summary>The clients connected now.</summary>
-        public int ClientCount
-        {
-            get { lock (clients) return clients.Count; }
-        }
-
         protected override void OnInputConnected(StandInPin pin)
         {
             AddPin("Input " + (Pins.Count + 1), PinDirection.Input);
@@ -136,63 +127,20 @@ namespace StandIns.EngineFilters
 
         public override int Run(long start)
         {
-            if (listener == null && Port > 0)
-            {
-                listener = new TcpListener(IPAddress.Loopback, Port);
-                listener.Start();
-                Accept(listener);
-            }
+            if (Port > 0)
+                server.Start(Port);
             return base.Run(start);
         }
 
         public override int Stop()
         {
-            listener?.Stop();
-            listener = null;
-            lock (clients)
-            {
-                clients.ForEach(c => c.Close());
-                clients.Clear();
-            }
+            server.Stop();
             return base.Stop();
         }
 
-        private void Accept(TcpListener server)
-        {
-            server.BeginAcceptTcpClient(result =>
-            {
-                try
-                {
-                    TcpClient client = server.EndAcceptTcpClient(result);
-                    lock (clients)
-                        clients.Add(client);
-                    Accept(server);
-                }
-                catch (Exception)
-                {
-                    // the listener was stopped
-                }
-            }, null);
-        }
-
-        /// <summary>Sends the sample to every connected client; a client that went away is dropped.</summary>
         protected override void Receive(StandInPin input, Sample sample)
         {
-            lock (clients)
-            {
-                foreach (TcpClient client in clients.ToArray())
-                {
-                    try
-                    {
-                        client.GetStream().Write(sample.Data, 0, sample.Length);
-                    }
-                    catch (Exception)
-                    {
-                        clients.Remove(client);
-                        client.Close();
-                    }
-                }
-            }
+            server.Send(sample.Data, sample.Length);
         }
     }
 }

@@ -1,9 +1,9 @@
 // Stand-in for the encoders, multiplexers and writers Windows (and the SDK samples) give a capture
-// graph: the WM ASF Writer (writes what reaches its audio and video inputs to its file and keeps the
-// network sinks added to it), the DV muxer, WAV Dest (writes a RIFF WAVE, Writer.cs), the WebM and MPEG
-// muxers, the MPEG encoders and the Stream Buffer sink (records its streams' types and samples, which the
-// time-shift player reads back). No real compression: encoders pass the samples on, the other muxers join
-// their inputs into one stream, writers append what reaches them.
+// graph: the WM ASF Writer (writes what reaches its audio and video inputs to its file and sends it to
+// the network sinks added to it), the DV muxer, WAV Dest (writes a RIFF WAVE, Writer.cs), the WebM and
+// MPEG muxers, the MPEG encoders and the Stream Buffer sink (records its streams' types and samples,
+// which the time-shift player reads back). No real compression: encoders pass the samples on, the
+// other muxers join their inputs into one stream, writers append what reaches them.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -34,7 +34,7 @@ namespace StandIns
 
     /// <summary>
     /// The WM ASF Writer: one audio and one video input, configured by a profile; appends what reaches
-    /// it to its file and keeps the network sinks added to it.
+    /// it to its file and sends it to the network sinks added to it.
     /// </summary>
     public class AsfWriterFilter : FileWriterFilter, IConfigAsfWriter, IWMWriterAdvanced
     {
@@ -63,6 +63,14 @@ namespace StandIns
 
             Profile = profile;
             return 0;
+        }
+
+        /// <summary>Writes the data to the file, and sends it to the network sinks' clients.</summary>
+        protected internal override void Receive(StandInPin input, Sample sample)
+        {
+            base.Receive(input, sample);
+            lock (Sinks)
+                Sinks.ForEach(s => (s as WMWriterNetworkSink)?.Send(sample.Data, sample.Length));
         }
 
         public int AddSink(IWMWriterNetworkSink sink)

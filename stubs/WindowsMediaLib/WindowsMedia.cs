@@ -1,9 +1,13 @@
 // Stand-in for the Windows Media Format interop the network streaming uses: the writer's network
-// sink with its client list and address access lists. There is no network here: the sink keeps the
-// port, limit and access entries it is given and has no clients.
+// sink with its client list and address access lists. Opened on a port, the sink listens on 127.0.0.1
+// only (StandIns/LoopbackServer.cs) until it is closed, and sends what reaches the WM ASF Writer it was
+// added to to each client that connected, up to its maximum; it turns away an address that its exclude
+// list holds and its include list does not.
 using System;
 using System.Collections.Generic;
+using System.Net;
 using System.Text;
+using StandIns;
 
 namespace WindowsMediaLib
 {
@@ -22,9 +26,7 @@ namespace WindowsMediaLib
     public interface IWMWriterNetworkSink
     {
         int SetMaximumClients(int maxClients);
-        int GetMaximumClients(out int maxClients);
         int SetNetworkProtocol(NetProtocol protocol);
-        int GetNetworkProtocol(out NetProtocol protocol);
         int GetHostURL(StringBuilder url, ref int urlLength);
         int Open(ref int portNum);
         int Disconnect();
@@ -49,7 +51,6 @@ namespace WindowsMediaLib
 
     public interface IWMAddressAccess2 : IWMAddressAccess
     {
-        int GetAccessEntryEx(AEType type, int index, out string address, out string mask);
         int AddAccessEntryEx(AEType type, string address, string mask);
     }
 
@@ -71,49 +72,38 @@ namespace WindowsMediaLib
         }
     }
 
-    /// <summary>The stand-in network sink: keeps its settings and access lists; no client ever connects.</summary>
+    /// <summary>The stand-in network sink: serves the writer's stream on 127.0.0.1 to the clients its access lists let in.</summary>
     public class WMWriterNetworkSink : IWMWriterNetworkSink, IWMClientConnections2, IWMAddressAccess2
     {
         private const int InvalidArgument = unchecked((int)0x80070057);
-        private readonly Dictionary<AEType, List<KeyValuePair<string, string>>> access = new Dictionary<AEType, List<KeyValuePair<string, string>>>
+        private readonly Dictionary<AEType, List<KeyValuePair<uint, uint>>> access = new Dictionary<AEType, List<KeyValuePair<uint, uint>>>
         {
-            { AEType.Exclude, new List<KeyValuePair<string, string>>() },
-            { AEType.Include, new List<KeyValuePair<string, string>>() }
+            { AEType.Exclude, new List<KeyValuePair<uint, uint>>() },
+            { AEType.Include, new List<KeyValuePair<uint, uint>>() }
         };
 
-        private int maximumClients = 5;
-        private NetProtocol protocol;
+        private readonly LoopbackServer server = new LoopbackServer { MaximumClients = 5 };
         private int port;
 
-        public bool IsOpen { get; private set; }
+        public WMWriterNetworkSink()
+        {
+            server.Refuses = address => Listed(AEType.Exclude, address) && !Listed(AEType.Include, address);
+        }
 
         public int SetMaximumClients(int maxClients)
         {
-            maximumClients = maxClients;
-            return 0;
-        }
-
-        public int GetMaximumClients(out int maxClients)
-        {
-            maxClients = maximumClients;
+            server.MaximumClients = maxClients;
             return 0;
         }
 
         public int SetNetworkProtocol(NetProtocol protocol)
         {
-            this.protocol = protocol;
-            return 0;
-        }
-
-        public int GetNetworkProtocol(out NetProtocol protocol)
-        {
-            protocol = this.protocol;
             return 0;
         }
 
         public int GetHostURL(StringBuilder url, ref int urlLength)
         {
-            string text = "http://" + Environment.MachineName + ":" + port;
+            string text = "http://127.0.0.1:" + port;
             if (url != null && urlLength > text.Length)
                 url.Append(text);
             urlLength = text.Length + 1;
@@ -123,30 +113,47 @@ namespace WindowsMediaLib
         public int Open(ref int portNum)
         {
             port = portNum;
-            IsOpen = true;
+            server.Start(port);
             return 0;
         }
 
         public int Disconnect()
         {
+            server.Disconnect();
             return 0;
         }
 
         public int Close()
         {
-            IsOpen = false;
+            server.Stop();
             return 0;
+        }
+
+        /// <summary>Sends what reached the writer to the clients.</summary>
+        public void Send(byte[] data, int length)
+        {
+            server.Send(data, length);
         }
 
         public int GetClientCount(out int clients)
         {
-            clients = 0;
+            clients = server.Clients.Count;
             return 0;
         }
 
         public int GetClientInfo(int clientNum, StringBuilder networkAddress, ref int networkAddressLength, StringBuilder port, ref int portLength, StringBuilder dnsName, ref int dnsNameLength)
         {
-            return InvalidArgument;
+            List<IPEndPoint> clients = server.Clients;
+            if (clientNum < 0 || clientNum >= clients.Count)
+                return InvalidArgument;
+
+            string address = clients[clientNum].Address.ToString(), number = clients[clientNum].Port.ToString();
+            networkAddress?.Append(address);
+            port?.Append(number);
+            networkAddressLength = address.Length + 1;
+            portLength = number.Length + 1;
+            dnsNameLength = 1; // no name is looked up
+            return 0;
         }
 
         public int GetAccessEntryCount(AEType type, out int count)
@@ -160,28 +167,28 @@ namespace WindowsMediaLib
             if (!access.TryGetValue(type, out var list) || index < 0 || index >= list.Count)
                 return InvalidArgument;
 
-            list.RemoveAt(index);
-            return 0;
-        }
-
-        public int GetAccessEntryEx(AEType type, int index, out string address, out string mask)
-        {
-            address = mask = null;
-            if (!access.TryGetValue(type, out var list) || index < 0 || index >= list.Count)
-                return InvalidArgument;
-
-            address = list[index].Key;
-            mask = list[index].Value;
+            lock (access)
+                list.RemoveAt(index);
             return 0;
         }
 
         public int AddAccessEntryEx(AEType type, string address, string mask)
         {
-            if (!access.TryGetValue(type, out var list) || string.IsNullOrEmpty(address))
+            if (!access.TryGetValue(type, out var list) || !IPAddress.TryParse(address, out IPAddress ip) || !IPAddress.TryParse(mask, out IPAddress bits))
                 return InvalidArgument;
 
-            list.Add(new KeyValuePair<string, string>(address, mask));
+            lock (access)
+                list.Add(new KeyValuePair<uint, uint>(Bits(ip), Bits(bits)));
             return 0;
         }
+
+        /// <summary>Whether an entry of the list matches the address under its mask.</summary>
+        private bool Listed(AEType type, IPAddress address)
+        {
+            lock (access)
+                return access[type].Exists(e => ((Bits(address) ^ e.Key) & e.Value) == 0);
+        }
+
+        private static uint Bits(IPAddress address) => BitConverter.ToUInt32(address.GetAddressBytes(), 0);
     }
 }

@@ -169,29 +169,42 @@ namespace Tests.Engine
         }
 
         [Fact]
-        public void WmvNetworkStreamingKeepsClientsAndAccessList()
+        public void WmvNetworkStreamingServesClientsAndTurnsAwayDeniedAddresses()
         {
             VideoCaptureSlave engine = Capture(VFVideoCaptureOutputFormat.AVI, Temp(".avi"));
             engine.Network_Streaming_Enabled = true;
             engine.Network_Streaming_Format = VFNetworkStreamingFormat.WMV;
-            engine.Network_Streaming_Network_Port = FreePort();
+            int port = engine.Network_Streaming_Network_Port = FreePort();
             engine.Network_Streaming_WMV_Maximum_Clients = 3;
             engine.Network_Streaming_WMV_UseMain_WMV_Settings = true;
             engine.Start();
             Thread.Sleep(300);
             string graph = Engine.Graph(engine);
+            int read, refused, clients, clientsAfterDenied;
+            using (var client = new TcpClient("127.0.0.1", port))
+            {
+                client.ReceiveTimeout = 3000;
+                read = client.GetStream().Read(new byte[4096], 0, 4096);
+                clients = engine.Network_Streaming_WMV_Clients_GetCount();
+                Assert.True(engine.Network_Streaming_WMV_Access_AddItem("127.0.0.1", "255.255.255.255", true));
+                using (var denied = new TcpClient("127.0.0.1", port))
+                {
+                    denied.ReceiveTimeout = 3000;
+                    refused = denied.GetStream().Read(new byte[4096], 0, 4096);
+                }
+                clientsAfterDenied = engine.Network_Streaming_WMV_Clients_GetCount();
+            }
 
             Assert.Contains("-> [NetWMVEnc] Video Input 01", graph);
-            Assert.EndsWith(":" + engine.Network_Streaming_Network_Port, engine.Network_Streaming_URL);
-            Assert.True(engine.Network_Streaming_WMV_Access_AddItem("127.0.0.1", "255.255.255.255", true));
+            Assert.Equal("http://127.0.0.1:" + port, engine.Network_Streaming_URL);
             Assert.True(engine.Network_Streaming_WMV_Access_AddItem("127.0.0.2", "255.255.255.255", false));
             Assert.Equal(1, engine.Network_Streaming_WMV_Access_GetCount(true));
             Assert.True(engine.Network_Streaming_WMV_Access_DeleteItem(0, true));
             Assert.Equal(0, engine.Network_Streaming_WMV_Access_GetCount(true));
             Assert.Equal(1, engine.Network_Streaming_WMV_Access_GetCount(false));
-            Assert.Equal(0, engine.Network_Streaming_WMV_Clients_GetCount());
             engine.Stop();
-            Assert.True(Size(engine.Output_Filename) > 0, graph);
+            Assert.Equal(new[] { 1, 0, 1 }, new[] { clients, refused, clientsAfterDenied });
+            Assert.True(read > 0 && Size(engine.Output_Filename) > 0, graph);
         }
 
         [Fact]
