@@ -49,14 +49,23 @@ namespace VisioForge.MediaFramework.Classes
                 while (pins.Next(1, pin, IntPtr.Zero) == 0)
                     outputs.Add(pin[0]);
 
+                // The video goes to the renderer of VideoRenderer, placed in the player's window; the other streams are rendered.
+                var screen = new DSScreen { Renderer = VideoRenderer, ScreenHandle = screenHandle, Width = screenWidth, Height = screenHeight, Stretch = true };
+                screen.Init_Renderer(graph, 0);
                 foreach (IPin output in outputs)
-                    graph.Render(output);
-
-                if (graph is IVideoWindow window && screenHandle != IntPtr.Zero)
                 {
-                    window.put_Owner(screenHandle);
-                    window.SetWindowPosition(0, 0, screenWidth, screenHeight);
+                    if (screen.ConnectIn(graph, output) != 0)
+                    {
+                        graph.Render(output);
+                        continue;
+                    }
+
+                    DSHelper.GetPinVideoInfo(output, out int width, out int height);
+                    screen.VideoInWidth = width;
+                    screen.VideoInHeight = height;
                 }
+
+                screen.UpdateRenderer(graph);
 
                 return 0;
             }
