@@ -144,7 +144,7 @@ namespace VisioForge.VideoCapture
                                         return;
                                     }
 
-                                    this.dsPIP.SetLayerSettings(pipSourcesCounter + 1, 255, false, false);
+                                    this.dsPIP.SetLayerSettings(pipSourcesCounter + 1, pip.Transparency, pip.FlipX, pip.FlipY);
                                     // In the tiled modes the configured Left, Top, Width and
                                     // Height are ignored. Width and Height are overwritten with
                                     // the source's native size, and the position is assigned in
@@ -198,7 +198,7 @@ namespace VisioForge.VideoCapture
                                         LogError(Logger, GetPipScreenInitError());
                                     }
 
-                                    this.dsPIP.SetLayerSettings(pipSourcesCounter + 1, 255, false, false);
+                                    this.dsPIP.SetLayerSettings(pipSourcesCounter + 1, pip.Transparency, pip.FlipX, pip.FlipY);
 
                                     IPin pPIPOutputPin;
                                     // The screen source's output pin is released right after
@@ -332,7 +332,7 @@ namespace VisioForge.VideoCapture
                                         LogError(Logger, Resources.Resources.Unable_to_init_IP_capture_source_filter_interface);
                                     }
 
-                                    this.dsPIP.SetLayerSettings(pipSourcesCounter + 1, 255, false, false);
+                                    this.dsPIP.SetLayerSettings(pipSourcesCounter + 1, pip.Transparency, pip.FlipX, pip.FlipY);
                                     if (this.PIP_Mode != VFPIPMode.Overlay)
                                     {
                                         int videoInWidth;
@@ -415,6 +415,14 @@ namespace VisioForge.VideoCapture
                             // stages see the tiled frame rather than the main video alone.
                             this.FVideoInWidth = outputWidth;
                             this.FVideoInHeight = outputHeight;
+                        }
+
+                        // A custom output size (PIP_CustomOutputSize_Set) replaces the one set above.
+                        if (this.FPIPCustomWidth > 0 && this.FPIPCustomHeight > 0)
+                        {
+                            this.dsPIP.SetOutputSettings(this.FPIPCustomWidth, this.FPIPCustomHeight, this.FPIPBGColor, this.FPIPBGImageFilename, this.Video_FrameRate);
+                            this.FVideoInWidth = this.FPIPCustomWidth;
+                            this.FVideoInHeight = this.FPIPCustomHeight;
                         }
 
                         // The PIP output becomes the pin that the rest of the graph builds on.

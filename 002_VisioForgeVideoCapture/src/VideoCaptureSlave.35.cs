@@ -21,7 +21,7 @@ namespace VisioForge.VideoCapture
 
         public int Screen_Zoom_ShiftY { get { return FScreenZoomShiftY; } set { FScreenZoomShiftY = value; } }
 
-        /// <summary>Output frame size of the PIP filter; kept in the engine's custom size fields.</summary>
+        /// <summary>Output frame size of the PIP filter; AddPIPDevices sets it on the filter at the next start.</summary>
         public void PIP_CustomOutputSize_Set(int width, int height)
         {
             FPIPCustomWidth = width;

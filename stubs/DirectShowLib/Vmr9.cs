@@ -49,15 +49,6 @@ namespace DirectShowLib
         MotionVectorSteered = 0x80
     }
 
-    [Flags]
-    public enum VMR9DeinterlacePrefs
-    {
-        NextBest = 0x1,
-        BOB = 0x2,
-        Weave = 0x4,
-        Mask = 0x7
-    }
-
     /// <summary>A rectangle in the renderer's normalized coordinates (0..1).</summary>
     public struct NormalizedRect
     {
@@ -146,9 +137,6 @@ namespace DirectShowLib
     {
         int GetNumberOfDeinterlaceModes(ref VMR9VideoDesc videoDescription, ref int numberOfModes, Guid[] modes);
         int GetDeinterlaceModeCaps(Guid mode, ref VMR9VideoDesc videoDescription, ref VMR9DeinterlaceCaps caps);
-        int GetDeinterlaceMode(int streamId, out Guid mode);
         int SetDeinterlaceMode(int streamId, Guid mode);
-        int GetDeinterlacePrefs(out VMR9DeinterlacePrefs prefs);
-        int SetDeinterlacePrefs(VMR9DeinterlacePrefs prefs);
     }
 }

@@ -39,7 +39,7 @@ namespace StandIns
             Add("Enhanced Video Renderer", FilterCategory.LegacyAmFilterCategory, EvrClsid, (n, id) => new EvrFilter(n, id));
             Add("AVI Mux", FilterCategory.LegacyAmFilterCategory, AviMuxClsid, (n, id) => new MuxFilter(n, id));
             Add("File writer", FilterCategory.LegacyAmFilterCategory, FileWriterClsid, (n, id) => new FileWriterFilter(n, id));
-            Add("Default DirectSound Device", FilterCategory.AudioRendererCategory, AudioRendererClsid, (n, id) => Sink(n, id, MediaType.Audio));
+            Add("Default DirectSound Device", FilterCategory.AudioRendererCategory, AudioRendererClsid, (n, id) => new AudioRendererFilter(n, id));
             Add("MJPEG Compressor", FilterCategory.VideoCompressorCategory, new Guid("b80ab0a0-7416-11d2-9eeb-006008039e37"), (n, id) => Codec(n, id, MediaType.Video));
             Add("DV Video Encoder", FilterCategory.VideoCompressorCategory, new Guid("13aa3650-bb6f-11d0-afb9-00aa00b67a42"), (n, id) => Codec(n, id, MediaType.Video));
             Add("PCM", FilterCategory.AudioCompressorCategory, new Guid("6a08cf80-0e18-11cf-a24d-0020afd79767"), (n, id) => Codec(n, id, MediaType.Audio));
@@ -110,6 +110,41 @@ namespace StandIns
         public int GetPages(out Guid[] pages)
         {
             pages = new[] { ClassId };
+            return 0;
+        }
+    }
+
+    /// <summary>The audio renderer: takes audio and keeps the volume (attenuation, -10000 to 0) and balance (-10000 to 10000) it is given.</summary>
+    public class AudioRendererFilter : StandInFilter, IBasicAudio
+    {
+        private int volume, balance;
+
+        public AudioRendererFilter(string name, Guid classId) : base(name, classId)
+        {
+            AddPin("Input", PinDirection.Input, new AMMediaType { majorType = MediaType.Audio });
+        }
+
+        public int put_Volume(int volume)
+        {
+            this.volume = volume;
+            return 0;
+        }
+
+        public int get_Volume(out int volume)
+        {
+            volume = this.volume;
+            return 0;
+        }
+
+        public int put_Balance(int balance)
+        {
+            this.balance = balance;
+            return 0;
+        }
+
+        public int get_Balance(out int balance)
+        {
+            balance = this.balance;
             return 0;
         }
     }

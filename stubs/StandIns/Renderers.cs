@@ -17,9 +17,7 @@ namespace StandIns
             AddPin("VMR Input0", PinDirection.Input, new AMMediaType { majorType = MediaType.Video });
         }
 
-        public Guid DeinterlaceMode { get; private set; } = BobDeinterlaceMode;
-
-        public VMR9DeinterlacePrefs DeinterlacePrefs { get; private set; } = VMR9DeinterlacePrefs.NextBest;
+        public Guid DeinterlaceMode { get; private set; }
 
         /// <summary>The OSD bitmap the mixer blends (its flags say Disable when cleared).</summary>
         public VMR9AlphaBitmap AlphaBitmap { get; private set; }
@@ -68,27 +66,9 @@ namespace StandIns
             return 0;
         }
 
-        public int GetDeinterlaceMode(int streamId, out Guid mode)
-        {
-            mode = DeinterlaceMode;
-            return 0;
-        }
-
         public int SetDeinterlaceMode(int streamId, Guid mode)
         {
             DeinterlaceMode = mode;
-            return 0;
-        }
-
-        public int GetDeinterlacePrefs(out VMR9DeinterlacePrefs prefs)
-        {
-            prefs = DeinterlacePrefs;
-            return 0;
-        }
-
-        public int SetDeinterlacePrefs(VMR9DeinterlacePrefs prefs)
-        {
-            DeinterlacePrefs = prefs;
             return 0;
         }
     }

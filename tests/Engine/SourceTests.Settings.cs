@@ -35,5 +35,21 @@ namespace Tests.Engine
             File.Delete(next);
             Assert.True(renderer?.SamplesReceived > 0, string.Join(", ", player.Filters.ConvertAll(f => f.Name)));
         }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void RendererDeinterlacing_IsTheModeNamed_UnlessTheDefaultIsUsed(bool useDefault)
+        {
+            VideoCaptureSlave engine = Start(VFVideoCaptureMode.VideoPreview, e =>
+            {
+                e.Video_Renderer = VFVideoRenderer.VMR9;
+                e.Video_Renderer_Deinterlace_Mode = "BOB vertical stretch";
+                e.Video_Renderer_Deinterlace_UseDefault = useDefault;
+            }, 100);
+            var vmr = (Vmr9Filter)((FilterGraph)Field(engine, "dsFilterGraph")).Filters.Find(f => f.Name == "Video Mixing Renderer 9");
+            engine.Stop();
+            Assert.Equal(useDefault ? Guid.Empty : Vmr9Filter.BobDeinterlaceMode, vmr.DeinterlaceMode);
+        }
     }
 }
