@@ -79,19 +79,20 @@ namespace StandIns
         /// <summary>Sends the data to every connected client; a client that went away is dropped.</summary>
         public void Send(byte[] data, int length)
         {
+            TcpClient[] now;
             lock (clients)
+                now = clients.ToArray();
+            foreach (TcpClient client in now)
             {
-                foreach (TcpClient client in clients.ToArray())
+                try
                 {
-                    try
-                    {
-                        client.GetStream().Write(data, 0, length);
-                    }
-                    catch (Exception)
-                    {
+                    client.GetStream().Write(data, 0, length);
+                }
+                catch (Exception)
+                {
+                    lock (clients)
                         clients.Remove(client);
-                        client.Close();
-                    }
+                    client.Close();
                 }
             }
         }
