@@ -21,7 +21,7 @@ namespace DirectShowLib
 
 namespace DirectShowLib.SBE
 {
-    /// <summary>The Stream Buffer sink: locks its profile (and writes the stub file) before recording.</summary>
+    /// <summary>The Stream Buffer sink: locks its profile to the name of the recording before recording.</summary>
     public interface IStreamBufferSink
     {
         int LockProfile(string fileName);
