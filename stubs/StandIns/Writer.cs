@@ -1,9 +1,10 @@
 // Stand-in for the multiplexer and file writer Windows would use for a capture file: the mux takes
 // any number of streams (a new input appears as each is connected); the AVI Mux writes them as a RIFF
-// AVI (a strh/strf per stream from its connected type, the samples as chunks of the movi list, an idx1
-// index), WAV Dest as a RIFF WAVE, and the other muxers join them into one byte stream. The file writer
-// takes any stream, creates the file it is given when the graph starts and appends the data that
-// reaches it, or writes it where the sample says (the RIFF header and sizes, given again at stop).
+// AVI (a strh/strf per stream from its connected type, or its first sample's where the connection has
+// no format, the samples as chunks of the movi list, an idx1 index), WAV Dest as a RIFF WAVE, and the
+// other muxers join them into one byte stream. The file writer takes any stream, creates the file it is
+// given when the graph starts and appends the data that reaches it, or writes it where the sample says
+// (the RIFF header and sizes, given again at stop).
 using System;
 using System.Collections.Generic;
 using System.IO;
