@@ -1,7 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
+using DirectShowLib;
+using StandIns;
+using VisioForge.MediaInfo;
 using VisioForge.Types;
 using VisioForge.VideoCapture;
 using Xunit;
@@ -10,7 +15,7 @@ namespace Tests.Engine
 {
     /// <summary>Capture to a file: the encoder, muxer and writer the engine builds for each output format, and the file they write.</summary>
     [Collection("Engine")]
-    public partial class CaptureTests : IDisposable
+    public class CaptureTests : IDisposable
     {
         private readonly System.Collections.Generic.List<string> files = new System.Collections.Generic.List<string>();
 
@@ -272,6 +277,99 @@ namespace Tests.Engine
             bool separate = engine.SeparateCapture_Start(), streaming = engine.Network_Streaming_WMV_Access_AddItem("127.0.0.1", "255.255.255.255", true);
             engine.Stop();
             Assert.False(separate || streaming);
+        }
+
+        [Theory]
+        [InlineData(VFVideoCaptureOutputFormat.AVI, VFVideoCaptureMode.VideoCapture, ".avi")]
+        [InlineData(VFVideoCaptureOutputFormat.WAV_PCM, VFVideoCaptureMode.AudioCapture, ".wav")]
+        public void CapturedFileReadsBackWithTheCapturedStreams(VFVideoCaptureOutputFormat format, VFVideoCaptureMode mode, string extension)
+        {
+            string file = Temp(extension);
+            VideoCaptureSlave engine = Capture(format, file, mode);
+            engine.Audio_Codec_Name = "PCM";
+            engine.Video_CaptureFormat = "320x240 RGB24";
+            engine.Video_CaptureFormat_UseBest = false;
+            engine.Video_FrameRate = 15;
+            engine.Start();
+            Thread.Sleep(1000);
+            engine.Stop();
+
+            var info = new MediaInfoNV { Filename = file };
+            info.ReadFileInfo();
+            if (mode == VFVideoCaptureMode.VideoCapture)
+                Assert.Equal(new object[] { 1, 320, 240, 15.0, true }, new object[] { info.Video_Streams_Count(), info.Video_Width(0), info.Video_Height(0), System.Math.Round(info.Video_FrameRate(0), 3), info.Video_DurationMSec(0) > 300 });
+            else
+                Assert.Equal(0, info.Video_Streams_Count());
+            Assert.Equal(new object[] { 1, 44100, 2, true }, new object[] { info.Audio_Streams_Count(), info.Audio_SampleRate(0), info.Audio_Channels(0), info.Audio_DurationMSec(0) > 300 });
+        }
+
+        [Theory]
+        [InlineData(VFVideoCaptureOutputFormat.DVAVI, "Stand-in DV Camcorder", VFVideoCaptureMode.VideoCapture)]
+        [InlineData(VFVideoCaptureOutputFormat.DirectStream_MPEG, "Stand-in Video Capture", VFVideoCaptureMode.VideoCapture)]
+        [InlineData(VFVideoCaptureOutputFormat.DIRECT_SHOW_TS_MPEG, "", VFVideoCaptureMode.BDACapture)]
+        public void DirectStreamCaptureWritesTheSourceStream_GrowingWithTime(VFVideoCaptureOutputFormat format, string device, VFVideoCaptureMode mode)
+        {
+            string file = Temp(".out");
+            VideoCaptureSlave engine = Capture(format, file, mode);
+            engine.Video_CaptureDevice = device;
+            engine.BDA_Source_Name = DirectShowLib.DsDevice.GetDevicesOfCat(DirectShowLib.FilterCategory.BDASourceFiltersCategory)[0].Name;
+            engine.Start();
+            Thread.Sleep(400);
+            long first = Size(file);
+            Thread.Sleep(400);
+            long second = Size(file);
+            string graph = Engine.Graph(engine);
+            engine.Stop();
+
+            Assert.Contains("-> [Direct stream writer] in", graph);
+            Assert.True(first > 0 && second > first, first + " " + second + "\n" + graph);
+        }
+
+        [Fact]
+        public void DvType1_VideoTakesTheDvMuxFirstInput()
+        {
+            string file = Temp(".avi");
+            VideoCaptureSlave engine = Capture(VFVideoCaptureOutputFormat.DV, file);
+            engine.Start();
+            Thread.Sleep(300);
+            string graph = Engine.Graph(engine);
+            engine.Stop();
+
+            Assert.Contains("[DV Video Encoder] {13aa3650-bb6f-11d0-afb9-00aa00b67a42}\n    in  Input\n    out Output -> [DV Mux] Input 01", graph.Replace("\r", ""));
+            Assert.Contains("out Capture -> [DV Mux] Input 02", graph);
+            Assert.True(Size(file) > 0, graph);
+        }
+
+        [Theory]
+        [InlineData("No such camera", null, "Unknown input media format!")]
+        [InlineData(null, "missing-folder/out.avi", "Unable to create output file")]
+        public void OnError_ReceivesTheErrorsTheEngineLogs(string device, string file, string error)
+        {
+            VideoCaptureSlave engine = Capture(VFVideoCaptureOutputFormat.AVI, file == null ? Temp(".avi") : System.IO.Path.Combine(Temp(""), file));
+            engine.Video_CaptureDevice = device ?? engine.Video_CaptureDevice;
+            var errors = new List<string>();
+            engine.OnError += (sender, e) => errors.Add(e.Message);
+            engine.Start();
+            Thread.Sleep(300);
+            engine.Stop();
+            Assert.Contains(error, errors);
+        }
+
+        [Fact]
+        public void WmvCaptureWithAnExternalProfileFile_UsesThatProfile()
+        {
+            string profile = Temp(".prx");
+            File.WriteAllText(profile, "<profile version=\"589824\" storageformat=\"1\" name=\"From file\" description=\"\"><streamconfig majortype=\"{73647561-0000-0010-8000-00AA00389B71}\" streamnumber=\"1\" /></profile>");
+            VideoCaptureSlave engine = Capture(VFVideoCaptureOutputFormat.WMV, Temp(".wmv"));
+            engine.WMV_Mode = VFWMVMode.VFWMV_EXTERNAL_PROFILE;
+            engine.WMV_External_Profile_File_Name = profile;
+            engine.Start();
+            Thread.Sleep(300);
+            var graph = (FilterGraph)typeof(VideoCaptureSlave).GetField("dsFilterGraph", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(engine);
+            object used = ((AsfWriterFilter)graph.Filters.Find(f => f is AsfWriterFilter)).Profile;
+            engine.Stop();
+
+            Assert.Equal(File.ReadAllText(profile), (used as WMProfile)?.Data);
         }
     }
 }

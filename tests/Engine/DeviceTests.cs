@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -12,7 +13,7 @@ namespace Tests.Engine
 {
     /// <summary>The capture devices as a caller finds, previews, tunes, routes and adjusts them.</summary>
     [Collection("Engine")]
-    public partial class DeviceTests
+    public class DeviceTests
     {
         private static FilterGraph Graph(VideoCaptureSlave engine) =>
             (FilterGraph)typeof(VideoCaptureSlave).GetField("dsFilterGraph", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(engine);
@@ -209,6 +210,53 @@ namespace Tests.Engine
             Assert.Equal(VFDVCommand.Pause, engine.DV_GetMode());
             engine.Stop();
             Assert.True(s2 * 25 + f2 >= s1 * 25 + f1 + 5);
+        }
+
+        /// <summary>A filter with property pages of its own and no codec dialogs, as most DirectShow filters (decoders, muxers) are.</summary>
+        private class PropertyPagesFilter : StandInFilter, ISpecifyPropertyPages
+        {
+            public PropertyPagesFilter(string name, Guid classId) : base(name, classId)
+            {
+            }
+
+            public int GetPages(out Guid[] pages)
+            {
+                pages = new[] { ClassId };
+                return 0;
+            }
+        }
+
+        [Fact]
+        public void DeviceLists_HoldTheChosenDevicesEntries()
+        {
+            // As the device handlers do: choose the device, then read the lists.
+            VideoCaptureSlave engine = Engine.Create();
+            engine.Video_CaptureDevice = "Stand-in Video Capture";
+            Assert.Contains("640x480 RGB24", engine.Video_CaptureDevice_Formats());
+            Assert.Equal(new[] { "30", "15", "25" }, engine.Video_CaptureDevice_FrameRates());
+            Assert.Equal(new[] { "Microphone", "Line In", "CD Audio" }, engine.Audio_CaptureDevice_Lines());
+
+            // The DV camcorder offers no stream formats: the previous device's entries are gone.
+            engine.Video_CaptureDevice = "Stand-in DV Camcorder";
+            Assert.Empty(engine.Video_CaptureDevice_Formats());
+            Assert.Empty(engine.Video_CaptureDevice_FrameRates());
+        }
+
+        [Fact]
+        public void SettingsButtons_FindTheFiltersPropertyPagesAsBasic()
+        {
+            const string name = "Stand-in Decoder With Property Pages";
+            FilterRegistry.Add(name, FilterCategory.LegacyAmFilterCategory, Guid.NewGuid(), (n, id) => new PropertyPagesFilter(n, id));
+            try
+            {
+                // The Settings button handlers ask Basic, then Format.
+                Assert.True(VideoCaptureSlave.DirectShow_Filter_Has_Dialog(name, VFPropertyPage.Basic));
+                Assert.False(VideoCaptureSlave.DirectShow_Filter_Has_Dialog(name, VFPropertyPage.Format));
+            }
+            finally
+            {
+                FilterRegistry.Entries.RemoveAll(e => e.Name == name);
+            }
         }
     }
 }

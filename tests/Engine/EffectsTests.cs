@@ -20,7 +20,7 @@ namespace Tests.Engine
 {
     /// <summary>Video and audio effects, OpenCL, motion detection, frames and OSD, through the engine.</summary>
     [Collection("Engine")]
-    public partial class EffectsTests
+    public class EffectsTests
     {
         private static T Field<T>(VideoCaptureSlave engine, string name) =>
             (T)typeof(VideoCaptureSlave).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(engine);

@@ -8,6 +8,7 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using DirectShowLib;
+using DirectShowLib.BDA;
 using StandIns;
 using VisioForge.Types;
 using VisioForge.VideoCapture;
@@ -17,7 +18,7 @@ namespace Tests.Engine
 {
     /// <summary>The screen, IP camera and BDA sources, PIP, resize, third-party filters, extra audio devices, VU meter and time-shift player.</summary>
     [Collection("Engine")]
-    public partial class SourceTests
+    public class SourceTests
     {
         private static VideoCaptureSlave Start(VFVideoCaptureMode mode, Action<VideoCaptureSlave> setup = null, int ms = 600)
         {
@@ -267,6 +268,59 @@ namespace Tests.Engine
             Assert.Contains(source, graph);
             foreach (string other in new[] { "[Stand-in Video Capture]", "[Screen Capture]", "[Network Source]", "[Network Provider]" })
                 Assert.True(other == source || !graph.Contains(other), graph);
+        }
+
+        [Fact]
+        public void BDA_TuneRequestHoldsTheDvbIds()
+        {
+            VideoCaptureSlave engine = Start(VFVideoCaptureMode.BDAPreview, e => e.BDA_TuningParameters = new VFBDATuningParameters { Frequency = 586000, ONID = 8916, TSID = 4161, SID = 4228 }, 100);
+            var graph = (FilterGraph)typeof(VideoCaptureSlave).GetField("dsFilterGraph", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(engine);
+            ((ITuner)graph.Filters.Find(f => f is BdaNetworkProvider)).get_TuneRequest(out ITuneRequest tuned);
+            engine.Stop();
+
+            var request = (BdaTuneRequest)tuned;
+            Assert.Equal(new[] { 8916, 4161, 4228 }, new[] { request.ONID, request.TSID, request.SID });
+        }
+
+        private static object Field(object owner, string name) => owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+
+        [Fact]
+        public void TimeShiftPlayer_RendersWithTheVideoRendererSet()
+        {
+            string recording = MediaFiles.TempPath(".grf"), next = Path.ChangeExtension(recording, ".sbe"); // the player loads the output's name with .grf
+            Start(VFVideoCaptureMode.VideoCapture, e =>
+            {
+                e.Output_Format = VFVideoCaptureOutputFormat.Sony_SE_Encoder;
+                e.Output_Filename = recording;
+            }).Stop();
+            VideoCaptureSlave engine = Start(VFVideoCaptureMode.VideoCapture, e =>
+            {
+                e.Output_Format = VFVideoCaptureOutputFormat.Sony_SE_Encoder;
+                e.Output_Filename = next;
+                e.Video_Renderer = VFVideoRenderer.EVR;
+            });
+            var player = (FilterGraph)Field(Field(engine, "dsSBESource"), "graph");
+            StandInFilter renderer = player.Filters.Find(f => f.Name == "Enhanced Video Renderer");
+            engine.Stop();
+            File.Delete(recording);
+            File.Delete(next);
+            Assert.True(renderer?.SamplesReceived > 0, string.Join(", ", player.Filters.ConvertAll(f => f.Name)));
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void RendererDeinterlacing_IsTheModeNamed_UnlessTheDefaultIsUsed(bool useDefault)
+        {
+            VideoCaptureSlave engine = Start(VFVideoCaptureMode.VideoPreview, e =>
+            {
+                e.Video_Renderer = VFVideoRenderer.VMR9;
+                e.Video_Renderer_Deinterlace_Mode = "BOB vertical stretch";
+                e.Video_Renderer_Deinterlace_UseDefault = useDefault;
+            }, 100);
+            var vmr = (Vmr9Filter)((FilterGraph)Field(engine, "dsFilterGraph")).Filters.Find(f => f.Name == "Video Mixing Renderer 9");
+            engine.Stop();
+            Assert.Equal(useDefault ? Guid.Empty : Vmr9Filter.BobDeinterlaceMode, vmr.DeinterlaceMode);
         }
     }
 }
