@@ -125,7 +125,7 @@ namespace StandIns
                 AMMediaType type = types[i] ?? streams[i].ConnectedType;
                 bool audio = type.majorType == MediaType.Audio;
                 var wave = audio && type.formatPtr != IntPtr.Zero ? (WaveFormatEx)Marshal.PtrToStructure(type.formatPtr, typeof(WaveFormatEx)) : new WaveFormatEx();
-                var video = !audio && type.formatType == FormatType.VideoInfo ? (VideoInfoHeader)Marshal.PtrToStructure(type.formatPtr, typeof(VideoInfoHeader)) : new VideoInfoHeader();
+                var video = !audio && type.formatType == FormatType.VideoInfo && type.formatPtr != IntPtr.Zero ? (VideoInfoHeader)Marshal.PtrToStructure(type.formatPtr, typeof(VideoInfoHeader)) : new VideoInfoHeader();
                 int scale = audio ? wave.nBlockAlign : (int)video.AvgTimePerFrame;
                 if (!audio && frames == 0)
                 {

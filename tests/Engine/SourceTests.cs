@@ -10,6 +10,7 @@ using System.Threading;
 using DirectShowLib;
 using DirectShowLib.BDA;
 using StandIns;
+using VisioForge.MediaInfo;
 using VisioForge.Types;
 using VisioForge.VideoCapture;
 using Xunit;
@@ -101,13 +102,24 @@ namespace Tests.Engine
         [Fact]
         public void ScreenCapture_WritesTheFile()
         {
-            VideoCaptureSlave engine = Start(VFVideoCaptureMode.ScreenCapture);
+            VideoCaptureSlave engine = Start(VFVideoCaptureMode.ScreenCapture, e =>
+            {
+                e.Screen_Capture_Left = 20;
+                e.Screen_Capture_Top = 30;
+                e.Screen_Capture_Right = 220;
+                e.Screen_Capture_Bottom = 180;
+            });
             string graph = Engine.Graph(engine);
             long growth = Grows(engine);
             engine.Stop();
+            var info = new MediaInfoNV { Filename = engine.Output_Filename };
+            info.ReadFileInfo();
+            byte[] avi = File.ReadAllBytes(engine.Output_Filename);
             Assert.Contains("[Screen Capture]", graph);
             Assert.Contains("[File writer]", graph);
             Assert.True(growth > 0, graph);
+            Assert.Equal(new[] { 1, 200, 150, 1 }, new[] { info.Video_Streams_Count(), info.Video_Width(0), info.Video_Height(0), info.Audio_Streams_Count() });
+            Assert.Equal(avi.Length, BitConverter.ToInt32(avi, 4) + 8); // the RIFF chunk holds the whole file
         }
 
         [Theory]
