@@ -1,7 +1,8 @@
 // Stand-in for the Stream Buffer Source the time-shift player plays back with: loaded from a recording's
 // name (or set to the sink that records it) it gives an output with each recorded stream's media type,
-// and while the player graph runs it pushes the recorded samples at their recorded times; a name with no
-// recording fails to load. The recording is the Stream Buffer sink's (StreamBufferWriter, StandIns/Writers.cs).
+// and while the player graph runs it pushes the recorded samples at their recorded times, from the first one
+// at or after the position the graph seeks to; its duration is the recording's. A name with no recording
+// fails to load. The recording is the Stream Buffer sink's (StreamBufferWriter, StandIns/Writers.cs).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -12,13 +13,14 @@ using DirectShowLib.SBE;
 
 namespace StandIns.EngineFilters
 {
-    public class TimeShiftSource : StandInFilter, IStreamBufferSource, IFileSourceFilter
+    public class TimeShiftSource : StandInFilter, IStreamBufferSource, IFileSourceFilter, IMediaSeeking
     {
         private readonly List<KeyValuePair<int, Sample>> samples = new List<KeyValuePair<int, Sample>>();
         private readonly Stopwatch clock = new Stopwatch();
         private string fileName;
         private Timer timer;
         private int next;
+        private long position;
 
         public TimeShiftSource(string name, Guid classId) : base(name, classId)
         {
@@ -70,10 +72,41 @@ namespace StandIns.EngineFilters
             timer = null;
             clock.Reset();
             next = 0;
+            position = 0;
             return base.Stop();
         }
 
-        /// <summary>Pushes, each through its stream's output, the recorded samples whose time (from the first one's) has come.</summary>
+        /// <summary>The recording's length: its last sample's time less its first's.</summary>
+        public int GetDuration(out long duration)
+        {
+            duration = samples.Count == 0 ? 0 : samples[samples.Count - 1].Value.Start - samples[0].Value.Start;
+            return 0;
+        }
+
+        /// <summary>The graph keeps the position it plays at.</summary>
+        public int GetCurrentPosition(out long current)
+        {
+            current = 0;
+            return HResults.NotImplemented;
+        }
+
+        /// <summary>Plays on from the first recorded sample at or after the (absolute) position.</summary>
+        public int SetPositions(DsLong current, AMSeekingSeekingFlags currentFlags, DsLong stop, AMSeekingSeekingFlags stopFlags)
+        {
+            lock (this)
+            {
+                position = current;
+                next = samples.FindIndex(s => s.Value.Start - samples[0].Value.Start >= position);
+                next = next < 0 ? samples.Count : next;
+                if (clock.IsRunning)
+                    clock.Restart();
+                else
+                    clock.Reset();
+            }
+            return 0;
+        }
+
+        /// <summary>Pushes, each through its stream's output, the recorded samples whose time (from the first one's) has come, counting from the position.</summary>
         private void Push()
         {
             if (State != FilterState.Running || !Monitor.TryEnter(this))
@@ -81,7 +114,7 @@ namespace StandIns.EngineFilters
 
             try
             {
-                while (next < samples.Count && samples[next].Value.Start - samples[0].Value.Start <= clock.Elapsed.Ticks)
+                while (next < samples.Count && samples[next].Value.Start - samples[0].Value.Start <= position + clock.Elapsed.Ticks)
                 {
                     KeyValuePair<int, Sample> sample = samples[next++];
                     StandInPin peer = Pins[sample.Key].Peer;

@@ -302,7 +302,7 @@ namespace DirectShowLib
 
         public int SetNotifyWindow(IntPtr hwnd, int message, IntPtr instanceData) => 0;
 
-        /// <summary>The longest stream of the files in the graph, in 100 ns units; a graph without files has none.</summary>
+        /// <summary>The longest stream of the files and seekable sources in the graph, in 100 ns units; a graph without them has none.</summary>
         public int GetDuration(out long duration)
         {
             double seconds = -1;
@@ -310,6 +310,8 @@ namespace DirectShowLib
             {
                 if (filter is FileSourceFilter source && source.File != null)
                     source.File.Streams.ForEach(s => seconds = Math.Max(seconds, s.Length));
+                else if (filter is IMediaSeeking seeking && seeking.GetDuration(out long length) == 0)
+                    seconds = Math.Max(seconds, length / 10000000.0);
             }
 
             duration = seconds < 0 ? 0 : (long)(seconds * 10000000);
@@ -329,16 +331,20 @@ namespace DirectShowLib
             if (current == null || (currentFlags & AMSeekingSeekingFlags.PositioningBitsMask) == AMSeekingSeekingFlags.NoPositioning)
                 return 0;
 
+            long position;
             lock (events)
             {
                 long now = startPosition + clock.Elapsed.Ticks;
                 AMSeekingSeekingFlags mode = currentFlags & AMSeekingSeekingFlags.PositioningBitsMask;
-                startPosition = mode == AMSeekingSeekingFlags.AbsolutePositioning ? (long)current : now + (long)current;
+                startPosition = position = mode == AMSeekingSeekingFlags.AbsolutePositioning ? (long)current : now + (long)current;
                 if (clock.IsRunning)
                     clock.Restart();
                 else
                     clock.Reset();
             }
+
+            // The sources that seek themselves play on from there.
+            Filters.FindAll(f => f is IMediaSeeking).ForEach(f => ((IMediaSeeking)f).SetPositions(position, AMSeekingSeekingFlags.AbsolutePositioning, null, AMSeekingSeekingFlags.NoPositioning));
             return 0;
         }
     }

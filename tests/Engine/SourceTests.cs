@@ -212,6 +212,23 @@ namespace Tests.Engine
             return graph.Filters.Find(f => f.Name == "StreamBufferSource").Pins.Find(p => p.Peer != null)?.Peer.Owner;
         }
 
+        /// <summary>Keeps the times of the samples that reach it.</summary>
+        private class Probe : StandInFilter
+        {
+            public readonly List<long> Starts = new List<long>();
+
+            public Probe() : base("Probe", Guid.Empty)
+            {
+                AddPin("In", PinDirection.Input);
+            }
+
+            protected override void Receive(StandInPin input, Sample sample)
+            {
+                lock (Starts)
+                    Starts.Add(sample.Start);
+            }
+        }
+
         [Fact]
         public void AdditionalAudioDevice_VUMeter_AndTimeShiftPlayerPlaysTheRecording()
         {
@@ -227,7 +244,7 @@ namespace Tests.Engine
                 e.Additional_Audio_CaptureDevice_Add(e.Audio_CaptureDevice);
                 e.OnAudioVUMeter += (s, a) => { lock (levels) levels.AddRange(a.Levels); };
             };
-            VideoCaptureSlave engine = Start(VFVideoCaptureMode.VideoCapture, setup);
+            VideoCaptureSlave engine = Start(VFVideoCaptureMode.VideoCapture, setup, 1600);
             bool playedNothing = PlayerRenderer(engine) == null; // no recording under the name yet
             engine.Stop();
 
@@ -237,12 +254,26 @@ namespace Tests.Engine
             StandInFilter renderer = PlayerRenderer(engine);
             BitmapInfoHeader played = TestPattern.Header(renderer.Pins[0].ConnectedType);
             bool paused = engine.SBE_Player_Pause(), resumed = engine.SBE_Player_Resume();
+            int duration = engine.SBE_Player_GetDuration();
+
+            // Seek to the second second, then take the video the player plays from there.
+            var probe = new Probe();
+            probe.Run(0);
+            bool seeked = engine.SBE_Player_SetPosition(1);
+            StandInPin video = renderer.Pins[0].Peer;
+            video.Disconnect();
+            video.Connect(probe.Pins[0], null);
+            Thread.Sleep(300);
             engine.Stop();
+            var recorded = new List<KeyValuePair<int, Sample>>();
+            StreamBufferWriter.Read(recording, new List<AMMediaType>(), recorded);
             File.Delete(recording);
             File.Delete(Path.ChangeExtension(recording, ".sbe"));
             Assert.Contains("[Stand-in Audio Capture 0001]", graph);
             Assert.Contains(levels, l => l > 0);
-            Assert.True(paused && resumed && playedNothing);
+            Assert.True(paused && resumed && playedNothing && seeked && duration >= 1, "duration " + duration);
+            lock (probe.Starts)
+                Assert.InRange(probe.Starts[0] - recorded[0].Value.Start, 10000000, 19999999);
             Assert.Equal(new[] { 320, 240, 32 }, new[] { played.Width, played.Height, (int)played.BitCount });
             Assert.True(renderer.SamplesReceived > 3, graph);
         }
