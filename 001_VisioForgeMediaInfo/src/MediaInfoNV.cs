@@ -270,7 +270,7 @@ namespace VisioForge.MediaInfo
 
         /// <summary>
         /// These are durations of the most recent video stream that reported one. They are reused
-        /// for streams with none and are never reset between files.
+        /// for the file's streams with none, and ReadFileInfo resets them before each file.
         /// </summary>
         long FDefVideoDurationMSec;
         double FDefVideoDurationDouble;
@@ -1020,8 +1020,8 @@ namespace VisioForge.MediaInfo
                             VideoInfo.AspectRatio = tmpDouble1;
 
                             // A stream with no duration of its own, under 10 ms, borrows the last
-                            // cached video duration. The cache is instance state and persists
-                            // across calls.
+                            // cached video duration. The cache is instance state, reset before
+                            // each file.
                             if (dbl_Duration < 0.01)
                             {
                                 VideoInfo.Duration = FDefVideoDuration;
@@ -1367,8 +1367,8 @@ namespace VisioForge.MediaInfo
                 return;
 
             // A bitrate from the format header takes precedence, and the file-size estimate is
-            // skipped.
-            if (FVideoStreams[0].Bitrate > 0)
+            // skipped, as it is for a stream with no duration to spread the size over.
+            if (FVideoStreams[0].Bitrate > 0 || FVideoStreams[0].DurationMSec <= 0)
                 return;
 
             // This runs only when the first video stream reports no bitrate. The whole file's size
@@ -1378,10 +1378,10 @@ namespace VisioForge.MediaInfo
 
             long filesize = fileInfo.Length;
 
-            // Bitrate is file size in bytes divided by duration in seconds, so the unit is bytes
-            // per second of the whole file, not bits. For example, 50,000,000 bytes over 100,000
-            // ms gives 500,000.
-            FVideoStreams[0].Bitrate = (filesize / (FVideoStreams[0].DurationMSec / 1000.0));
+            // Bitrate is file size in bits divided by duration in seconds, in bits per second of
+            // the whole file like the header bitrates. For example, 50,000,000 bytes over 100,000
+            // ms gives 4,000,000.
+            FVideoStreams[0].Bitrate = (filesize * 8 / (FVideoStreams[0].DurationMSec / 1000.0));
         }
 
         /// <summary>
@@ -1530,7 +1530,7 @@ namespace VisioForge.MediaInfo
         /// </summary>
         protected bool ReadDVDInfoMain()
         {
-            IDvdGraphBuilder pDvdGraph;
+            IDvdGraphBuilder pDvdGraph = null;
             AMDvdRenderStatus status = new AMDvdRenderStatus();
             Guid g1 = new Guid("33BC7430-EEC0-11D2-8201-00A0C9D74842");
             Guid g2 = new Guid("34151510-EEC0-11D2-8201-00A0C9D74842");
@@ -1578,10 +1578,11 @@ namespace VisioForge.MediaInfo
                     pDvdInfo.GetAllGPRMs(out FDVDInfo.Disc_GPRMs);
                     pDvdInfo.GetCurrentUOPS(out FDVDInfo.Disc_CurrentUOPS);
                     pDvdInfo.GetDiscID(Filename, out FDVDInfo.Disc_ID);
-                    // DvdDecoderCaps is copied into a local before the ref call. The values
-                    // written into decoderCaps are not stored back into FDVDInfo.DecoderCaps.
+                    // DvdDecoderCaps is a property, so it is copied into a local for the ref call
+                    // and the values written into it are stored back.
                     DvdDecoderCaps decoderCaps = FDVDInfo.DecoderCaps;
                     pDvdInfo.GetDecoderCaps(ref decoderCaps);
+                    FDVDInfo.DecoderCaps = decoderCaps;
                     pDvdInfo.GetCurrentAudio(out FDVDInfo.Audio_StreamsCount, out FDVDInfo.Audio_CurrentStream);
                     pDvdInfo.GetDefaultAudioLanguage(out FDVDInfo.Audio_DefaultAudioLanguage, out FDVDInfo.Audio_DefaultAudioLanguageExt);
                     pDvdInfo.GetCurrentSubpicture(out FDVDInfo.Subpicture_StreamsCount, out FDVDInfo.Subpicture_CurrentStream, out inTitle);
@@ -1618,6 +1619,8 @@ namespace VisioForge.MediaInfo
 
                 }
 
+                DSHelper.ReleaseCOM(pDvdInfo);
+                DSHelper.ReleaseCOM(pDvdControl);
                 DSHelper.ReleaseCOM(pDvdGraph);
                 pDvdGraph = null;
 
@@ -1626,6 +1629,7 @@ namespace VisioForge.MediaInfo
             }
             catch
             {
+                DSHelper.ReleaseCOM(pDvdGraph);
                 return false;
             }
         }
@@ -1809,6 +1813,9 @@ namespace VisioForge.MediaInfo
             }
             catch
             {
+                DSHelper.ReleaseCOM(m_Splitter);
+                DSHelper.ReleaseCOM(Graph);
+                DSHelper.ReleaseCOM(graphBuilder);
             }
         }
 
@@ -2132,6 +2139,9 @@ namespace VisioForge.MediaInfo
                 FSubtitles.Clear();
                 FVideoStreams.Clear();
                 Audio_Streams_AllInOne = false;
+                FDefVideoDuration = FDefAudioDuration = string.Empty;
+                FDefVideoDurationMSec = FDefAudioDurationMSec = 0;
+                FDefVideoDurationDouble = 0;
 
                 ReadInfoMain();
             }
@@ -2149,6 +2159,7 @@ namespace VisioForge.MediaInfo
         {
             bool res = false;
             AMMediaType mediaType = new AMMediaType();
+            IMediaDet mediaDet = null;
             int streamsNumber;
             int i;
 
@@ -2158,7 +2169,7 @@ namespace VisioForge.MediaInfo
                 {
                     FillFileFormat();
 
-                    var mediaDet = new MediaDet() as IMediaDet;
+                    mediaDet = new MediaDet() as IMediaDet;
 
                     if ((mediaDet.put_Filename(Filename) == 0)
                         && (mediaDet.get_OutputStreams(out streamsNumber) == 0))
@@ -2173,11 +2184,13 @@ namespace VisioForge.MediaInfo
                                 if ((mediaDet.put_CurrentStream(i) == 0) && (mediaDet.get_StreamMediaType(mediaType) == 0))
                                 {
                                     FillMediaType(mediaType, mediaDet);
+                                    DsUtils.FreeAMMediaType(mediaType);
                                 }
                             }
 
-                            // mediaDet is released only on this path. When put_Filename fails or
-                            // reports zero streams, the object is left for the runtime to collect.
+                            // mediaDet is released here once its streams are read. When
+                            // put_Filename fails, reports zero streams or a read throws, the
+                            // finally below releases it.
                             DSHelper.ReleaseCOM(mediaDet);
                             mediaDet = null;
 
@@ -2240,6 +2253,10 @@ namespace VisioForge.MediaInfo
             }
             catch
             {
+            }
+            finally
+            {
+                DSHelper.ReleaseCOM(mediaDet);
             }
 
             return res;

@@ -58,8 +58,8 @@ namespace Tests.MediaInfo
             Assert.Equal("4:3", info.Video_AspectRatioStr(0));
             Assert.Equal(1, info.Audio_Streams_Count());
             Assert.Equal(2000, info.Audio_DurationMSec(0));
-            // The header gives no bitrate, so the file size over the duration fills it in.
-            Assert.Equal(new FileInfo(file).Length / 2.0, info.Video_Bitrate(0), 3);
+            // The header gives no bitrate, so the file size in bits over the duration fills it in.
+            Assert.Equal(new FileInfo(file).Length * 8 / 2.0, info.Video_Bitrate(0), 3);
         }
 
         [Fact]
@@ -70,6 +70,9 @@ namespace Tests.MediaInfo
             Assert.Equal(3000, info.Video_DurationMSec(0));
             Assert.Equal("00:03", info.Video_Duration(0));
             Assert.Equal(75, info.Video_FramesCount(0));
+
+            // With no duration at all, the bitrate is left unknown.
+            Assert.Equal(0, Read(MediaFiles.Avi(320, 240, 25, 0, 0)).Video_Bitrate(0));
         }
 
         [Fact]
