@@ -112,11 +112,10 @@ namespace Main_Demo
 
             // OpenCL
             slOCLBrightness.ValueChanged += slOCLBrightness_ValueChanged;
-            // Only Checked is subscribed, so clearing this box raises nothing; the OpenCL
-            // grayscale state is not pushed back when the user unchecks it.
             cbOCLGrayscale.Checked += cbOCLGrayscale_Checked;
-            // Only Checked is subscribed here as well, so unchecking invert goes unhandled.
+            cbOCLGrayscale.Unchecked += cbOCLGrayscale_Checked;
             cbOCLInvert.Checked += cbOCLInvert_Checked;
+            cbOCLInvert.Unchecked += cbOCLInvert_Checked;
 
             // Chroma key
             tbChromaKeyContrastLow.ValueChanged += tbChromaKeyContrastLow_Scroll;
@@ -125,9 +124,9 @@ namespace Main_Demo
 
             // AForge motion detection
             cbAFMotionDetection.Checked += cbAFMotionDetection_Checked;
-            // Only Checked is subscribed for motion highlighting, so unchecking it does not call
-            // the handler.
+            cbAFMotionDetection.Unchecked += cbAFMotionDetection_Checked;
             cbAFMotionHighlight.Checked += cbAFMotionHighlight_Checked;
+            cbAFMotionHighlight.Unchecked += cbAFMotionHighlight_Checked;
 
             // DirectShow filters
             cbFilters.SelectionChanged += cbFilters_SelectedIndexChanged;
