@@ -72,13 +72,22 @@ namespace VisioForge.VideoCapture
             if (dsWMEnc.Init(dsSharedCaptureGraph))
             {
                 dsWMEnc.ApplyParameters();
-                dsWMEnc.ConnectAudioIn(dsSharedCaptureGraph, dsAudioOutputPin);
 
                 // The audio pin is released and nulled once the encoder has taken it. This means
                 // only one output can consume it: a network output that runs later sees a null pin
-                // and turns its audio off.
-                DSHelper.ReleaseCOM(dsAudioOutputPin);
-                dsAudioOutputPin = null;
+                // and turns its audio off. On failure the pin is kept and the error logged.
+                if (dsWMEnc.AudioPresent)
+                {
+                    if (dsWMEnc.ConnectAudioIn(dsSharedCaptureGraph, dsAudioOutputPin) != 0)
+                    {
+                        Logger.Error(GetUnableToConnectWmvAudioToSourceMessage());
+                    }
+                    else
+                    {
+                        DSHelper.ReleaseCOM(dsAudioOutputPin);
+                        dsAudioOutputPin = null;
+                    }
+                }
             }
         }
 
