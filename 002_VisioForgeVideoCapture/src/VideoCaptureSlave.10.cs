@@ -139,52 +139,60 @@ namespace VisioForge.VideoCapture
                 // A zero pointer means the fetched count is not returned. That is allowed here
                 // only because one moniker is requested per call.
                 IntPtr cFetched = IntPtr.Zero;
-                while (true)
+                try
                 {
-                    IMoniker[] moniker = new IMoniker[1];
-
-                    // Any result other than S_OK, including S_FALSE when the list is exhausted,
-                    // ends the loop.
-                    result = piEnum.Next(1, moniker, cFetched);
-                    if (result != 0)
-                        break;
-
-                    if (moniker[0] == null)
-                        continue;
-
-                    // The filter's registry properties are read through a property bag bound from
-                    // the moniker's storage.
-                    Guid guid = typeof(IPropertyBag).GUID;
-                    object value;
-                    moniker[0].BindToStorage(null, null, ref guid, out value);
-
-                    if (value != null)
+                    while (true)
                     {
-                        IPropertyBag oName = value as IPropertyBag;
+                        IMoniker[] moniker = new IMoniker[1];
 
-                        if (null != oName)
+                        // Any result other than S_OK, including S_FALSE when the list is exhausted,
+                        // ends the loop.
+                        result = piEnum.Next(1, moniker, cFetched);
+                        if (result != 0)
+                            break;
+
+                        if (moniker[0] == null)
+                            continue;
+
+                        // The filter's registry properties are read through a property bag bound from
+                        // the moniker's storage.
+                        Guid guid = typeof(IPropertyBag).GUID;
+                        object value;
+                        moniker[0].BindToStorage(null, null, ref guid, out value);
+
+                        if (value != null)
                         {
-                            object o;
-                            oName.Read("FriendlyName", out o, null);
+                            IPropertyBag oName = value as IPropertyBag;
 
-                            // Friendly names are matched exactly and case-sensitively against the
-                            // trusted list. Every name not found there is recorded.
-                            string filterName = o.ToString();
-                            if (FTrustedFilters.IndexOf(filterName) == -1)
+                            if (null != oName)
                             {
-                                FProblemFilters.Add(filterName);
+                                object o;
+                                oName.Read("FriendlyName", out o, null);
+
+                                // Friendly names are matched exactly and case-sensitively against the
+                                // trusted list. Every name not found there is recorded; a filter
+                                // registered without a friendly name is skipped.
+                                string filterName = o?.ToString();
+                                if (filterName != null && FTrustedFilters.IndexOf(filterName) == -1)
+                                {
+                                    FProblemFilters.Add(filterName);
+                                }
+
+                                ReleaseComObject(oName);
                             }
-
-                            ReleaseComObject(oName);
                         }
+
+                        // The moniker array is released on each pass. A fresh one-element array is
+                        // made at the start of the next pass.
+                        DSHelper.ReleaseCOM(moniker);
                     }
-
-                    // The moniker array is released on each pass. A fresh one-element array is
-                    // made at the start of the next pass.
-                    DSHelper.ReleaseCOM(moniker);
                 }
-
-                ReleaseComObject(mapper);
+                finally
+                {
+                    // The enumerator and the mapper are released on every exit, an exception included.
+                    ReleaseComObject(piEnum);
+                    ReleaseComObject(mapper);
+                }
             }
         }
 
