@@ -337,10 +337,11 @@ namespace VisioForge.VideoCapture
                         {
                             object val;
                             tpbag.Read("FriendlyName", out val, null);
-                            string curName = val.ToString();
+                            string curName = val?.ToString();
                             // Only names that appear in the caller's list are kept, in enumeration
-                            // order. Names the caller did not pass are dropped even if they match.
-                            if (filters.IndexOf(curName) != -1)
+                            // order. Names the caller did not pass are dropped even if they match,
+                            // and a filter registered without a friendly name is skipped.
+                            if (curName != null && filters.IndexOf(curName) != -1)
                             {
                                 filterNames.Add(curName);
                             }
@@ -353,6 +354,8 @@ namespace VisioForge.VideoCapture
                         DSHelper.ReleaseCOM(typArray);
                     }
                 }
+
+                DSHelper.ReleaseCOM(enumMoniker);
             }
 
             // delete filter mapper
@@ -572,14 +575,17 @@ namespace VisioForge.VideoCapture
                     }
                 }
 
-                // The device and temporary graph objects are released only when a device name was
-                // given, because only then were they used.
+                // The device and its crossbar are released only when a device name was given,
+                // because only then were they used.
                 vidCap.Clear();
 
-                DSHelper.ReleaseCOM(tempFilterGraph);
-                DSHelper.ReleaseCOM(tempCaptureGraphBuilder);
                 DSHelper.ReleaseCOM(dsQualityControl);
             }
+
+            // The temporary graph objects are created on every call, so they are released on
+            // every call.
+            DSHelper.ReleaseCOM(tempFilterGraph);
+            DSHelper.ReleaseCOM(tempCaptureGraphBuilder);
 
             return result;
         }
