@@ -478,10 +478,11 @@ namespace VisioForge.VideoCapture
         {
             bool Result = false;
             DirectShowLib.IBaseFilter filter = null;
+            IFilterGraph2 graphBuilder = null;
 
             try
             {
-                IFilterGraph2 graphBuilder = new FilterGraph() as IFilterGraph2;
+                graphBuilder = new FilterGraph() as IFilterGraph2;
 
                 // An empty device name gives false without building anything.
                 if (!string.IsNullOrEmpty(Video_CaptureDevice))
@@ -521,14 +522,16 @@ namespace VisioForge.VideoCapture
                     list.Clear();
                     ClearEnumMediaTypes(mtype);
                 }
-
-                // The filter and graph are released only after the pin and media type lists are
-                // cleared. If an exception occurs, these releases are skipped.
-                DSHelper.ReleaseCOM(filter);
-                ReleaseComObject(graphBuilder);
             }
             catch
             {
+            }
+            finally
+            {
+                // The filter and graph are released after the pin and media type lists are
+                // cleared, and also when an exception occurs.
+                DSHelper.ReleaseCOM(filter);
+                ReleaseComObject(graphBuilder);
             }
 
             return Result;

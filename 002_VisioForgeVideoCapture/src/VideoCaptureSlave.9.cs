@@ -606,6 +606,10 @@ namespace VisioForge.VideoCapture
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Audio_CaptureDevice_Lines_Fill()
         {
+            IFilterGraph2 graph2 = null;
+            IBaseFilter filter = null;
+            VFPinList pinlist = null;
+
             try
             {
                 // The list is cleared first, so on any early exit or failure callers see an empty
@@ -618,12 +622,10 @@ namespace VisioForge.VideoCapture
                 {
                     // A throwaway filter graph is created only to instantiate the device filter
                     // and read its pins; it is released at the end and never run.
-                    IFilterGraph2 graph2 = (IFilterGraph2)new FilterGraph();
+                    graph2 = (IFilterGraph2)new FilterGraph();
 
                     if (!string.IsNullOrEmpty(this.Audio_CaptureDevice))
                     {
-                        IBaseFilter filter = null;
-
                         DsDevice audioDev = null;
 
                         for (int i = 0; i < dsAudioCaptureDevices.Length; i++)
@@ -640,7 +642,7 @@ namespace VisioForge.VideoCapture
                         // exact name, filter is still null here. Whatever VFPinList does with null
                         // decides the outcome, and any exception lands in the catch, which logs an
                         // error and leaves the line list empty.
-                        var pinlist = new VFPinList(filter);
+                        pinlist = new VFPinList(filter);
                         for (int j = 0; j < pinlist.Count(); j++)
                         {
                             // Only input pins are collected as lines, so a device with output pins
@@ -650,18 +652,20 @@ namespace VisioForge.VideoCapture
                                 FAudioCaptureDeviceLines.Add(pinlist.list[j].name);
                             }
                         }
-
-                        pinlist.Dispose();
-
-                        DSHelper.ReleaseCOM(filter);
                     }
-
-                    DSHelper.ReleaseCOM(graph2);
                 }
             }
             catch
             {
                 Logger.Error(Resources.Resources.Unable_to_get_video_capture_lines);
+            }
+            finally
+            {
+                // The pin list, the device filter and the graph are released on every exit, an
+                // exception included.
+                pinlist?.Dispose();
+                DSHelper.ReleaseCOM(filter);
+                DSHelper.ReleaseCOM(graph2);
             }
         }
 
