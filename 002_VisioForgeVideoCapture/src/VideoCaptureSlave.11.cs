@@ -334,11 +334,12 @@ namespace VisioForge.VideoCapture
             clsidMyFilter = new Guid("{FA10746C-9B63-4B6C-BC49-FC300EA5F256}");
 
             result = false;
+            IFilterGraph2 pgraph = null;
 
             try
             {
                 // The temporary graph exists only for this probe and is released before returning.
-                IFilterGraph2 pgraph = (IFilterGraph2)new FilterGraph();
+                pgraph = (IFilterGraph2)new FilterGraph();
 
                 IBaseFilter vmr9Filter = (IBaseFilter)AddFilterToGraph(pgraph, clsidMyFilter, "EVR");
                 if (vmr9Filter != null)
@@ -347,7 +348,7 @@ namespace VisioForge.VideoCapture
                 }
 
                 // On the success path both COM objects are released. If an exception is thrown
-                // after creation, the catch returns false without releasing them.
+                // after creation, the catch releases the graph and returns false.
                 DSHelper.ReleaseCOM(vmr9Filter);
                 DSHelper.ReleaseCOM(pgraph);
             }
@@ -355,6 +356,7 @@ namespace VisioForge.VideoCapture
             {
                 // Any failure, such as a missing class registration or a failed cast, means not
                 // supported.
+                DSHelper.ReleaseCOM(pgraph);
                 result = false;
             }
 
@@ -374,10 +376,11 @@ namespace VisioForge.VideoCapture
             clsidMyFilter = new Guid("{51B4ABF3-748F-4E3B-A276-C828330E926A}");
 
             result = false;
+            IFilterGraph2 pgraph = null;
 
             try
             {
-                IFilterGraph2 pgraph = (IFilterGraph2)new FilterGraph();
+                pgraph = (IFilterGraph2)new FilterGraph();
 
                 IBaseFilter vmr9Filter = (IBaseFilter)FilterGraphTools.AddFilterFromClsid(pgraph, clsidMyFilter, "VMR9");
                 if (vmr9Filter != null)
@@ -392,6 +395,7 @@ namespace VisioForge.VideoCapture
             {
                 // Any exception during graph creation or filter insertion is treated as VMR-9 not
                 // being available.
+                DSHelper.ReleaseCOM(pgraph);
                 result = false;
             }
 
@@ -490,13 +494,14 @@ namespace VisioForge.VideoCapture
                 ImageHelper.ByteArrayToBitmap(FCurrentFrameBuffer, FCurrentFrameWidth, FCurrentFrameHeight, FCurrentFrameFormat, ref FCurrentFrame);
 
                 // Clipboard access must happen on an STA thread. Failures here, including that
-                // one, are swallowed by the empty catch, so the caller gets no signal when the
-                // copy did not happen.
+                // one, are logged, so the engine's error event tells the caller the copy did not
+                // happen.
                 Clipboard.SetDataObject(FCurrentFrame);
 
             }
-            catch
+            catch (Exception ex)
             {
+                LogError(Logger, nameof(Frame_CopyToClipboard) + ": " + ex.Message);
             }
         }
 
