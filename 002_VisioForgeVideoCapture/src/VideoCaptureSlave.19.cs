@@ -162,8 +162,9 @@ namespace VisioForge.VideoCapture
                         }
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    Logger.Error(nameof(AddVideoCaptureSource) + ": " + ex.Message);
                 }
             }
             else if (this.Mode == VFVideoCaptureMode.IPPreview || this.Mode == VFVideoCaptureMode.IPCapture)
@@ -378,6 +379,8 @@ namespace VisioForge.VideoCapture
                         if (hr != 0)
                         {
                             Logger.Error(Resources.Resources.Unable_to_connect_3rd_party_DirectShow_filter);
+                            ReleaseComObject(inPin);
+                            this.dsFilterGraph.RemoveFilter(cFilter);
                             break;
                         }
 
