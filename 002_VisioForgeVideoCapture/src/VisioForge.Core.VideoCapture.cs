@@ -58,8 +58,9 @@ namespace VisioForge.VideoCapture
                 }
                 ((VFDSPFilter)this.dsAudioEffects[id]).SetEqualizer_Band((int)((ushort)index), (int)((sbyte)value));
             }
-            catch
+            catch (Exception ex)
             {
+                Logger.Error(nameof(Audio_Effects_Equalizer_Band_Set) + ": " + ex.Message);
             }
         }
 
@@ -441,10 +442,16 @@ namespace VisioForge.VideoCapture
                 int height = this.FHost.Height / 2 * 2;
                 Bitmap osdBitmap = new Bitmap(width, height, PixelFormat.Format32bppArgb);
                 Graphics graphics = Graphics.FromImage(osdBitmap);
-                graphics.DrawImage((Image)GetOsdBitmap(osdLayer), GetOsdLeft(osdLayer), GetOsdTop(osdLayer), GetOsdWidth(osdLayer), GetOsdHeight(osdLayer));
-                Direct3D.FillD3DSurfaceFromBitmap((IDirect3DSurface9)osdLayer.OSD_Surface, ref osdBitmap);
-                osdBitmap.Dispose();
-                graphics.Dispose();
+                try
+                {
+                    graphics.DrawImage((Image)GetOsdBitmap(osdLayer), GetOsdLeft(osdLayer), GetOsdTop(osdLayer), GetOsdWidth(osdLayer), GetOsdHeight(osdLayer));
+                    Direct3D.FillD3DSurfaceFromBitmap((IDirect3DSurface9)osdLayer.OSD_Surface, ref osdBitmap);
+                }
+                finally
+                {
+                    osdBitmap.Dispose();
+                    graphics.Dispose();
+                }
 
                 if (this.Video_Renderer == VFVideoRenderer.VideoMixingRenderer9)
 
