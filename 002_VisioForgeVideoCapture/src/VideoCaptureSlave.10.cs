@@ -139,60 +139,54 @@ namespace VisioForge.VideoCapture
                 // A zero pointer means the fetched count is not returned. That is allowed here
                 // only because one moniker is requested per call.
                 IntPtr cFetched = IntPtr.Zero;
-                try
+                while (true)
                 {
-                    while (true)
+                    IMoniker[] moniker = new IMoniker[1];
+
+                    // Any result other than S_OK, including S_FALSE when the list is exhausted,
+                    // ends the loop.
+                    result = piEnum.Next(1, moniker, cFetched);
+                    if (result != 0)
+                        break;
+
+                    if (moniker[0] == null)
+                        continue;
+
+                    // The filter's registry properties are read through a property bag bound from
+                    // the moniker's storage.
+                    Guid guid = typeof(IPropertyBag).GUID;
+                    object value;
+                    moniker[0].BindToStorage(null, null, ref guid, out value);
+
+                    if (value != null)
                     {
-                        IMoniker[] moniker = new IMoniker[1];
+                        IPropertyBag oName = value as IPropertyBag;
 
-                        // Any result other than S_OK, including S_FALSE when the list is exhausted,
-                        // ends the loop.
-                        result = piEnum.Next(1, moniker, cFetched);
-                        if (result != 0)
-                            break;
-
-                        if (moniker[0] == null)
-                            continue;
-
-                        // The filter's registry properties are read through a property bag bound from
-                        // the moniker's storage.
-                        Guid guid = typeof(IPropertyBag).GUID;
-                        object value;
-                        moniker[0].BindToStorage(null, null, ref guid, out value);
-
-                        if (value != null)
+                        if (null != oName)
                         {
-                            IPropertyBag oName = value as IPropertyBag;
+                            object o;
+                            oName.Read("FriendlyName", out o, null);
 
-                            if (null != oName)
+                            // Friendly names are matched exactly and case-sensitively against the
+                            // trusted list. Every name not found there is recorded; a filter
+                            // registered without a friendly name is skipped.
+                            string filterName = o?.ToString();
+                            if (filterName != null && FTrustedFilters.IndexOf(filterName) == -1)
                             {
-                                object o;
-                                oName.Read("FriendlyName", out o, null);
-
-                                // Friendly names are matched exactly and case-sensitively against the
-                                // trusted list. Every name not found there is recorded; a filter
-                                // registered without a friendly name is skipped.
-                                string filterName = o?.ToString();
-                                if (filterName != null && FTrustedFilters.IndexOf(filterName) == -1)
-                                {
-                                    FProblemFilters.Add(filterName);
-                                }
-
-                                ReleaseComObject(oName);
+                                FProblemFilters.Add(filterName);
                             }
-                        }
 
-                        // The moniker array is released on each pass. A fresh one-element array is
-                        // made at the start of the next pass.
-                        DSHelper.ReleaseCOM(moniker);
+                            ReleaseComObject(oName);
+                        }
                     }
+
+                    // The moniker array is released on each pass. A fresh one-element array is
+                    // made at the start of the next pass.
+                    DSHelper.ReleaseCOM(moniker);
                 }
-                finally
-                {
-                    // The enumerator and the mapper are released on every exit, an exception included.
-                    ReleaseComObject(piEnum);
-                    ReleaseComObject(mapper);
-                }
+
+                ReleaseComObject(piEnum);
+                ReleaseComObject(mapper);
             }
         }
 
