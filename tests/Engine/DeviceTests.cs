@@ -139,6 +139,19 @@ namespace Tests.Engine
         }
 
         [Fact]
+        public void TVTunerName_LeavesTheRunningGraph_AndIsReadWhenStopped()
+        {
+            VideoCaptureSlave engine = Engine.Create();
+            engine.Mode = VFVideoCaptureMode.ScreenPreview;
+            engine.Start();
+            FilterGraph graph = Graph(engine);
+            engine.Video_CaptureDevice_TV_Tuner_Name();
+            Assert.Same(graph, Graph(engine));
+            engine.Stop();
+            Assert.Equal("Stand-in TV Tuner", engine.Video_CaptureDevice_TV_Tuner_Name());
+        }
+
+        [Fact]
         public void Crossbar_ListsRoutesAndClears()
         {
             VideoCaptureSlave engine = Engine.Create();
