@@ -29,12 +29,8 @@ namespace VisioForge.VideoCapture
                 {
                     effect.Enabled = enabled;
 
-                    // Clears the effect's parameter list every time it is toggled, whether it is
-                    // being enabled or disabled.
-                    ClearObjectList(effect.Parameters);
-
-                    // The kernel is rebuilt only while the engine is Free; during capture the
-                    // Enabled flag changes but the running kernel is left as it is.
+                    // The effect keeps its parameters. The kernel is rebuilt while the engine is
+                    // Free (running); otherwise Start builds it from the effects.
                     if (Status == VFVideoCaptureStatus.Free)
                     {
                         dsOpenCL.UpdateKernel();

@@ -215,6 +215,10 @@ namespace Tests.Engine
                 e.OpenCL_UpdateEffect("light", true, -255);
             });
             Assert.Equal(Color.Black.ToArgb(), engine.Frame_GetCurrent().GetPixel(320, 240).ToArgb());
+            engine.OpenCL_UpdateEffect("light", false);
+            engine.OpenCL_UpdateEffect("light", true);
+            Thread.Sleep(200);
+            Assert.Equal(Color.Black.ToArgb(), engine.Frame_GetCurrent().GetPixel(320, 240).ToArgb());
             Assert.True(engine.OpenCL_ClearEffects());
             Thread.Sleep(200);
             Assert.NotEqual(Color.Black.ToArgb(), engine.Frame_GetCurrent().GetPixel(320, 240).ToArgb());
