@@ -413,8 +413,9 @@ namespace VisioForge.VideoCapture
                         }
                     }
 
-                    // As with adding, the kernel is rebuilt only when capture is stopped.
-                    if (this.Status == VFVideoCaptureStatus.Stopped)
+                    // The kernel is rebuilt while the engine is Free (running); otherwise Start
+                    // builds it from the effects.
+                    if (this.Status == VFVideoCaptureStatus.Free)
                     {
                         this.dsOpenCL.UpdateKernel();
                     }
@@ -482,7 +483,7 @@ namespace VisioForge.VideoCapture
                     effect.Enabled = enabled;
                     effect.Parameters.Clear();
                     effect.Parameters.Add(parameter);
-                    if (this.Status == VFVideoCaptureStatus.Stopped)
+                    if (this.Status == VFVideoCaptureStatus.Free)
                     {
                         this.dsOpenCL.UpdateKernel();
                     }
@@ -544,7 +545,7 @@ namespace VisioForge.VideoCapture
                     effect.Enabled = enabled;
                     effect.Parameters.Clear();
                     effect.Parameters.Add(parameter);
-                    if (this.Status == VFVideoCaptureStatus.Stopped)
+                    if (this.Status == VFVideoCaptureStatus.Free)
                     {
                         this.dsOpenCL.UpdateKernel();
                     }

@@ -219,6 +219,9 @@ namespace Tests.Engine
             engine.OpenCL_UpdateEffect("light", true);
             Thread.Sleep(200);
             Assert.Equal(Color.Black.ToArgb(), engine.Frame_GetCurrent().GetPixel(320, 240).ToArgb());
+            engine.OpenCL_UpdateEffect("light", true, 0);
+            Thread.Sleep(200);
+            Assert.NotEqual(Color.Black.ToArgb(), engine.Frame_GetCurrent().GetPixel(320, 240).ToArgb());
             Assert.True(engine.OpenCL_ClearEffects());
             Thread.Sleep(200);
             Assert.NotEqual(Color.Black.ToArgb(), engine.Frame_GetCurrent().GetPixel(320, 240).ToArgb());
