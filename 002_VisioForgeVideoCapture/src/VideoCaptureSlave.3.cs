@@ -428,8 +428,9 @@ namespace VisioForge.VideoCapture
                         // The PIP output becomes the pin that the rest of the graph builds on.
                         this.dsPIP.GetOut(out this.dsVideoOutputPin);
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        LogError(Logger, nameof(AddPIPDevices) + ": " + ex.Message);
                     }
                 }
             }
