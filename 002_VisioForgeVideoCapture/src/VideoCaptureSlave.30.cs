@@ -147,6 +147,9 @@ namespace VisioForge.VideoCapture
             return ((Bitmap)bitmap).GetHbitmap();
         }
 
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         internal static int IntPtrToInt(IntPtr value)
         {
             // The explicit IntPtr to int conversion throws OverflowException in a 64-bit process

@@ -216,6 +216,13 @@ namespace VisioForge.VideoCapture
                         item.smp.GraphicalLogo.Filename = filename;
                         item.smp.GraphicalLogo.StretchMode = 3;
 
+                        // The handle an earlier call made for this ID is freed before it is
+                        // replaced (under Mono there is no GDI to free it in).
+                        if (item.smp.GraphicalLogo.HBmp != 0 && !Helper.IsMono)
+                        {
+                            DeleteObject(new IntPtr(item.smp.GraphicalLogo.HBmp));
+                        }
+
                         if (bitmap != null)
                         {
                             // A new GDI bitmap handle is made from the bitmap on every call and
