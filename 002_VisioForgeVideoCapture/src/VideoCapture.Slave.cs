@@ -336,7 +336,7 @@ namespace VisioForge.VideoCapture
                 // first. With 25000/1000 = 25 input frames per second and 50000/1000 = 50 output
                 // frames per second, there is one output frame per field.
                 DirectShowLib.VMR9VideoDesc VideoDescription = new DirectShowLib.VMR9VideoDesc();
-                VideoDescription.dwSize = Marshal.SizeOf(typeof(VideoDescriptionEVR));
+                VideoDescription.dwSize = Marshal.SizeOf(typeof(DirectShowLib.VMR9VideoDesc));
                 VideoDescription.dwSampleWidth = 768;
                 VideoDescription.dwSampleHeight = 576;
                 VideoDescription.SampleFormat = DirectShowLib.VMR9SampleFormat.FieldInterleavedEvenFirst;
