@@ -147,10 +147,10 @@ namespace VisioForge.VideoCapture
                     VideoProcAmpProperty p = (VideoProcAmpProperty)adjustType;
 
                     int hr = cameraControl.GetRange(p, out min, out max, out steppingDelta, out @default, out controlFlags);
-                    // Any flag reported by GetRange, whether auto or manual, sets auto to true.
+                    // Auto is true only when GetRange reports the auto flag.
                     // The min, max, delta and default values are filled even when hr is not zero,
                     // but the method then returns false.
-                    if (controlFlags != VideoProcAmpFlags.None)
+                    if ((controlFlags & VideoProcAmpFlags.Auto) != 0)
                     {
                         auto = true;
                     }
