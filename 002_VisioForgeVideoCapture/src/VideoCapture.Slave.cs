@@ -130,6 +130,7 @@ namespace VisioForge.VideoCapture
                     device = FilterGraphTools.AddFilterByName(filterGraph, FilterCategory.VideoInputDevice, this.Video_CaptureDevice);
                     if (device == null)
                     {
+                        DSHelper.ReleaseCOM(filterGraph);
                         return res;
                     }
 
@@ -494,8 +495,9 @@ namespace VisioForge.VideoCapture
                     dsMediaControl.Stop();
                 }
             }
-            catch // ignore all errors here
+            catch (Exception ex)
             {
+                LogError(Logger, nameof(BDA_SetParameters) + ": " + ex.Message);
             }
         }
 
@@ -558,12 +560,13 @@ namespace VisioForge.VideoCapture
                         }
                     }
 
-                    // Failures to run the graph or to bridge the graphs are only logged, and the
-                    // method still returns true.
+                    // Failures to run the graph or to bridge the graphs are logged, and the
+                    // method returns false.
                     int hr = dsGMFMediaControl.Run();
                     if (hr != 0)
                     {
                         Logger.Error(Resources.Resources.Unable_to_run_GMF_graph);
+                        return false;
                     }
 
                     // The bridge connects the source graph's sink to the capture graph's sink, so
@@ -572,6 +575,7 @@ namespace VisioForge.VideoCapture
                     if (hr != 0)
                     {
                         Logger.Error(Resources.Resources.Unable_to_bridge_graphs_in_GMF);
+                        return false;
                     }
 
                     return true;

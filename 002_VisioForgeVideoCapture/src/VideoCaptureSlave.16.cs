@@ -565,7 +565,10 @@ namespace VisioForge.VideoCapture
                     }
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                LogError(Logger, nameof(AddGMFBridgeConnectVideoInput) + ": " + ex.Message);
+            }
         }
         #endregion
     }

@@ -25,8 +25,9 @@ namespace VisioForge.VideoCapture
 					}
 				}
 			}
-			catch
+			catch (Exception ex)
 			{
+				LogError(Logger, nameof(AddGMFBridgeConnectAudioInput) + ": " + ex.Message);
 			}
 		}
 
@@ -50,8 +51,9 @@ namespace VisioForge.VideoCapture
 					}
 				}
 			}
-			catch
+			catch (Exception ex)
 			{
+				LogError(Logger, nameof(AddGMFBridgeGetVideoOutput) + ": " + ex.Message);
 			}
 		}
 
