@@ -34,9 +34,10 @@ namespace VisioForge.VideoCapture
                     return result;
                 }
 
-                // A name is only looked up in Preview status. In every other status, and when no
-                // device is set, an empty string is returned.
-                if (this.Status != VFVideoCaptureStatus.Preview)
+                // A name is only looked up while the engine is not running (vcsStarted), as the
+                // other device queries do: the temporary graph is built in the engine's graph
+                // fields. While it runs, and when no device is set, an empty string is returned.
+                if (this.Status != VFVideoCaptureStatus.vcsStarted)
                 {
                     return result;
                 }
@@ -129,6 +130,7 @@ namespace VisioForge.VideoCapture
                     device = FilterGraphTools.AddFilterByName(filterGraph, FilterCategory.VideoInputDevice, this.Video_CaptureDevice);
                     if (device == null)
                     {
+                        DSHelper.ReleaseCOM(filterGraph);
                         return res;
                     }
 
@@ -146,10 +148,10 @@ namespace VisioForge.VideoCapture
                     VideoProcAmpProperty p = (VideoProcAmpProperty)adjustType;
 
                     int hr = cameraControl.GetRange(p, out min, out max, out steppingDelta, out @default, out controlFlags);
-                    // Any flag reported by GetRange, whether auto or manual, sets auto to true.
+                    // Auto is true only when GetRange reports the auto flag.
                     // The min, max, delta and default values are filled even when hr is not zero,
                     // but the method then returns false.
-                    if (controlFlags != VideoProcAmpFlags.None)
+                    if ((controlFlags & VideoProcAmpFlags.Auto) != 0)
                     {
                         auto = true;
                     }
@@ -335,7 +337,7 @@ namespace VisioForge.VideoCapture
                 // first. With 25000/1000 = 25 input frames per second and 50000/1000 = 50 output
                 // frames per second, there is one output frame per field.
                 DirectShowLib.VMR9VideoDesc VideoDescription = new DirectShowLib.VMR9VideoDesc();
-                VideoDescription.dwSize = Marshal.SizeOf(typeof(VideoDescriptionEVR));
+                VideoDescription.dwSize = Marshal.SizeOf(typeof(DirectShowLib.VMR9VideoDesc));
                 VideoDescription.dwSampleWidth = 768;
                 VideoDescription.dwSampleHeight = 576;
                 VideoDescription.SampleFormat = DirectShowLib.VMR9SampleFormat.FieldInterleavedEvenFirst;
@@ -493,8 +495,9 @@ namespace VisioForge.VideoCapture
                     dsMediaControl.Stop();
                 }
             }
-            catch // ignore all errors here
+            catch (Exception ex)
             {
+                LogError(Logger, nameof(BDA_SetParameters) + ": " + ex.Message);
             }
         }
 
@@ -557,12 +560,13 @@ namespace VisioForge.VideoCapture
                         }
                     }
 
-                    // Failures to run the graph or to bridge the graphs are only logged, and the
-                    // method still returns true.
+                    // Failures to run the graph or to bridge the graphs are logged, and the
+                    // method returns false.
                     int hr = dsGMFMediaControl.Run();
                     if (hr != 0)
                     {
                         Logger.Error(Resources.Resources.Unable_to_run_GMF_graph);
+                        return false;
                     }
 
                     // The bridge connects the source graph's sink to the capture graph's sink, so
@@ -571,6 +575,7 @@ namespace VisioForge.VideoCapture
                     if (hr != 0)
                     {
                         Logger.Error(Resources.Resources.Unable_to_bridge_graphs_in_GMF);
+                        return false;
                     }
 
                     return true;
