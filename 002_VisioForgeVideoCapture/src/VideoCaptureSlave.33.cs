@@ -266,7 +266,7 @@ namespace VisioForge.VideoCapture
         /// <summary>Name of the TV tuner.</summary>
         public string TVTuner_Name { get; set; }
 
-        /// <summary>Tuner mode, as listed by the tuner ("Default", "TV 0", "FM Radio", ...).</summary>
+        /// <summary>Tuner mode, as listed by the tuner ("Default", "TV", "FM Radio", ...).</summary>
         public string TVTuner_Mode { get; set; }
 
         /// <summary>Tuner input type: "Cable" or "Antenna".</summary>

@@ -53,9 +53,13 @@ namespace VisioForge.VideoCapture
                 dsAMTVTuner = o as IAMTVTuner;
 
                 // Only the tuner interface is required here. Without it nothing can be applied,
-                // and the temporary graph is left as built.
+                // and the temporary graph is released.
                 if ((hr != 0) || (dsAMTVTuner == null))
                 {
+                    VisioForge.MediaFramework.DS.DSHelper.ReleaseCOM(tvtuner);
+                    ReleaseComObject(dsAMTVDecoder);
+                    ReleaseComObject(filterGraph);
+                    ReleaseComObject(captureBuilder);
                     return;
                 }
             }
@@ -132,7 +136,7 @@ namespace VisioForge.VideoCapture
                 {
                     newMode = AMTunerModeType.Default;
                 }
-                else if (TVTuner_Mode == "TV 0")
+                else if (TVTuner_Mode == "TV")
                 {
                     newMode = AMTunerModeType.TV;
                 }
@@ -144,7 +148,7 @@ namespace VisioForge.VideoCapture
                 {
                     newMode = AMTunerModeType.AMRadio;
                 }
-                else if (TVTuner_Mode == "DSS 0")
+                else if (TVTuner_Mode == "DSS")
                 {
                     newMode = AMTunerModeType.Dss;
                 }
@@ -220,7 +224,15 @@ namespace VisioForge.VideoCapture
                         }
                     }
                 }
-
+            }
+            catch
+            {
+                // Any COM or cast failure in the steps above ends up here. Steps already applied
+                // stay applied.
+                Logger.Error(GetTvTunerParametersError());
+            }
+            finally
+            {
                 // Release temporary graph
                 if (running)
                 {
@@ -230,12 +242,6 @@ namespace VisioForge.VideoCapture
                     ReleaseComObject(filterGraph);
                     ReleaseComObject(captureBuilder);
                 }
-            }
-            catch
-            {
-                // Any COM or cast failure in the steps above ends up here. Steps already applied
-                // stay applied.
-                Logger.Error(GetTvTunerParametersError());
             }
         }
 
@@ -327,6 +333,11 @@ namespace VisioForge.VideoCapture
 
             if (dsAMTVTuner == null)
             {
+                if (filterWasAdded)
+                {
+                    ReleaseComObject(tvCapFilter);
+                    ReleaseComObject(filterGraph);
+                }
                 return;
             }
 
@@ -426,8 +437,8 @@ namespace VisioForge.VideoCapture
                         break;
                     case AMTunerModeType.TV:
                         // These strings must match the ones TVTunerApply_Main compares against
-                        // ("TV 0", "DSS 0"). A mismatch makes Apply fall back to Default mode.
-                        TVTuner_Mode = "TV 0";
+                        // ("TV", "DSS"). A mismatch makes Apply fall back to Default mode.
+                        TVTuner_Mode = "TV";
                         break;
                     case AMTunerModeType.FMRadio:
                         TVTuner_Mode = "FM Radio";
@@ -436,27 +447,29 @@ namespace VisioForge.VideoCapture
                         TVTuner_Mode = "AM Radio";
                         break;
                     case AMTunerModeType.Dss:
-                        TVTuner_Mode = "DSS 0";
+                        TVTuner_Mode = "DSS";
                         break;
                 }
 
                 // Read the current TVFormat
                 dsAMTVTuner.get_TVFormat(out TVFormat);
                 TVTuner_TVFormat = (VFTVTunerVideoFormat)TVFormat;
-
-                // Did we have to add the video input temporarily to read it's capabilities
-                if (filterWasAdded)
-                {
-                    // The release happens only for the temporary graph, and only when no exception
-                    // occurred before this point.
-                    VisioForge.MediaFramework.DS.DSHelper.ReleaseCOM(dsAMTVTuner);
-                    ReleaseComObject(tvCapFilter);
-                    ReleaseComObject(filterGraph);
-                }
             }
             catch
             {
                 Logger.Error(VisioForge.VideoCapture.Resources.Resources.Unable_to_read_TV_Tuner_properties);
+            }
+            finally
+            {
+                // Did we have to add the video input temporarily to read it's capabilities
+                if (filterWasAdded)
+                {
+                    // The release happens only for the temporary graph, whether or not the reads
+                    // above succeeded.
+                    VisioForge.MediaFramework.DS.DSHelper.ReleaseCOM(dsAMTVTuner);
+                    ReleaseComObject(tvCapFilter);
+                    ReleaseComObject(filterGraph);
+                }
             }
         }
 

@@ -109,7 +109,7 @@ namespace Tests.Engine
             engine.TVTuner_Name = "Stand-in TV Tuner";
             engine.TVTuner_Read();
             Assert.Equal(new[] { "FM Radio", "TV", "Default" }, engine.TVTuner_Modes());
-            Assert.Equal("TV 0", engine.TVTuner_Mode);
+            Assert.Equal("TV", engine.TVTuner_Mode);
             Assert.Contains("Germany", engine.TVTuner_Countries());
             Assert.Equal("PAL_B", engine.TVTuner_Countries_GetPreferredFormatForCountry("Germany"));
             Assert.Contains("PAL_B", engine.TVTuner_TVFormats());
