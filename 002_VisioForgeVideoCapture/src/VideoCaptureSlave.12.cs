@@ -113,8 +113,9 @@ namespace VisioForge.VideoCapture
                     encoderParams.Dispose();
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                LogError(Logger, nameof(Frame_Save) + ": " + ex.Message);
             }
             finally
             {
@@ -265,8 +266,15 @@ namespace VisioForge.VideoCapture
 
             hr = dsAVIEnc.ChangeFilename(filename);
 
-            // The graph is always started again after the rename, even if it was paused or stopped
-            // before the call.
+            // A name the writer rejects leaves the graph stopped, so the old file is not opened
+            // again and overwritten.
+            if (hr != 0)
+            {
+                return false;
+            }
+
+            // Otherwise the graph is always started again after the rename, even if it was paused
+            // or stopped before the call.
             hr = dsMediaControl.Run();
 
             return true;
@@ -384,8 +392,9 @@ namespace VisioForge.VideoCapture
                     #endregion
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                LogError(Logger, nameof(RefreshLists) + ": " + ex.Message);
             }
         }
 
@@ -456,8 +465,9 @@ namespace VisioForge.VideoCapture
                 // afterwards.
                 dsScreenCapture.Update(out width, out height);
             }
-            catch
+            catch (Exception ex)
             {
+                LogError(Logger, nameof(Screen_Capture_UpdateParameters) + ": " + ex.Message);
             }
         }
 

@@ -214,10 +214,11 @@ namespace VisioForge.VideoCapture
             int destLeft, int destTop, int destWidth, int destHeight, bool useColorKey, Color colorKey)
         {
             var destRect = new Rectangle();
+            bool drawn = true;
 
             try
             {
-                // Only a failure to load the file or create the attributes makes this method
+                // A failure to load the file, create the attributes or draw makes this method
                 // return false.
                 Bitmap bmp = new Bitmap(filename);
                 ImageAttributes imageAttr = new ImageAttributes();
@@ -268,6 +269,7 @@ namespace VisioForge.VideoCapture
                 }
                 catch
                 {
+                    drawn = false;
                 }
 
                 // The file handle stays locked by the Bitmap until this dispose.
@@ -277,7 +279,7 @@ namespace VisioForge.VideoCapture
                 {
                     imageAttr.Dispose();
                 }
-                return true;
+                return drawn;
             }
             catch
             {

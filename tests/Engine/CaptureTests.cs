@@ -256,6 +256,7 @@ namespace Tests.Engine
             Thread.Sleep(300);
             Assert.True(engine.OutputFilename_ChangeOnTheFly(second));
             Thread.Sleep(300);
+            Assert.False(engine.OutputFilename_ChangeOnTheFly(""));
             engine.Stop();
 
             Assert.Contains("[Video screen Inf Tee]", graph);

@@ -254,6 +254,9 @@ namespace Tests.Engine
             string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(dir);
             engine.Frame_Save(Path.Combine(dir, "shot_%d.png"), VFImageFormat.PNG, 0);
+            var errors = new List<string>();
+            engine.OnError += (s, e) => errors.Add(e.Message);
+            engine.Frame_Save(Path.Combine(dir, "missing", "shot.png"), VFImageFormat.PNG, 0);
             // Mono's X11 clipboard takes no images: the copy runs on an STA thread, but there is nothing to read back.
             var thread = new Thread(engine.Frame_CopyToClipboard);
             thread.SetApartmentState(ApartmentState.STA);
@@ -263,6 +266,7 @@ namespace Tests.Engine
 
             string saved = Directory.GetFiles(dir).Single();
             Assert.Matches(@"shot_\d{4}(-\d\d){6}\.png$", saved);
+            Assert.Contains(errors, m => m.StartsWith("Frame_Save"));
             using (var image = new Bitmap(saved))
                 Assert.Equal(640, image.Width);
 
@@ -282,6 +286,7 @@ namespace Tests.Engine
             Assert.True(engine.OSD_Layers_Create(0, 0, 200, 100));
             Assert.True(engine.OSD_Layers_Draw_Text(0, 0, 0, "OSD", new Font(FontFamily.GenericSansSerif, 20), Color.Red));
             Assert.True(engine.OSD_Layers_Draw_ImageFromFile(0, Logo(), 100, 50, false, Color.Black));
+            Assert.False(engine.OSD_Layers_Draw_ImageFromFile(1, Logo(), 100, 50, false, Color.Black));
             Assert.True(engine.OSD_Layers_SetTransparency(0, 128));
             Assert.True(engine.OSD_Layers_Apply(0));
 
