@@ -170,8 +170,9 @@ namespace VisioForge.VideoCapture
                 Clear();
                 CaptureMain();
             }
-            catch
+            catch (Exception ex)
             {
+                LogError(Logger, nameof(Start) + ": " + ex.Message);
             }
         }
 

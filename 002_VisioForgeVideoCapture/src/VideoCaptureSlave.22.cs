@@ -733,7 +733,7 @@ namespace VisioForge.VideoCapture
                 {
                     Logger.Debug(Resources.Resources.Connect_video_renderer_to_video_output_reference_pin__Main_screen);
 
-                    if (Network_Streaming_Enabled)
+                    if (Network_Streaming_Enabled && dsVideoInfTee != null)
                     {
                         DSHelper.ReleaseCOM( dsVideoOutputRenPin);
                         dsVideoOutputRenPin = null;
@@ -899,6 +899,8 @@ namespace VisioForge.VideoCapture
                 if (res < 0)
                 {
                     Logger.Error(Resources.Resources.Unable_to_start_streaming__ + res);
+                    Stop();
+                    return;
                 }
 
 
@@ -919,8 +921,9 @@ namespace VisioForge.VideoCapture
                         dsIPHTTPCamDirectCapture.Start();
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    Logger.Error(Resources.Resources.Exception + ex.Message);
                 }
 
                 Logger.Debug(Resources.Resources.Check_separate_capture);
@@ -937,8 +940,8 @@ namespace VisioForge.VideoCapture
                 Logger.Debug(Resources.Resources.Call_OnStart);
                 Logger.Debug(Resources.Resources.Run_was_successful);
 
-                // The status becomes Preview whenever no exception was thrown, including when Run
-                // returned a negative result, which is only logged.
+                // The status becomes Preview whenever no exception was thrown and Run did not
+                // return a negative result.
                 Status = VFVideoCaptureStatus.Preview;
 
                 try

@@ -142,6 +142,24 @@ namespace Tests.Engine
             }
         }
 
+        [Fact]
+        public void IPCapture_WithStreamingAndNoCameraVideo_StillStarts()
+        {
+            VideoCaptureSlave engine = Engine.Create();
+            engine.Mode = VFVideoCaptureMode.IPCapture;
+            engine.Output_Filename = MediaFiles.TempPath(".avi");
+            engine.IP_Camera_URL = ""; // the camera gives no video output
+            engine.Network_Streaming_Enabled = true;
+            // A start that fails waits in the engine's message box, which nobody closes here.
+            var start = new Thread(engine.Start) { IsBackground = true };
+            start.Start();
+            bool returned = start.Join(10000);
+            VFVideoCaptureStatus status = engine.Status;
+            engine.Stop();
+            Assert.True(returned);
+            Assert.Equal(VFVideoCaptureStatus.Started, status);
+        }
+
         [Theory]
         [InlineData(VFVideoCaptureMode.BDAPreview)]
         [InlineData(VFVideoCaptureMode.BDACapture)]
