@@ -166,6 +166,13 @@ namespace VisioForge.VideoCapture
                 DSHelper.PinDisconnectAndRelease(this.dsVideoOutputPin);
                 this.dsVideoOutputPin = null;
             }
+            else
+            {
+                Logger.Error(DSProperties.ID("Video encoder build failed."));
+                DSHelper.ReleaseCOM(this.dsVideoOutputPin);
+                this.dsVideoOutputPin = null;
+                return;
+            }
             // Without audio there is no audio step to follow, so the build and the playback start
             // happen here instead.
             if (!this.Audio_RecordAudio)

@@ -83,8 +83,9 @@ namespace VisioForge.VideoCapture
 			{
 				this.TVTunerRead_Main();
 			}
-			catch
+			catch (Exception exception)
 			{
+				LogError(Logger, nameof(TVTuner_Read) + ": " + exception.Message);
 			}
 		}
 
@@ -285,7 +286,7 @@ namespace VisioForge.VideoCapture
 								break;
 							}
 
-							if (SetTvTunerChannel(tuner, channelNumber, AMTunerSubChannel.Default, AMTunerSubChannel.Default) != 0 && slave.errorsHandler != null)
+							if (SetTvTunerChannel(tuner, channelNumber, AMTunerSubChannel.Default, AMTunerSubChannel.Default) != 0)
 							{
 								Logger.Error(string.Concat(GetFmTuneErrorMessage(), channelNumber));
 							}
