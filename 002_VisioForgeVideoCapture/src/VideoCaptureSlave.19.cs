@@ -23,7 +23,8 @@ namespace VisioForge.VideoCapture
             Logger.Debug(ResourceStrings.StringTable.GetString(9374));
 
             // Both the current and the temporary source are torn down first so a rebuild never
-            // leaves two device filters in the graph. Failures while clearing are swallowed so a
+            // leaves two device filters in the graph; the temporary one is replaced by an empty
+            // source, which the device queries rebuild. Failures while clearing are swallowed so a
             // broken old source cannot block the new one.
             if (this.dsVidCap != null)
             {
@@ -44,7 +45,7 @@ namespace VisioForge.VideoCapture
                 {
                     dsTempVidCap.Clear();
                     dsTempVidCap.Dispose();
-                    dsTempVidCap = null;
+                    dsTempVidCap = new DSVideoCaptureSource();
                 }
                 catch
                 {

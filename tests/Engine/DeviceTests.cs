@@ -77,6 +77,8 @@ namespace Tests.Engine
             Assert.Equal(VFVideoCaptureStatus.Stopped, engine.Status);
             Assert.Equal(FilterState.Stopped, running.State);
             Assert.True(Graph(engine) == null || Graph(engine).Filters.Count == 0);
+            // The device's formats are still listed after the preview.
+            Assert.Contains("320x240 RGB24", engine.Video_CaptureDevice_Formats());
         }
 
         [Fact]
