@@ -628,9 +628,8 @@ namespace VisioForge.MediaInfo
                 DVD_Title_Menu_Attributes_VideoAttributes_FrameHeight = FDVDInfo.Titles[titleIndex].MenuAttributes.VideoAttributes.frameHeight;
 
                 string tmpStr = string.Empty;
-                DvdVideoCompression tmpCompr = FDVDInfo.Titles[titleIndex].MenuAttributes.VideoAttributes.compression;
 
-                switch (tmpCompr)
+                switch (FDVDInfo.Titles[titleIndex].MenuAttributes.VideoAttributes.compression)
                 {
                     case DvdVideoCompression.Other:
                         {
@@ -808,9 +807,6 @@ namespace VisioForge.MediaInfo
                 DVD_Title_MainAttributes_VideoAttributes_IsFilmMode = FDVDInfo.Titles[titleIndex].MainAttributes.VideoAttributes.isFilmMode;
                 DVD_Title_MainAttributes_NumberOfAudioStreams = FDVDInfo.Titles[titleIndex].MainAttributes.ulNumberOfAudioStreams;
                 DVD_Title_MainAttributes_NumberOfSubpictureStreams = FDVDInfo.Titles[titleIndex].MainAttributes.ulNumberOfSubpictureStreams;
-                // The audio count must be set before the check below, which decides whether the
-                // per-stream fill runs.
-                DVD_Title_MainAttributes_NumberOfAudioStreams = FDVDInfo.Titles[titleIndex].MainAttributes.ulNumberOfAudioStreams;
                 DVD_Title_TimeCodeFlags = FDVDInfo.Titles[titleIndex].TimeCodeFlags;
                 DVD_Title_ParentalLevel = FDVDInfo.Titles[titleIndex].ParentalLevel;
                 // Only stream 0 is filled automatically. Other streams need explicit calls to
@@ -977,7 +973,7 @@ namespace VisioForge.MediaInfo
                 if (mt.majorType == MediaType.Video)
                 {
                     VFVideoStreamInfo VideoInfo;
-                    double tmpDouble, tmpDouble1;
+                    double tmpDouble;
 
                     if (mt.formatType == FormatType.VideoInfo)
                     {
@@ -1015,9 +1011,8 @@ namespace VisioForge.MediaInfo
                             // The ratio is taken straight from pixel dimensions. This header type
                             // carries no picture aspect fields. A zero height gives infinity or
                             // NaN rather than throwing.
-                            tmpDouble1 = (double)vih.BmiHeader.Width / (double)vih.BmiHeader.Height;
                             VideoInfo.AspectRatioStr = GetAspectFromResolution(vih.BmiHeader.Width, vih.BmiHeader.Height, out VideoInfo.AspectW, out VideoInfo.AspectH);
-                            VideoInfo.AspectRatio = tmpDouble1;
+                            VideoInfo.AspectRatio = (double)vih.BmiHeader.Width / vih.BmiHeader.Height;
 
                             // A stream with no duration of its own, under 10 ms, borrows the last
                             // cached video duration. The cache is instance state, reset before
@@ -1095,7 +1090,7 @@ namespace VisioForge.MediaInfo
                             {
                                 // Integer casts to double never throw here. A zero AspectH yields
                                 // infinity or NaN, not the 0 in the catch.
-                                VideoInfo.AspectRatio = (double)VideoInfo.AspectW / (double)VideoInfo.AspectH;
+                                VideoInfo.AspectRatio = (double)VideoInfo.AspectW / VideoInfo.AspectH;
                             }
                             catch
                             {
@@ -1151,9 +1146,8 @@ namespace VisioForge.MediaInfo
                             VideoInfo.Codec = EvalFourCC(DSHelper.GetFOURCC(mp1vi.hdr.BmiHeader.Compression));
                             VideoInfo.Bitrate = mp1vi.hdr.BitRate;
 
-                            tmpDouble1 = (double)mp1vi.hdr.BmiHeader.Width / (double)mp1vi.hdr.BmiHeader.Height;
                             VideoInfo.AspectRatioStr = GetAspectFromResolution(mp1vi.hdr.BmiHeader.Width, mp1vi.hdr.BmiHeader.Height, out VideoInfo.AspectW, out VideoInfo.AspectH);
-                            VideoInfo.AspectRatio = tmpDouble1;
+                            VideoInfo.AspectRatio = (double)mp1vi.hdr.BmiHeader.Width / mp1vi.hdr.BmiHeader.Height;
 
                             if (dbl_Duration < 0.01)
                             {
@@ -1220,7 +1214,7 @@ namespace VisioForge.MediaInfo
 
                             try
                             {
-                                VideoInfo.AspectRatio = (double)VideoInfo.AspectW / (double)VideoInfo.AspectH;
+                                VideoInfo.AspectRatio = (double)VideoInfo.AspectW / VideoInfo.AspectH;
                             }
                             catch
                             {
@@ -1374,14 +1368,10 @@ namespace VisioForge.MediaInfo
             // This runs only when the first video stream reports no bitrate. The whole file's size
             // is spread over that stream's duration, so audio and container overhead are counted
             // in it.
-            FileInfo fileInfo = new FileInfo(Filename);
-
-            long filesize = fileInfo.Length;
-
             // Bitrate is file size in bits divided by duration in seconds, in bits per second of
             // the whole file like the header bitrates. For example, 50,000,000 bytes over 100,000
             // ms gives 4,000,000.
-            FVideoStreams[0].Bitrate = (filesize * 8 / (FVideoStreams[0].DurationMSec / 1000.0));
+            FVideoStreams[0].Bitrate = new FileInfo(Filename).Length * 8 / (FVideoStreams[0].DurationMSec / 1000.0);
         }
 
         /// <summary>
@@ -1532,11 +1522,11 @@ namespace VisioForge.MediaInfo
         {
             IDvdGraphBuilder pDvdGraph = null;
             AMDvdRenderStatus status = new AMDvdRenderStatus();
-            Guid g1 = new Guid("33BC7430-EEC0-11D2-8201-00A0C9D74842");
-            Guid g2 = new Guid("34151510-EEC0-11D2-8201-00A0C9D74842");
-            object o;
+            Guid IID_IDvdControl2 = new Guid("33BC7430-EEC0-11D2-8201-00A0C9D74842");
+            Guid IID_IDvdInfo2 = new Guid("34151510-EEC0-11D2-8201-00A0C9D74842");
+            object infoObject;
             IDvdInfo2 pDvdInfo;
-            object o1;
+            object controlObject;
             IDvdControl2 pDvdControl;
             bool inTitle;
 
@@ -1558,14 +1548,13 @@ namespace VisioForge.MediaInfo
                     pDvdGraph.RenderDvdVideoVolume(Filename, AMDvdGraphFlags.HWDecPrefer | AMDvdGraphFlags.DoNotClear, out status);
                 }
 
-                // The interface requested at g2 is read as IDvdInfo2 and the one at g1 as
-                // IDvdControl2. The "as" casts give null rather than throwing if the returned
-                // object is not of that type.
-                pDvdGraph.GetDvdInterface(g2, out o);
-                pDvdInfo = (o as IDvdInfo2);
+                // The "as" casts give null rather than throwing if the returned object is not of
+                // the interface asked for.
+                pDvdGraph.GetDvdInterface(IID_IDvdInfo2, out infoObject);
+                pDvdInfo = infoObject as IDvdInfo2;
 
-                pDvdGraph.GetDvdInterface(g1, out o1);
-                pDvdControl = (o1 as IDvdControl2);
+                pDvdGraph.GetDvdInterface(IID_IDvdControl2, out controlObject);
+                pDvdControl = controlObject as IDvdControl2;
 
 
                 if ((pDvdInfo != null) && (pDvdControl != null))
@@ -1844,8 +1833,7 @@ namespace VisioForge.MediaInfo
                 DVD_Menu_VMG_Attributes_VideoAttributes_FrameRate = FDVDInfo.Menu_VMG_Attributes.VideoAttributes.frameRate;
                 DVD_Menu_VMG_Attributes_VideoAttributes_FrameHeight = FDVDInfo.Menu_VMG_Attributes.VideoAttributes.frameHeight;
                 string tmpStr = string.Empty;
-                DvdVideoCompression tmpCompr = FDVDInfo.Menu_VMG_Attributes.VideoAttributes.compression;
-                switch (tmpCompr)
+                switch (FDVDInfo.Menu_VMG_Attributes.VideoAttributes.compression)
                 {
                     case DvdVideoCompression.Other:
                         {
@@ -1952,8 +1940,7 @@ namespace VisioForge.MediaInfo
                 DVD_Menu_VMG_Attributes_AudioAttributes_Language = FDVDInfo.Menu_VMG_Attributes.AudioAttributes.Language;
                 DVD_Menu_VMG_Attributes_AudioAttributes_LanguageS = MediaInfoNV.LanguageFromIndex(FDVDInfo.Menu_VMG_Attributes.AudioAttributes.Language);
                 tmpStr = string.Empty;
-                DvdAudioLangExt diLangExt = FDVDInfo.Menu_VMG_Attributes.AudioAttributes.LanguageExtension;
-                switch (diLangExt)
+                switch (FDVDInfo.Menu_VMG_Attributes.AudioAttributes.LanguageExtension)
                 {
                     case DvdAudioLangExt.NotSpecified:
                         {
@@ -2204,13 +2191,13 @@ namespace VisioForge.MediaInfo
                     ReadAdditionalStreams(null);
 
                     // Does all video streams have an Duration?
-                    bool NeedCorrection = true;
+                    bool AllVideoStreamsHaveDuration = true;
 
                     for (i = 0; i < FVideoStreams.Count; i++)
                     {
                         if (FVideoStreams[i].DurationMSec == 0)
                         {
-                            NeedCorrection = false;
+                            AllVideoStreamsHaveDuration = false;
                             break;
                         }
                     }
@@ -2218,7 +2205,7 @@ namespace VisioForge.MediaInfo
                     long MaxDurationMS = 0;
                     string MaxDurationST = string.Empty;
 
-                    if (NeedCorrection == false)
+                    if (AllVideoStreamsHaveDuration == false)
                     {
                         // Finds the longest audio duration, keeping both the millisecond value and
                         // its display string so the two stay consistent.
@@ -2232,7 +2219,7 @@ namespace VisioForge.MediaInfo
                         }
                     }
 
-                    if (NeedCorrection == false)
+                    if (AllVideoStreamsHaveDuration == false)
                     {
                         for (i = 0; i < FVideoStreams.Count; i++)
                         {
@@ -2243,7 +2230,7 @@ namespace VisioForge.MediaInfo
                             {
                                 FVideoStreams[i].DurationMSec = MaxDurationMS;
                                 FVideoStreams[i].Duration = MaxDurationST;
-                                FVideoStreams[i].FramesCount = (int)((double)(MaxDurationMS / 1000.0) * FVideoStreams[i].FrameRate);
+                                FVideoStreams[i].FramesCount = (int)(MaxDurationMS / 1000.0 * FVideoStreams[i].FrameRate);
                             }
                         }
                     }
@@ -2326,10 +2313,10 @@ namespace VisioForge.MediaInfo
             try
             {
                 int i = (int)(seconds / 60.0);
-                int j = (int)(seconds - (i * 60));
+                int j = seconds - (i * 60);
 
                 if ((i / 60.0) > 0)
-                    s = ((int)(i / 60)).ToString("00") + ':' + ((int)(i % 60)).ToString("00") + ':' + (j).ToString("00");
+                    s = (i / 60).ToString("00") + ':' + (i % 60).ToString("00") + ':' + j.ToString("00");
                 else
                     s = (i).ToString("00" + ':' + j.ToString("00"));
             }
