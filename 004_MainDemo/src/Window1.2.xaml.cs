@@ -33,18 +33,12 @@ namespace Main_Demo
 		}
 		private void cbOCLGrayscale_Checked(object sender, System.Windows.RoutedEventArgs e)
 		{
-			VisioForge.VideoCapture.WPF.VideoCapture videoCapture = this.VideoCapture1;
-			string filter_name = "Grayscale";
-			bool? isChecked = this.cbOCLGrayscale.IsChecked;
 			// A null IsChecked turns the effect off.
-			videoCapture.OpenCL_UpdateEffect(filter_name, isChecked != null && isChecked.Value);
+			this.VideoCapture1.OpenCL_UpdateEffect("Grayscale", this.cbOCLGrayscale.IsChecked == true);
 		}
 		private void cbOCLInvert_Checked(object sender, System.Windows.RoutedEventArgs e)
 		{
-			VisioForge.VideoCapture.WPF.VideoCapture videoCapture = this.VideoCapture1;
-			string filter_name = "Invert";
-			bool? isChecked = this.cbOCLInvert.IsChecked;
-			videoCapture.OpenCL_UpdateEffect(filter_name, isChecked != null && isChecked.Value);
+			this.VideoCapture1.OpenCL_UpdateEffect("Invert", this.cbOCLInvert.IsChecked == true);
 		}
 		private void cbIPVideoDecoder_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
 		{
@@ -143,18 +137,14 @@ namespace Main_Demo
 				this.VideoCapture1.IP_Camera_Type = VisioForge.Types.VFIPSource.HTTP_WEBCAM;
 				break;
 			}
-			VisioForge.VideoCapture.WPF.VideoCapture videoCapture = this.VideoCapture1;
-			bool? isChecked = this.cbIPAudioCapture.IsChecked;
-			videoCapture.IP_Camera_Audio_Capture = (isChecked != null && isChecked.Value);
+			this.VideoCapture1.IP_Camera_Audio_Capture = this.cbIPAudioCapture.IsChecked == true;
 			this.VideoCapture1.IP_Camera_Login = this.edIPLogin.Text;
 			this.VideoCapture1.IP_Camera_Password = this.edIPPassword.Text;
 			// Convert.ToInt32 throws on empty or non-numeric text. When that happens, the
 			// properties already assigned above keep their new values and no source is added.
 			this.VideoCapture1.IP_Camera_Width = System.Convert.ToInt32(this.edIPWidth.Text);
 			this.VideoCapture1.IP_Camera_Height = System.Convert.ToInt32(this.edIPHeight.Text);
-			VisioForge.VideoCapture.WPF.VideoCapture videoCapture2 = this.VideoCapture1;
-			bool? isChecked2 = this.rbIPFFMPEGDecoding.IsChecked;
-			videoCapture2.IP_Camera_FFMPEG_Capture = (isChecked2 != null && isChecked2.Value);
+			this.VideoCapture1.IP_Camera_FFMPEG_Capture = this.rbIPFFMPEGDecoding.IsChecked == true;
 			// Index 0 is treated the same as no selection, and both map to an empty decoder name.
 			if (this.cbIPVideoDecoder.SelectedIndex < 1)
 			{
@@ -185,17 +175,13 @@ namespace Main_Demo
 		{
 			// The rate is rounded to single precision before being stored as double. For example,
 			// "29.97" becomes about 29.9699993. Non-numeric text throws FormatException.
-			this.VideoCapture1.Screen_Capture_FrameRate = (double)(float)System.Convert.ToDouble(this.edScreenFrameRate.Text);
-			VisioForge.VideoCapture.WPF.VideoCapture videoCapture = this.VideoCapture1;
-			bool? isChecked = this.rbScreenFullScreen.IsChecked;
-			videoCapture.Screen_Capture_FullScreen = (isChecked != null && isChecked.Value);
+			this.VideoCapture1.Screen_Capture_FrameRate = (float)System.Convert.ToDouble(this.edScreenFrameRate.Text);
+			this.VideoCapture1.Screen_Capture_FullScreen = this.rbScreenFullScreen.IsChecked == true;
 			this.VideoCapture1.Screen_Capture_Top = System.Convert.ToInt32(this.edScreenTop.Text);
 			this.VideoCapture1.Screen_Capture_Bottom = System.Convert.ToInt32(this.edScreenBottom.Text);
 			this.VideoCapture1.Screen_Capture_Left = System.Convert.ToInt32(this.edScreenLeft.Text);
 			this.VideoCapture1.Screen_Capture_Right = System.Convert.ToInt32(this.edScreenRight.Text);
-			VisioForge.VideoCapture.WPF.VideoCapture videoCapture2 = this.VideoCapture1;
-			bool? isChecked2 = this.cbScreenCapture_GrabMouseCursor.IsChecked;
-			videoCapture2.Screen_Capture_Grab_Mouse_Cursor = (isChecked2 != null && isChecked2.Value);
+			this.VideoCapture1.Screen_Capture_Grab_Mouse_Cursor = this.cbScreenCapture_GrabMouseCursor.IsChecked == true;
 			// The display index is parsed from the combo's Text, not from SelectedIndex, so the
 			// entry text itself must be an integer.
 			this.VideoCapture1.Screen_Capture_Display_Index = System.Convert.ToInt32(this.cbScreenCaptureDisplayIndex.Text);
