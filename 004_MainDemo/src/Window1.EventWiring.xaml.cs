@@ -293,17 +293,17 @@ namespace Main_Demo
             // Display
             cbStretch.Checked += cbStretch_Checked;
             cbStretch.Unchecked += cbStretch_Unchecked;
-            // cbScreenFlip is attached to Checked, Unchecked and Click on both flip boxes. One
-            // user click raises Click plus either Checked or Unchecked, so the handler runs twice
-            // per click and has to give the same result when it runs again.
-            cbScreenFlipVertical.Checked += cbScreenFlip;
-            cbScreenFlipVertical.Click += cbScreenFlip;
-            cbScreenFlipVertical.Unchecked += cbScreenFlip;
+            // cbScreenFlip_CheckedChanged is attached to Checked, Unchecked and Click on both flip
+            // boxes. One user click raises Click plus either Checked or Unchecked, so the handler
+            // runs twice per click and has to give the same result when it runs again.
+            cbScreenFlipVertical.Checked += cbScreenFlip_CheckedChanged;
+            cbScreenFlipVertical.Click += cbScreenFlip_CheckedChanged;
+            cbScreenFlipVertical.Unchecked += cbScreenFlip_CheckedChanged;
             // The horizontal flip box is wired to the same shared handler the same way, so a click
             // on either box reapplies both flip states.
-            cbScreenFlipHorizontal.Unchecked += cbScreenFlip;
-            cbScreenFlipHorizontal.Checked += cbScreenFlip;
-            cbScreenFlipHorizontal.Click += cbScreenFlip;
+            cbScreenFlipHorizontal.Unchecked += cbScreenFlip_CheckedChanged;
+            cbScreenFlipHorizontal.Checked += cbScreenFlip_CheckedChanged;
+            cbScreenFlipHorizontal.Click += cbScreenFlip_CheckedChanged;
 
             // Zoom
             btZoomShiftUp.Click += btZoomShiftUp_Click;

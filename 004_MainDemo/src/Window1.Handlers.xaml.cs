@@ -1020,7 +1020,7 @@ namespace Main_Demo
         }
 
         // Runs up to twice per click (Click and Checked/Unchecked); it sets both flips from the boxes, so a rerun changes nothing.
-        private void cbScreenFlip(object sender, RoutedEventArgs e)
+        private void cbScreenFlip_CheckedChanged(object sender, RoutedEventArgs e)
         {
             VideoCapture1.Screen_Flip_Vertical = cbScreenFlipVertical.IsChecked == true;
             VideoCapture1.Screen_Flip_Horizontal = cbScreenFlipHorizontal.IsChecked == true;
