@@ -1,7 +1,7 @@
 using System.Windows;
 namespace DVCapture
 {
-        public partial class App : Application
+    public partial class App : Application
     {
     }
 }
