@@ -21,7 +21,7 @@ namespace VisioForge.VideoCapture
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void AddPIPDevices()
         {
-            IAMCrossbar quamAers = null;
+            IAMCrossbar crossbar = null;
             int outputWidth = 0;
             int outputHeight = 0;
 
@@ -103,10 +103,10 @@ namespace VisioForge.VideoCapture
                                     // The crossbar from Init is not used here and is released at
                                     // once. The final release after the outer try covers paths
                                     // that leave before this point.
-                                    if (pip.dsVidCapDevice.Init(this.dsFilterGraph, this.dsCaptureBuilder, out quamAers))
+                                    if (pip.dsVidCapDevice.Init(this.dsFilterGraph, this.dsCaptureBuilder, out crossbar))
                                     {
-                                        ReleaseComObject(quamAers);
-                                        quamAers = null;
+                                        ReleaseComObject(crossbar);
+                                        crossbar = null;
 
                                         IAMExtTransport extTransport;
                                         // A failed format setup is logged but not fatal; the
@@ -184,9 +184,9 @@ namespace VisioForge.VideoCapture
                                     {
                                         if (InitScreenCaptureInterface(pip.dsScreenSource))
                                         {
-                                            int capturedxCnt;
-                                            int capturedyCnt;
-                                            pip.dsScreenSource.Update(out capturedxCnt, out capturedyCnt);
+                                            int screenWidth;
+                                            int screenHeight;
+                                            pip.dsScreenSource.Update(out screenWidth, out screenHeight);
                                         }
                                         else
                                         {
@@ -440,7 +440,7 @@ namespace VisioForge.VideoCapture
 
             // Reached on every path, including early returns, because the return statements exit
             // the try blocks and control continues here.
-            ReleaseComObject(quamAers);
+            ReleaseComObject(crossbar);
         }
 
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
