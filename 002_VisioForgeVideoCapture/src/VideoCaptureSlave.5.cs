@@ -35,9 +35,9 @@ namespace VisioForge.VideoCapture
 
             // This is true when capture is not started. In that case the tuner is opened in a
             // temporary graph of its own rather than through the live capture graph.
-            bool running = (Status != VFVideoCaptureStatus.Started);
+            bool useTemporaryGraph = (Status != VFVideoCaptureStatus.Started);
 
-            if (running)
+            if (useTemporaryGraph)
             {
                 filterGraph = new FilterGraph() as IFilterGraph2;
                 captureBuilder = (ICaptureGraphBuilder2)new CaptureGraphBuilder2();
@@ -169,11 +169,11 @@ namespace VisioForge.VideoCapture
 
                 if (dsAMTVDecoder != null)
                 {
-                    dsAMTVTuner.get_TVFormat(out var analog);
+                    dsAMTVTuner.get_TVFormat(out var currentFormat);
                     // The tuner's current format and the requested format are different enum
                     // types, so they are compared by their integer values. The new format is
                     // written through the decoder, not the tuner.
-                    if ((int)analog != (int)TVTuner_TVFormat)
+                    if ((int)currentFormat != (int)TVTuner_TVFormat)
                     {
                         dsAMTVDecoder.put_TVFormat((AnalogVideoStandard)TVTuner_TVFormat);
                     }
@@ -234,7 +234,7 @@ namespace VisioForge.VideoCapture
             finally
             {
                 // Release temporary graph
-                if (running)
+                if (useTemporaryGraph)
                 {
                     VisioForge.MediaFramework.DS.DSHelper.ReleaseCOM(tvtuner);
                     VisioForge.MediaFramework.DS.DSHelper.ReleaseCOM(dsAMTVTuner);
@@ -360,14 +360,14 @@ namespace VisioForge.VideoCapture
                 }
 
                 dsAMTVTuner.get_NumInputConnections(out var InputConnections);
-                dsAMTVTuner.get_Channel(out FTVTunerChannel, out var fineChannel, out var audioSubChannel);
-                FTVTunerVideoSubChannel = (VFTVTunerSubChannel)fineChannel;
+                dsAMTVTuner.get_Channel(out FTVTunerChannel, out var videoSubChannel, out var audioSubChannel);
+                FTVTunerVideoSubChannel = (VFTVTunerSubChannel)videoSubChannel;
                 FTVTunerAudioSubChannel = (VFTVTunerSubChannel)audioSubChannel;
 
-                dsAMTVTuner.get_ConnectInput(out var tunerIndex);
+                dsAMTVTuner.get_ConnectInput(out var inputIndex);
                 // The input type is read for the connected input index, not for a fixed index 0 as
                 // Apply uses.
-                dsAMTVTuner.get_InputType(tunerIndex, out InputType);
+                dsAMTVTuner.get_InputType(inputIndex, out InputType);
                 if (InputType == TunerInputType.Cable)
                 {
                     TVTuner_InputType = "Cable";
