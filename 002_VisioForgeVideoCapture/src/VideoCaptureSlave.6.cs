@@ -187,9 +187,9 @@ namespace VisioForge.VideoCapture
 		#if RELEASE
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		#endif
-		private static void TVTuner_TuneChannels_Start_Main(object p)
+		private static void TVTuner_TuneChannels_Start_Main(object slaveObject)
 		{
-			VideoCaptureSlave slave = (VideoCaptureSlave)p;
+			VideoCaptureSlave slave = (VideoCaptureSlave)slaveObject;
 			VFTVChannel channel = default(VFTVChannel);
 
 			if (IsStringNullOrEmpty(slave.TVTuner_Name))
