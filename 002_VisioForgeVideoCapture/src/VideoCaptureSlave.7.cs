@@ -24,7 +24,7 @@ namespace VisioForge.VideoCapture
 				bool found = false;
 				VFVideoEffect vEf;
 
-				VFVideoEffect p = new VFVideoEffect();
+				VFVideoEffect newEffect = new VFVideoEffect();
 
 				for (int i = 0; i < FEffectList.Count; i++)
 				{
@@ -44,10 +44,10 @@ namespace VisioForge.VideoCapture
 						// different effect is reused, that entry becomes this effect, and fields
 						// set by its old type are left as they were.
 						vEf.smp.Type = 33;
-						vEf.smp.DeintBlend.BlendThresh1 = (byte)threshold1;
-						vEf.smp.DeintBlend.BlendThresh2 = (byte)threshold2;
-						vEf.smp.DeintBlend.BlendConstants1 = (double)constants1;
-						vEf.smp.DeintBlend.BlendConstants2 = (double)constants2;
+						vEf.smp.DeintBlend.BlendThresh1 = threshold1;
+						vEf.smp.DeintBlend.BlendThresh2 = threshold2;
+						vEf.smp.DeintBlend.BlendConstants1 = constants1;
+						vEf.smp.DeintBlend.BlendConstants2 = constants2;
 
 						// A running capture with an available effects interface gets the new
 						// settings straight away through effect_settings. Otherwise the change is
@@ -65,25 +65,25 @@ namespace VisioForge.VideoCapture
 
 				if (found == false)
 				{
-					p = (new VFVideoEffect());
+					newEffect = (new VFVideoEffect());
 
 					// DefaultEffect runs first so that fields this method does not set start from
 					// defaults; calling it after the assignments below would overwrite them.
-					DefaultEffect(ref p);
-					p.smp.ID = id;
-					p.smp.Enabled = (enabled) ? true : false;
-					p.smp.StartTime = startTime;
-					p.smp.StopTime = stopTime;
-					p.smp.Type = 33;
-					p.smp.DeintBlend.BlendThresh1 = (byte)threshold1;
-					p.smp.DeintBlend.BlendThresh2 = (byte)threshold2;
-					p.smp.DeintBlend.BlendConstants1 = (double)constants1;
-					p.smp.DeintBlend.BlendConstants2 = (double)constants2;
+					DefaultEffect(ref newEffect);
+					newEffect.smp.ID = id;
+					newEffect.smp.Enabled = (enabled) ? true : false;
+					newEffect.smp.StartTime = startTime;
+					newEffect.smp.StopTime = stopTime;
+					newEffect.smp.Type = 33;
+					newEffect.smp.DeintBlend.BlendThresh1 = threshold1;
+					newEffect.smp.DeintBlend.BlendThresh2 = threshold2;
+					newEffect.smp.DeintBlend.BlendConstants1 = constants1;
+					newEffect.smp.DeintBlend.BlendConstants2 = constants2;
 					// The effect is added to the list before it is pushed to the filter, so if the
 					// push throws, the list still holds it and the exception is only logged.
-					FEffectList.Add(p);
+					FEffectList.Add(newEffect);
 					if (this.Status == VFVideoCaptureStatus.vcsStart && dsVideoEffects != null && dsVideoEffects.IntfAvailable == true)
-						this.dsVideoEffects.EffectsIntf.effect += p.smp;
+						this.dsVideoEffects.EffectsIntf.effect += newEffect.smp;
 				}
 			}
 			catch (Exception E)
@@ -107,7 +107,7 @@ namespace VisioForge.VideoCapture
 				bool found = false;
 				VFVideoEffect vEf;
 
-				VFVideoEffect vEff = new VFVideoEffect();
+				VFVideoEffect newEffect = new VFVideoEffect();
 
 				for (int i = 0; i < FEffectList.Count; i++)
 				{
@@ -119,33 +119,32 @@ namespace VisioForge.VideoCapture
 						vEf.smp.StartTime = startTime;
 						vEf.smp.StopTime = stopTime;
 						vEf.smp.Type = 35;
-						vEf.smp.DeintCAVTThreshold = (byte)threshold;
+						vEf.smp.DeintCAVTThreshold = threshold;
 
-						// The effects interface is used through IVFEffects45 here. The list entry
-						// has already been changed, so a failed push leaves the list and the
-						// running filter out of step.
+						// The list entry has already been changed, so a failed push leaves the list
+						// and the running filter out of step.
 						if ((Status != VFVideoCaptureStatus.vcsStart || (dsVideoEffects == null || dsVideoEffects.IntfAvailable == false)) == false)
-							((VisioForge.MediaFramework.VisioForge.IVFEffects45)this.dsVideoEffects.EffectsIntf).effect_settings = (vEf.smp);
+							this.dsVideoEffects.EffectsIntf.effect_settings = (vEf.smp);
 						break;
 					}
 				}
 
 				if (found == false)
 				{
-					vEff = new VFVideoEffect();
+					newEffect = new VFVideoEffect();
 
-					DefaultEffect(ref vEff);
-					vEff.smp.ID = id;
-					vEff.smp.Enabled = (enabled) ? true : false;
-					vEff.smp.StartTime = startTime;
-					vEff.smp.StopTime = stopTime;
-					vEff.smp.Type = 35;
-					vEff.smp.DeintCAVTThreshold = (byte)threshold;
-					FEffectList.Add(vEff);
+					DefaultEffect(ref newEffect);
+					newEffect.smp.ID = id;
+					newEffect.smp.Enabled = (enabled) ? true : false;
+					newEffect.smp.StartTime = startTime;
+					newEffect.smp.StopTime = stopTime;
+					newEffect.smp.Type = 35;
+					newEffect.smp.DeintCAVTThreshold = threshold;
+					FEffectList.Add(newEffect);
 					// A new effect goes to the live filter through the effect setter. An existing
 					// one goes through effect_settings instead.
 					if ((this.Status == VFVideoCaptureStatus.vcsStart && dsVideoEffects != null && dsVideoEffects.IntfAvailable == true))
-						((VisioForge.MediaFramework.VisioForge.IVFEffects45)this.dsVideoEffects.EffectsIntf).effect += vEff.smp;
+						this.dsVideoEffects.EffectsIntf.effect += newEffect.smp;
 				}
 			}
 			catch (Exception E)
@@ -168,7 +167,7 @@ namespace VisioForge.VideoCapture
 				bool found = false;
 				VFVideoEffect vEf;
 
-				VFVideoEffect p = new VFVideoEffect();
+				VFVideoEffect newEffect = new VFVideoEffect();
 
 				for (int i = 0; i < FEffectList.Count; i++)
 				{
@@ -193,18 +192,18 @@ namespace VisioForge.VideoCapture
 
 				if (found == false)
 				{
-					p = new VFVideoEffect();
+					newEffect = new VFVideoEffect();
 
-					DefaultEffect(ref p);
+					DefaultEffect(ref newEffect);
 
-					p.smp.ID = id;
-					p.smp.Enabled = enabled;
-					p.smp.StartTime = startTime;
-					p.smp.StopTime = stopTime;
-					p.smp.Type = 32;
-					FEffectList.Add(p);
+					newEffect.smp.ID = id;
+					newEffect.smp.Enabled = enabled;
+					newEffect.smp.StartTime = startTime;
+					newEffect.smp.StopTime = stopTime;
+					newEffect.smp.Type = 32;
+					FEffectList.Add(newEffect);
 					if (this.Status == VFVideoCaptureStatus.vcsStart && dsVideoEffects != null && dsVideoEffects.IntfAvailable == true)
-						this.dsVideoEffects.EffectsIntf.effect += p.smp;
+						this.dsVideoEffects.EffectsIntf.effect += newEffect.smp;
 				}
 			}
 			catch (Exception E)
@@ -226,7 +225,7 @@ namespace VisioForge.VideoCapture
 				bool found = false;
 
 				VFVideoEffect vEf;
-				VFVideoEffect p = new VFVideoEffect();
+				VFVideoEffect newEffect = new VFVideoEffect();
 
 				for (int i = 0; i < FEffectList.Count; i++)
 				{
@@ -238,7 +237,7 @@ namespace VisioForge.VideoCapture
 						vEf.smp.StartTime = startTime;
 						vEf.smp.StopTime = stopTime;
 						vEf.smp.Type = 34;
-						vEf.smp.DeintTriangleWeight = (byte)weight;
+						vEf.smp.DeintTriangleWeight = weight;
 
 						if ((Status != VFVideoCaptureStatus.vcsStart || dsVideoEffects == null || (dsVideoEffects != null && dsVideoEffects.IntfAvailable == false)) == false)
 							dsVideoEffects.EffectsIntf.effect_settings = (vEf.smp);
@@ -248,18 +247,18 @@ namespace VisioForge.VideoCapture
 
 				if (found == false)
 				{
-					p = new VFVideoEffect();
+					newEffect = new VFVideoEffect();
 
-					DefaultEffect(ref p);
-					p.smp.ID = id;
-					p.smp.Enabled = enabled;
-					p.smp.StartTime = startTime;
-					p.smp.StopTime = stopTime;
-					p.smp.Type = 34;
-					p.smp.DeintTriangleWeight = (byte)weight;
-					FEffectList.Add(p);
+					DefaultEffect(ref newEffect);
+					newEffect.smp.ID = id;
+					newEffect.smp.Enabled = enabled;
+					newEffect.smp.StartTime = startTime;
+					newEffect.smp.StopTime = stopTime;
+					newEffect.smp.Type = 34;
+					newEffect.smp.DeintTriangleWeight = weight;
+					FEffectList.Add(newEffect);
 					if (this.Status == VFVideoCaptureStatus.vcsStart && dsVideoEffects != null && dsVideoEffects.IntfAvailable == true)
-						this.dsVideoEffects.EffectsIntf.effect += p.smp;
+						this.dsVideoEffects.EffectsIntf.effect += newEffect.smp;
 				}
 			}
 			catch (Exception E)
@@ -282,7 +281,7 @@ namespace VisioForge.VideoCapture
 				bool found = false;
 				VFVideoEffect vEf;
 
-				VFVideoEffect vEff = new VFVideoEffect();
+				VFVideoEffect newEffect = new VFVideoEffect();
 
 				for (int i = 0; i < FEffectList.Count; i++)
 				{
@@ -294,7 +293,7 @@ namespace VisioForge.VideoCapture
 						vEf.smp.StartTime = startTime;
 						vEf.smp.StopTime = stopTime;
 						vEf.smp.Type = 31;
-						vEf.smp.DenoiseAdaptiveThreshold = (byte)threshold;
+						vEf.smp.DenoiseAdaptiveThreshold = threshold;
 						vEf.smp.DenoiseAdaptiveBlurMode = blurMode;
 						if ((Status != VFVideoCaptureStatus.vcsStart || dsVideoEffects == null || (dsVideoEffects != null && dsVideoEffects.IntfAvailable == false)) == false)
 							dsVideoEffects.EffectsIntf.effect_settings = (vEf.smp);
@@ -304,21 +303,21 @@ namespace VisioForge.VideoCapture
 
 				if (found == false)
 				{
-					vEff = new VFVideoEffect();
+					newEffect = new VFVideoEffect();
 
-					DefaultEffect(ref vEff);
+					DefaultEffect(ref newEffect);
 
-					vEff.smp.ID = id;
-					vEff.smp.Enabled = enabled;
-					vEff.smp.StartTime = startTime;
-					vEff.smp.StopTime = stopTime;
-					vEff.smp.Type = 31;
-					vEff.smp.DenoiseAdaptiveThreshold = (byte)threshold;
-					vEff.smp.DenoiseAdaptiveBlurMode = blurMode;
+					newEffect.smp.ID = id;
+					newEffect.smp.Enabled = enabled;
+					newEffect.smp.StartTime = startTime;
+					newEffect.smp.StopTime = stopTime;
+					newEffect.smp.Type = 31;
+					newEffect.smp.DenoiseAdaptiveThreshold = threshold;
+					newEffect.smp.DenoiseAdaptiveBlurMode = blurMode;
 
-					FEffectList.Add(vEff);
+					FEffectList.Add(newEffect);
 					if (this.Status == VFVideoCaptureStatus.vcsStart && dsVideoEffects != null && dsVideoEffects.IntfAvailable == true)
-						this.dsVideoEffects.EffectsIntf.effect += vEff.smp;
+						this.dsVideoEffects.EffectsIntf.effect += newEffect.smp;
 				}
 			}
 			catch (Exception E)
@@ -342,7 +341,7 @@ namespace VisioForge.VideoCapture
 				bool found = false;
 				VFVideoEffect vEf;
 
-				VFVideoEffect vEff = new VFVideoEffect();
+				VFVideoEffect newEffect = new VFVideoEffect();
 
 				for (int i = 0; i < FEffectList.Count; i++)
 				{
@@ -376,30 +375,30 @@ namespace VisioForge.VideoCapture
 
 				if (found == false)
 				{
-					vEff = new VFVideoEffect();
+					newEffect = new VFVideoEffect();
 
-					DefaultEffect(ref vEff);
-					vEff.smp.ID = id;
-					vEff.smp.Enabled = (enabled) ? true : false;
-					vEff.smp.StartTime = startTime;
-					vEff.smp.StopTime = stopTime;
-					vEff.smp.Type = 30;
+					DefaultEffect(ref newEffect);
+					newEffect.smp.ID = id;
+					newEffect.smp.Enabled = (enabled) ? true : false;
+					newEffect.smp.StartTime = startTime;
+					newEffect.smp.StopTime = stopTime;
+					newEffect.smp.Type = 30;
 
-					vEff.smp.DenoiseCAST.NumberOfMotionPixelsThreshold = 0;
-					vEff.smp.DenoiseCAST.StrongEdgeThreshold = 8;
-					vEff.smp.DenoiseCAST.BlockWidth = 4;
-					vEff.smp.DenoiseCAST.BlockHeight = 4;
-					vEff.smp.DenoiseCAST.HistoryWeight = 192;
-					vEff.smp.DenoiseCAST.TemporalDifferenceThreshold = 16;
+					newEffect.smp.DenoiseCAST.NumberOfMotionPixelsThreshold = 0;
+					newEffect.smp.DenoiseCAST.StrongEdgeThreshold = 8;
+					newEffect.smp.DenoiseCAST.BlockWidth = 4;
+					newEffect.smp.DenoiseCAST.BlockHeight = 4;
+					newEffect.smp.DenoiseCAST.HistoryWeight = 192;
+					newEffect.smp.DenoiseCAST.TemporalDifferenceThreshold = 16;
 
-					vEff.smp.DenoiseCAST.EdgePixelWeight = 128;
-					vEff.smp.DenoiseCAST.NonEdgePixelWeight = 16;
-					vEff.smp.DenoiseCAST.GaussianThresholdY = 12;
-					vEff.smp.DenoiseCAST.GaussianThresholdUV = 6;
+					newEffect.smp.DenoiseCAST.EdgePixelWeight = 128;
+					newEffect.smp.DenoiseCAST.NonEdgePixelWeight = 16;
+					newEffect.smp.DenoiseCAST.GaussianThresholdY = 12;
+					newEffect.smp.DenoiseCAST.GaussianThresholdUV = 6;
 
-					FEffectList.Add(vEff);
+					FEffectList.Add(newEffect);
 					if (this.Status == VFVideoCaptureStatus.vcsStart && dsVideoEffects != null && dsVideoEffects.IntfAvailable == true)
-						this.dsVideoEffects.EffectsIntf.effect += vEff.smp;
+						this.dsVideoEffects.EffectsIntf.effect += newEffect.smp;
 				}
 			}
 			catch (Exception E)
