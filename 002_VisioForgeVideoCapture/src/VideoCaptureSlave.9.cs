@@ -526,50 +526,46 @@ namespace VisioForge.VideoCapture
 
                     if (connections2 != null)
                     {
-                        int localeMakeCount = 0, portCount = 0, dnsNameCount = 0;
+                        int networkAddressLength = 0, portLength = 0, dnsNameLength = 0;
 
                         // First call passes null buffers so only the three length counts are
                         // filled in; the second call at the next step reuses those counts to size
                         // the StringBuilders. If the sink reports an error on the sizing call,
                         // every out value stays at its default.
-                        int hr = connections2.GetClientInfo(index, null, ref localeMakeCount, null, ref portCount, null, ref dnsNameCount);
+                        int hr = connections2.GetClientInfo(index, null, ref networkAddressLength, null, ref portLength, null, ref dnsNameLength);
 
                         if (hr == 0)
                         {
-                            var locale = new StringBuilder(localeMakeCount);
-                            var portN = new StringBuilder(portCount);
-                            var dnsNameN = new StringBuilder(dnsNameCount);
+                            var networkAddressBuffer = new StringBuilder(networkAddressLength);
+                            var portBuffer = new StringBuilder(portLength);
+                            var dnsNameBuffer = new StringBuilder(dnsNameLength);
 
                             hr = connections2.GetClientInfo(
                                 index,
-                                locale,
-                                ref localeMakeCount,
-                                portN,
-                                ref portCount,
-                                dnsNameN,
-                                ref dnsNameCount);
+                                networkAddressBuffer,
+                                ref networkAddressLength,
+                                portBuffer,
+                                ref portLength,
+                                dnsNameBuffer,
+                                ref dnsNameLength);
 
                             if (hr == 0)
                             {
-                                string localeStr = locale.ToString();
-                                string portStr = portN.ToString();
-                                string dnsNameStr = dnsNameN.ToString();
-
-                                networkAddress = localeStr;
+                                networkAddress = networkAddressBuffer.ToString();
 
                                 try
                                 {
                                     // The port arrives as text; anything that does not parse as an
                                     // integer leaves port at 0 instead of failing the whole
                                     // lookup, so the address and DNS name are still returned.
-                                    port = Convert.ToInt32(portStr);
+                                    port = Convert.ToInt32(portBuffer.ToString());
                                 }
                                 catch
                                 {
                                     port = 0;
                                 }
 
-                                dnsName = dnsNameStr;
+                                dnsName = dnsNameBuffer.ToString();
                             }
                         }
                     }
@@ -626,14 +622,11 @@ namespace VisioForge.VideoCapture
 
                     if (!string.IsNullOrEmpty(this.Audio_CaptureDevice))
                     {
-                        DsDevice audioDev = null;
-
                         for (int i = 0; i < dsAudioCaptureDevices.Length; i++)
                         {
                             if (dsAudioCaptureDevices[i].Name.Equals(this.Audio_CaptureDevice))
                             {
-                                audioDev = dsAudioCaptureDevices[i];
-                                graph2.AddSourceFilterForMoniker(audioDev.Mon, null, this.Audio_CaptureDevice, out filter);
+                                graph2.AddSourceFilterForMoniker(dsAudioCaptureDevices[i].Mon, null, this.Audio_CaptureDevice, out filter);
                                 break;
                             }
                         }
