@@ -32,7 +32,7 @@ namespace VisioForge.VideoCapture
                 // The GUIDs are major type and subtype pairs, so the count passed to the mapper is
                 // Length / 2. Any entry added here must come as a full pair, or every later pair
                 // shifts.
-                Guid[] guidArray = {
+                Guid[] outputTypes = {
                         MediaType.Video, MediaSubType.CLPL,
                         MediaType.Video, MediaSubType.YUYV,
                         MediaType.Video, MediaSubType.IYUV,
@@ -76,8 +76,8 @@ namespace VisioForge.VideoCapture
                         MediaType.Video, MediaSubType.AnalogVideo_SECAM_L
                     };
                 // The input list is the same set of pairs as the output list. Its pair count is
-                // taken from guidArray, so both arrays must keep the same length.
-                Guid[] guidArray2 = {
+                // taken from outputTypes, so both arrays must keep the same length.
+                Guid[] inputTypes = {
                         MediaType.Video, MediaSubType.CLPL, MediaType.Video, MediaSubType.YUYV, MediaType.Video, MediaSubType.IYUV, MediaType.Video, MediaSubType.YVU9,
                         MediaType.Video, MediaSubType.Y411, MediaType.Video, MediaSubType.Y41P, MediaType.Video, MediaSubType.YUY2, MediaType.Video, MediaSubType.YVYU,
                         MediaType.Video, MediaSubType.UYVY, MediaType.Video, MediaSubType.Y211, MediaType.Video, MediaSubType.CLJR, MediaType.Video, MediaSubType.IF09,
@@ -108,9 +108,9 @@ namespace VisioForge.VideoCapture
                     //__in bInputNeeded 
                     true,
                     //__in cInputTypes
-                    guidArray.Length / 2,
+                    outputTypes.Length / 2,
                     //__in pInputTypes
-                    guidArray2,
+                    inputTypes,
                     //__in pRegIPin
                     null,
                     //__in pCLSIn
@@ -120,9 +120,9 @@ namespace VisioForge.VideoCapture
                     //__in bOutputNeeded
                     true,
                     //__in cOutputTypes - We want only filters with video output pins
-                    guidArray.Length / 2,
+                    outputTypes.Length / 2,
                     //__in pOutputTypes
-                    guidArray,
+                    outputTypes,
                     //__in pRegOPin
                     null,
                     //__in pCLSOut
@@ -160,23 +160,23 @@ namespace VisioForge.VideoCapture
 
                     if (value != null)
                     {
-                        IPropertyBag oName = value as IPropertyBag;
+                        IPropertyBag propertyBag = value as IPropertyBag;
 
-                        if (null != oName)
+                        if (null != propertyBag)
                         {
-                            object o;
-                            oName.Read("FriendlyName", out o, null);
+                            object friendlyName;
+                            propertyBag.Read("FriendlyName", out friendlyName, null);
 
                             // Friendly names are matched exactly and case-sensitively against the
                             // trusted list. Every name not found there is recorded; a filter
                             // registered without a friendly name is skipped.
-                            string filterName = o?.ToString();
+                            string filterName = friendlyName?.ToString();
                             if (filterName != null && FTrustedFilters.IndexOf(filterName) == -1)
                             {
                                 FProblemFilters.Add(filterName);
                             }
 
-                            ReleaseComObject(oName);
+                            ReleaseComObject(propertyBag);
                         }
                     }
 
@@ -298,22 +298,22 @@ namespace VisioForge.VideoCapture
         {
             // Zero is returned when there is no seeking interface, or when reading the position or
             // converting it fails.
-            int i = 0;
+            int frames = 0;
 
             try
             {
                 if (dsMediaSeeking != null)
                 {
-                    Int64 t1;
-                    dsMediaSeeking.GetCurrentPosition(out t1);
+                    Int64 position;
+                    dsMediaSeeking.GetCurrentPosition(out position);
 
                     try
                     {
                         // GetCurrentPosition reports 100-nanosecond units, so this value is the
                         // length of one frame in those units. At 25 fps it is 10,000,000 / 25 =
                         // 400,000, and a position of 10,000,000 (one second) gives 25 frames.
-                        double lFramesPerSecond = (1.0 / Video_FrameRate) * 10000000.0;
-                        i = (int) Math.Round((t1 / lFramesPerSecond), 0);
+                        double frameDuration = (1.0 / Video_FrameRate) * 10000000.0;
+                        frames = (int) Math.Round((position / frameDuration), 0);
                     }
                     catch
                     {
@@ -324,7 +324,7 @@ namespace VisioForge.VideoCapture
             {
             }
 
-            return i;
+            return frames;
         }
 
         /// <summary>
@@ -334,20 +334,20 @@ namespace VisioForge.VideoCapture
         public int Duration_Time()
         {
             // Zero is returned when there is no seeking interface or the position cannot be read.
-            int i = 0;
+            int milliseconds = 0;
 
             try
             {
                 if (dsMediaSeeking != null)
                 {
-                    Int64 t;
-                    dsMediaSeeking.GetCurrentPosition(out t);
+                    Int64 position;
+                    dsMediaSeeking.GetCurrentPosition(out position);
 
                     try
                     {
                         // The position is in 100-nanosecond units, so dividing by 10,000 gives
                         // milliseconds. For example, 25,000,000 becomes 2,500 ms.
-                        i = (int) Math.Round(t/10000.0, 0);
+                        milliseconds = (int) Math.Round(position/10000.0, 0);
                     }
                     catch
                     {
@@ -358,7 +358,7 @@ namespace VisioForge.VideoCapture
             {
             }
 
-            return i;
+            return milliseconds;
         }
     }
 }
