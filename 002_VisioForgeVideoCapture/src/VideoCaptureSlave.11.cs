@@ -328,10 +328,10 @@ namespace VisioForge.VideoCapture
         {
             // This is the CLSID of the Enhanced Video Renderer. Availability is tested by actually
             // instantiating it in a throwaway graph rather than by looking it up in the registry.
-            Guid clsidMyFilter;
+            Guid evrClsid;
             bool result;
 
-            clsidMyFilter = new Guid("{FA10746C-9B63-4B6C-BC49-FC300EA5F256}");
+            evrClsid = new Guid("{FA10746C-9B63-4B6C-BC49-FC300EA5F256}");
 
             result = false;
             IFilterGraph2 pgraph = null;
@@ -341,15 +341,15 @@ namespace VisioForge.VideoCapture
                 // The temporary graph exists only for this probe and is released before returning.
                 pgraph = (IFilterGraph2)new FilterGraph();
 
-                IBaseFilter vmr9Filter = (IBaseFilter)AddFilterToGraph(pgraph, clsidMyFilter, "EVR");
-                if (vmr9Filter != null)
+                IBaseFilter evrFilter = (IBaseFilter)AddFilterToGraph(pgraph, evrClsid, "EVR");
+                if (evrFilter != null)
                 {
                     result = true;
                 }
 
                 // On the success path both COM objects are released. If an exception is thrown
                 // after creation, the catch releases the graph and returns false.
-                DSHelper.ReleaseCOM(vmr9Filter);
+                DSHelper.ReleaseCOM(evrFilter);
                 DSHelper.ReleaseCOM(pgraph);
             }
             catch
@@ -368,12 +368,12 @@ namespace VisioForge.VideoCapture
         /// <returns>Operation result</returns>
         public static bool Filter_Supported_VMR9()
         {
-            Guid clsidMyFilter;
+            Guid vmr9Clsid;
             bool result;
 
             // This is the CLSID of the VMR-9 renderer. The probe works the same way as the EVR
             // check, but it goes through FilterGraphTools.AddFilterFromClsid.
-            clsidMyFilter = new Guid("{51B4ABF3-748F-4E3B-A276-C828330E926A}");
+            vmr9Clsid = new Guid("{51B4ABF3-748F-4E3B-A276-C828330E926A}");
 
             result = false;
             IFilterGraph2 pgraph = null;
@@ -382,7 +382,7 @@ namespace VisioForge.VideoCapture
             {
                 pgraph = (IFilterGraph2)new FilterGraph();
 
-                IBaseFilter vmr9Filter = (IBaseFilter)FilterGraphTools.AddFilterFromClsid(pgraph, clsidMyFilter, "VMR9");
+                IBaseFilter vmr9Filter = FilterGraphTools.AddFilterFromClsid(pgraph, vmr9Clsid, "VMR9");
                 if (vmr9Filter != null)
                 {
                     result = true;
