@@ -22,7 +22,7 @@ namespace VisioForge.VideoCapture
         [Localizable(false)]
         public void Frame_Save(string filename, VFImageFormat format, int quality)
         {
-            Bitmap bitmap2 = null;
+            Bitmap savedBitmap = null;
 
             // Nothing is saved until a frame buffer exists, and an empty name is ignored.
             if ((FCurrentFrameBuffer == null) || String.IsNullOrEmpty(filename))
@@ -59,24 +59,24 @@ namespace VisioForge.VideoCapture
                 Bitmap bitmap = FCurrentFrame;
                 // Formats not listed below fall back to BMP, even if the file extension says
                 // otherwise.
-                ImageFormat format2 = ImageFormat.Bmp;
+                ImageFormat imageFormat = ImageFormat.Bmp;
 
                 switch (format)
                 {
                     case VFImageFormat.BMP:
-                        format2 = ImageFormat.Bmp;
+                        imageFormat = ImageFormat.Bmp;
                         break;
                     case VFImageFormat.JPEG:
-                        format2 = ImageFormat.Jpeg;
+                        imageFormat = ImageFormat.Jpeg;
                         break;
                     case VFImageFormat.PNG:
-                        format2 = ImageFormat.Png;
+                        imageFormat = ImageFormat.Png;
                         break;
                     case VFImageFormat.GIF:
-                        format2 = ImageFormat.Gif;
+                        imageFormat = ImageFormat.Gif;
                         break;
                     case VFImageFormat.TIFF:
-                        format2 = ImageFormat.Tiff;
+                        imageFormat = ImageFormat.Tiff;
                         break;
                 }
 
@@ -86,30 +86,28 @@ namespace VisioForge.VideoCapture
                 {
                     // The new bitmap gets the default pixel format, not the frame's format, and
                     // the image is stretched to the target size without keeping the aspect ratio.
-                    bitmap2 = new Bitmap(Frame_Save_Resize_Width, Frame_Save_Resize_Height);
-                    Graphics graphics = Graphics.FromImage(bitmap2);
+                    savedBitmap = new Bitmap(Frame_Save_Resize_Width, Frame_Save_Resize_Height);
+                    Graphics graphics = Graphics.FromImage(savedBitmap);
                     graphics.DrawImage(bitmap, 0, 0, Frame_Save_Resize_Width, Frame_Save_Resize_Height);
                     graphics.Dispose();
                 }
                 else
                 {
-                    bitmap2 = bitmap;
+                    savedBitmap = bitmap;
                 }
 
                 // Only JPEG takes the quality value. Every other format ignores it.
                 if (format != VFImageFormat.JPEG)
                 {
-                    bitmap2.Save(filename, format2);
+                    savedBitmap.Save(filename, imageFormat);
                 }
                 else
                 {
                     System.Drawing.Imaging.ImageCodecInfo encoder = ImageHelper.GetEncoder("image/jpeg");
-                    System.Drawing.Imaging.Encoder encoder2 = System.Drawing.Imaging.Encoder.Quality;
                     EncoderParameters encoderParams = new EncoderParameters(1);
                     // The quality is passed to the JPEG encoder as a 64-bit value.
-                    System.Drawing.Imaging.EncoderParameter parameter = new System.Drawing.Imaging.EncoderParameter(encoder2, (long)quality);
-                    encoderParams.Param[0] = parameter;
-                    bitmap2.Save(filename, encoder, encoderParams);
+                    encoderParams.Param[0] = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (long)quality);
+                    savedBitmap.Save(filename, encoder, encoderParams);
                     encoderParams.Dispose();
                 }
             }
@@ -121,9 +119,9 @@ namespace VisioForge.VideoCapture
             {
                 // The cached frame is kept for the next call and must not be disposed here. Only
                 // the resized copy is owned by this method.
-                if (bitmap2 != null && bitmap2 != FCurrentFrame)
+                if (savedBitmap != null && savedBitmap != FCurrentFrame)
                 {
-                    bitmap2.Dispose();
+                    savedBitmap.Dispose();
                 }
             }
         }
