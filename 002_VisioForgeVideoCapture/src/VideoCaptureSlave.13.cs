@@ -510,20 +510,19 @@ namespace VisioForge.VideoCapture
                 return string.Empty;
             }
 
-            string text;
+            string inputName;
             try
             {
                 // RoutedTo indexes FCrossbarInputs. An index out of range, such as an unset or
                 // negative route, lands in the catch and gives an empty string.
-                int routedTo = FCrossbar[outputIndex].RoutedTo;
-                text = FCrossbarInputs[routedTo].Name;
+                inputName = FCrossbarInputs[FCrossbar[outputIndex].RoutedTo].Name;
             }
             catch
             {
-                text = string.Empty;
+                inputName = string.Empty;
             }
 
-            return text;
+            return inputName;
         }
 
         /// <summary>
