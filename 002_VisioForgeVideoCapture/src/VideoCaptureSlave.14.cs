@@ -33,7 +33,7 @@ namespace VisioForge.VideoCapture
                 this.FCrossbarOutputs.Clear();
                 this.FCrossbarInputs.Clear();
                 this.FCrossbarConnections.Clear();
-                List<string> list = new List<string>();
+                List<string> pinNames = new List<string>();
                 Result = false;
                 try
                 {
@@ -108,7 +108,7 @@ namespace VisioForge.VideoCapture
                     Result = true;
                     // Outputs come first in this call, then inputs.
                     crossBar.get_PinCounts(out int numberOfOutputs, out int numberOfInputs);
-                    list.Clear();
+                    pinNames.Clear();
 
                     for (int i = 0; i < numberOfInputs; i++)
                     {
@@ -117,28 +117,28 @@ namespace VisioForge.VideoCapture
                         crossBar.get_CrossbarPinInfo(true, i, out int relatedPin, out PhysicalConnectorType pinType);
                         crossbarInputPin.RelatedPinIndex = relatedPin;
 
-                        string str = (string)GetPhysicalPinName(pinType);
+                        string pinName = (string)GetPhysicalPinName(pinType);
                         // Repeated connector types get numbered names so each entry is distinct,
                         // e.g. two composite pins become "<name>" and "<name> 2". Suffixes run
                         // from 2 to 20; if all of them are taken, the plain name is reused.
-                        if (list.IndexOf(str) == -1)
+                        if (pinNames.IndexOf(pinName) == -1)
                         {
-                            list.Add(str);
+                            pinNames.Add(pinName);
                         }
                         else
                         {
                             for (int j = 2; j <= 20; j++)
                             {
-                                if (list.IndexOf(str + ' ' + j) == -1)
+                                if (pinNames.IndexOf(pinName + ' ' + j) == -1)
                                 {
-                                    str = str + ' ' + j;
-                                    list.Add(str);
+                                    pinName = pinName + ' ' + j;
+                                    pinNames.Add(pinName);
                                     break;
                                 }
                             }
                         }
                         
-                        crossbarInputPin.Name = str;
+                        crossbarInputPin.Name = pinName;
                         this.FCrossbarInputs.Add(crossbarInputPin);
                     }
 
@@ -151,15 +151,15 @@ namespace VisioForge.VideoCapture
 
                         crossbarOutput.RelatedPinIndex = relatedPin;
                         // This gives the input index currently routed to output i.
-                        crossBar.get_IsRoutedTo(i, out int outputPin);
+                        crossBar.get_IsRoutedTo(i, out int routedInput);
 
-                        SetOutputPinRoutedTo(crossbarOutput, outputPin);
+                        SetOutputPinRoutedTo(crossbarOutput, routedInput);
 
                         this.FCrossbarOutputs.Add(crossbarOutput.Name);
-                        // The name list restarts for every output, so each output numbers its
+                        // The pinNames list restarts for every output, so each output numbers its
                         // inputs the same way as FCrossbarInputs does. Names then match across
                         // outputs.
-                        list.Clear();
+                        pinNames.Clear();
 
                         for (int j = 0; j < numberOfInputs; j++)
                         {
@@ -168,30 +168,29 @@ namespace VisioForge.VideoCapture
                             crossBar.get_CrossbarPinInfo(true, j, out relatedPin, out pinType);
                             crossbarInputPin.RelatedPinIndex = relatedPin;
 
-                            string str = (string)GetPhysicalPinName(pinType);
-                            if (list.IndexOf(str) == -1)
+                            string pinName = (string)GetPhysicalPinName(pinType);
+                            if (pinNames.IndexOf(pinName) == -1)
                             {
-                                list.Add(str);
+                                pinNames.Add(pinName);
                             }
                             else
                             {
                                 for (int k = 2; k <= 20; k++)
                                 {
-                                    if (list.IndexOf(str + ' ' + k) == -1)
+                                    if (pinNames.IndexOf(pinName + ' ' + k) == -1)
                                     {
-                                        str = str + ' ' + k;
-                                        list.Add(str);
+                                        pinName = pinName + ' ' + k;
+                                        pinNames.Add(pinName);
                                         break;
                                     }
                                 }
                             }
 
-                            crossbarInputPin.Name = str;
+                            crossbarInputPin.Name = pinName;
                             // A result of 0 means this input can be routed to output i. Only such
                             // inputs are added to the output, so an output's InputPins can be
                             // empty. PinIndex and the real index are both j.
-                            int canRoute = CanCrossbarRoute(crossBar, i, j);
-                            if (canRoute == 0)
+                            if (CanCrossbarRoute(crossBar, i, j) == 0)
                             {
                                 crossbarInputPin.CanRoute = true;
                                 SetInputPinRealIndex(crossbarInputPin, j);
@@ -202,7 +201,7 @@ namespace VisioForge.VideoCapture
                         this.FCrossbar.Add(crossbarOutput);
                     }
                 }
-                list.Clear();
+                pinNames.Clear();
                 ReleaseComObject(crossBar);
             }
             catch
@@ -490,17 +489,17 @@ namespace VisioForge.VideoCapture
                     filter = FilterGraphTools.AddFilterByName(graphBuilder, FilterCategory.VideoInputDevice, this.Video_CaptureDevice);
 
                     // enum all pins
-                    VFPinList list = new VFPinList(filter);
+                    VFPinList pins = new VFPinList(filter);
 
                     VFEnumMediaType mtype = new VFEnumMediaType();
 
-                    for (int i = 0; i < list.Count; i++)
+                    for (int i = 0; i < pins.Count; i++)
                     {
                         // Only output pins are checked. The first audio-like major type, including
                         // the two listed by GUID, ends the search.
-                        if (list[i].dir == PinDirection.Output)
+                        if (pins[i].dir == PinDirection.Output)
                         {
-                            mtype.Assign(list[i]);
+                            mtype.Assign(pins[i]);
 
                             for (int j = 0; j < mtype.Count; j++)
                             {
@@ -519,7 +518,7 @@ namespace VisioForge.VideoCapture
                         }
                     }
 
-                    list.Clear();
+                    pins.Clear();
                     ClearEnumMediaTypes(mtype);
                 }
             }
