@@ -356,11 +356,9 @@ namespace VisioForge.VideoCapture
 
             var effect = new VFOpenCLEffectBase(name, type, enabled);
 
-            // Parameters is cast to List<object>. If any other collection type is used, this
-            // throws instead of adding.
             foreach (object param in parameters)
             {
-                ((List<object>)effect.Parameters).Add(param);
+                effect.Parameters.Add(param);
             }
 
             this.dsOpenCL.Effects.Add(effect);
@@ -408,7 +406,7 @@ namespace VisioForge.VideoCapture
                         {
                             foreach (object param in parameters)
                             {
-                                ((List<object>)effect.Parameters).Add(param);
+                                effect.Parameters.Add(param);
                             }
                         }
                     }
