@@ -332,15 +332,15 @@ namespace VisioForge.VideoCapture
         {
             // Each device name adds one filter, and each entry goes into
             // FAdditionalAudioCaptureDeviceInputs in the same order as the names.
-            foreach (string str in FAdditionalAudioCaptureDevices)
+            foreach (string deviceName in FAdditionalAudioCaptureDevices)
             {
                 DSAudioInput audioinput = new DSAudioInput()
                                              {
                                                  FilterCategory = FilterCategory.AudioInputDevice,
-                                                 FilterName = str
+                                                 FilterName = deviceName
                                              };
-                SetSimpleBaseFilterName(audioinput, str);
-                audioinput.Filter = FilterGraphTools.AddFilterByName(dsFilterGraph, FilterCategory.AudioInputDevice, str);
+                SetSimpleBaseFilterName(audioinput, deviceName);
+                audioinput.Filter = FilterGraphTools.AddFilterByName(dsFilterGraph, FilterCategory.AudioInputDevice, deviceName);
                 FAdditionalAudioCaptureDeviceInputs.Add(audioinput);
             }
         }
