@@ -18,8 +18,7 @@ namespace VisioForge.VideoCapture
 				{
 					// Links the audio pin obtained in AddGMFBridgeGetAudioOutput into the source
 					// graph sink. A nonzero HRESULT is only logged and does not stop setup.
-					int result = ConnectBaseFilterInput(this.dsGMFSourceGraphSink, this.dsFilterGraph, 2, this.dsAudioOutputPin);
-					if (result != 0)
+					if (ConnectBaseFilterInput(this.dsGMFSourceGraphSink, this.dsFilterGraph, 2, this.dsAudioOutputPin) != 0)
 					{
 						LogError(Logger, UnableToConnectGmfAudioOutputPinText());
 					}
@@ -88,8 +87,7 @@ namespace VisioForge.VideoCapture
 				// The bridge places a source filter in the capture graph that feeds from the
 				// source graph sink. That filter becomes dsGMFCaptureGraphSink, which later
 				// supplies the video and audio output pins.
-				int result = this.dsGMFBridge.InsertSourceFilter(this.dsGMFSourceGraphSink.Filter, this.dsGMFCaptureGraph, out this.dsGMFCaptureGraphSink.Filter);
-				if (result != 0)
+				if (this.dsGMFBridge.InsertSourceFilter(this.dsGMFSourceGraphSink.Filter, this.dsGMFCaptureGraph, out this.dsGMFCaptureGraphSink.Filter) != 0)
 				{
 					LogError(Logger, Resources.Resources.Unable_to_insert_source_filter_to_GMF_bridge);
 				}
@@ -257,7 +255,7 @@ namespace VisioForge.VideoCapture
 				if (this.dsCustomEncoder != null)
 				{
 					ClearCustomEncoder(this.dsCustomEncoder);
-					((DSSimpleBaseFilter)this.dsCustomEncoder).Dispose();
+					this.dsCustomEncoder.Dispose();
 					this.dsCustomEncoder = null;
 				}
 			}
