@@ -59,8 +59,8 @@ namespace VisioForge.VideoCapture
             // Properties are all set before Init, because Init and InitDevice build the device
             // chain from them.
             SetVideoCaptureMode(this.dsVidCap, this.Mode == VFVideoCaptureMode.VideoPreview);
-            SetDirectStreamDv(this.dsVidCap, this.Output_Format == VFVideoCaptureOutputFormat.DVAVI);
-            SetDirectStreamMpeg(this.dsVidCap, this.Output_Format == VFVideoCaptureOutputFormat.VideoOv);
+            SetDirectStreamDv(this.dsVidCap, this.Output_Format == VFVideoCaptureOutputFormat.DirectStream_DV);
+            SetDirectStreamMpeg(this.dsVidCap, this.Output_Format == VFVideoCaptureOutputFormat.DirectStream_MPEG);
             this.dsVidCap.Filename = this.Output_Filename;
             this.dsVidCap.DVDecoderVideoResolution = this.DV_Decoder_Video_Resolution;
             this.dsVidCap.InternalMPEGEncoder = this.Video_CaptureDevice_InternalMPEGEncoder_Name;
@@ -264,8 +264,6 @@ namespace VisioForge.VideoCapture
         /// </summary>
         private void AddVideoEffects()
         {
-            int hr;
-
             Logger.Debug(Resources.Resources.Add_VEP);
 
             this.dsVideoEffects = new DSVideoEffectsPro();
@@ -276,8 +274,7 @@ namespace VisioForge.VideoCapture
             }
             else
             {
-                hr = this.dsVideoEffects.ConnectIn(this.dsFilterGraph, this.dsVideoOutputPin);
-                if (hr != 0)
+                if (this.dsVideoEffects.ConnectIn(this.dsFilterGraph, this.dsVideoOutputPin) != 0)
                 {
                     Logger.Error(Resources.Resources.Unable_to_connect_video_effects_filter);
                 }
@@ -354,8 +351,6 @@ namespace VisioForge.VideoCapture
                 {
                     if (device.Name.Trim() == this.FVideoFilters[i].Trim())
                     {
-                        int hr = 0;
-
                         // The graph name is a fixed prefix plus the filter name as configured.
                         this.dsFilterGraph.AddSourceFilterForMoniker(device.Mon, null, Resources.Resources.MonikerPrefix + this.FVideoFilters[i], out cFilter);
 
@@ -375,9 +370,7 @@ namespace VisioForge.VideoCapture
 
                         // The graph Connect call can insert converters between the pins when their
                         // media types differ.
-                        hr = this.dsFilterGraph.Connect(this.dsVideoOutputPin, inPin);
-
-                        if (hr != 0)
+                        if (this.dsFilterGraph.Connect(this.dsVideoOutputPin, inPin) != 0)
                         {
                             Logger.Error(Resources.Resources.Unable_to_connect_3rd_party_DirectShow_filter);
                             ReleaseComObject(inPin);
