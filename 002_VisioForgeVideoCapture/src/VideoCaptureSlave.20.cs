@@ -30,7 +30,7 @@ namespace VisioForge.VideoCapture
                 try
                 {
                     ClearWmvEncoder(dsWMEnc);
-                    ((VisioForge.MediaFramework.Classes.DSSimpleBaseFilter)dsWMEnc).Dispose();
+                    dsWMEnc.Dispose();
                     dsWMEnc = null;
                 }
                 catch
@@ -101,7 +101,7 @@ namespace VisioForge.VideoCapture
                 try
                 {
                     ClearWmvEncoder(dsWMNetEnc);
-                    ((VisioForge.MediaFramework.Classes.DSSimpleBaseFilter)dsWMNetEnc).Dispose();
+                    dsWMNetEnc.Dispose();
                     dsWMNetEnc = null;
                 }
                 catch
@@ -111,7 +111,7 @@ namespace VisioForge.VideoCapture
             }
 
             dsWMNetEnc = new DSWMVEncoder();
-            ((VisioForge.MediaFramework.Classes.DSSimpleBaseFilter)dsWMNetEnc).Name = "NetWMVEnc";
+            dsWMNetEnc.Name = "NetWMVEnc";
 
             // Either every encoder setting is copied from the main WMV settings, or the stream
             // uses only the profile file named by Network_Streaming_WMV_Profile_FileName in
@@ -235,7 +235,7 @@ namespace VisioForge.VideoCapture
                         foreach (DSAudioInput input in FAdditionalAudioCaptureDeviceInputs)
                         {
                             IPin outPin;
-                            ((VisioForge.MediaFramework.Classes.DSBaseFilter)input).GetOut(out outPin);
+                            input.GetOut(out outPin);
 
                             DSInfTee tee = new DSInfTee();
                             tee.Name = "WMVEnc_audiotee";
@@ -248,14 +248,13 @@ namespace VisioForge.VideoCapture
                             DSHelper.ReleaseCOM(outPin);
                             outPin = null;
 
-                            ((VisioForge.MediaFramework.Classes.DSBaseFilter)tee).GetOut(out outPin);
+                            tee.GetOut(out outPin);
 
                             FAdditionalAudioCaptureDeviceTees.Add(tee);
                             // Finding no free audio input pin makes Connect fail. That failure is
                             // logged and the loop moves on to the next source.
-                            IPin TeeAudio = DSHelper.GetFreePinWithMediaType(((VisioForge.MediaFramework.Classes.DSBaseFilter)dsWMNetEnc).Filter, PinDirection.Input, MediaType.Audio);
-                            int hr = dsFilterGraph.Connect(outPin, TeeAudio);
-                            if (hr != 0)
+                            IPin encoderAudio = DSHelper.GetFreePinWithMediaType(dsWMNetEnc.Filter, PinDirection.Input, MediaType.Audio);
+                            if (dsFilterGraph.Connect(outPin, encoderAudio) != 0)
                             {
                                 Logger.Error(GetUnableToConnectAdditionalAudioMessage());
                             }
@@ -263,8 +262,8 @@ namespace VisioForge.VideoCapture
                             DSHelper.ReleaseCOM(outPin);
                             outPin = null;
 
-                            DSHelper.ReleaseCOM(TeeAudio);
-                            TeeAudio = null;
+                            DSHelper.ReleaseCOM(encoderAudio);
+                            encoderAudio = null;
                         }
                     }
                     else
@@ -274,9 +273,8 @@ namespace VisioForge.VideoCapture
                             IPin outPin;
                             input.FindOutput(out outPin);
 
-                            IPin encoderAudio = DSHelper.GetFreePinWithMediaType(((VisioForge.MediaFramework.Classes.DSBaseFilter)dsWMNetEnc).Filter, PinDirection.Input, MediaType.Audio);
-                            int hr = dsFilterGraph.Connect(outPin, encoderAudio);
-                            if (hr != 0)
+                            IPin encoderAudio = DSHelper.GetFreePinWithMediaType(dsWMNetEnc.Filter, PinDirection.Input, MediaType.Audio);
+                            if (dsFilterGraph.Connect(outPin, encoderAudio) != 0)
                             {
                                 Logger.Error(VisioForge.VideoCapture.Resources.Resources.Unable_to_connect_additional_audio_source_to_WMV_encoder + input.Name);
                             }
@@ -306,7 +304,7 @@ namespace VisioForge.VideoCapture
                 try
                 {
                     ClearRtspStreamer(dsRTSPStreamer);
-                    ((VisioForge.MediaFramework.Classes.DSSimpleBaseFilter)dsRTSPStreamer).Dispose();
+                    dsRTSPStreamer.Dispose();
                     dsRTSPStreamer = null;
                 }
                 catch
