@@ -46,16 +46,16 @@ namespace VisioForge.VideoCapture
                 {
                     foreach (DSInfTee infTee in FAdditionalAudioCaptureDeviceTees)
                     {
-                        IPin teeInPin = null;
                         IPin teeOutPin = null;
+                        IPin encoderInPin = null;
 
                         // connect source
-                        teeOutPin = DSHelper.GetFreePinWithMediaType(dsWMEnc.Filter, PinDirection.Input, MediaType.Audio);
+                        encoderInPin = DSHelper.GetFreePinWithMediaType(dsWMEnc.Filter, PinDirection.Input, MediaType.Audio);
 
-                        // Despite its name, teeInPin holds the tee's output pin and teeOutPin
-                        // holds the encoder's input pin, so Connect runs from source to sink.
-                        infTee.GetOutPin(2, out teeInPin);
-                        int status = dsFilterGraph.Connect(teeInPin, teeOutPin);
+                        // Connect runs from the tee's output pin to the encoder's input pin, from
+                        // source to sink.
+                        infTee.GetOutPin(2, out teeOutPin);
+                        int status = dsFilterGraph.Connect(teeOutPin, encoderInPin);
 
                         if (status != 0)
                         {
@@ -64,10 +64,10 @@ namespace VisioForge.VideoCapture
 
                         // Both pins are released whether or not the link worked, so no COM
                         // reference leaks on the error path.
-                        DSHelper.ReleaseCOM(teeInPin);
-                        teeInPin = null;
                         DSHelper.ReleaseCOM(teeOutPin);
                         teeOutPin = null;
+                        DSHelper.ReleaseCOM(encoderInPin);
+                        encoderInPin = null;
                     }
                 }
                 else
@@ -132,58 +132,58 @@ namespace VisioForge.VideoCapture
             {
             }
 
-            var f = new DSWMVEncoder { Name = @"WMVEncoder" };
+            var encoder = new DSWMVEncoder { Name = @"WMVEncoder" };
 
-            f.FileName = Output_Filename;
+            encoder.FileName = Output_Filename;
 
-            f.WMV_Custom_Audio_Codec = WMV_Custom_Audio_Codec;
-            f.WMV_Custom_Audio_Format = WMV_Custom_Audio_Format;
-            f.WMV_Custom_Audio_Mode = WMV_Custom_Audio_Mode;
-            f.WMV_Custom_Audio_PeakBitrate = WMV_Custom_Audio_PeakBitrate;
-            f.WMV_Custom_Audio_PeakBufferSize = WMV_Custom_Audio_PeakBufferSize;
-            f.WMV_Custom_Audio_LanguageID = WMV_Custom_Audio_LanguageID;
-            f.WMV_Custom_Audio_StreamPresent = WMV_Custom_Audio_StreamPresent;
-            f.WMV_Custom_Profile_Description = WMV_Custom_Profile_Description;
-            f.WMV_Custom_Profile_Language = WMV_Custom_Profile_Language;
-            f.WMV_Custom_Profile_Name = WMV_Custom_Profile_Name;
-            f.WMV_Custom_Video_Buffer_Size = WMV_Custom_Video_Buffer_Size;
-            f.WMV_Custom_Video_Buffer_UseDefault = WMV_Custom_Video_Buffer_UseDefault;
-            f.WMV_Custom_Video_Codec = WMV_Custom_Video_Codec;
-            f.WMV_Custom_Video_Bitrate = WMV_Custom_Video_Bitrate;
-            f.WMV_Custom_Video_FrameRate = WMV_Custom_Video_FrameRate;
-            f.WMV_Custom_Video_Height = WMV_Custom_Video_Height;
-            f.WMV_Custom_Video_KeyFrameInterval = WMV_Custom_Video_KeyFrameInterval;
-            f.WMV_Custom_Video_Mode = WMV_Custom_Video_Mode;
-            f.WMV_Custom_Video_PeakBitRate = WMV_Custom_Video_PeakBitRate;
-            f.WMV_Custom_Video_PeakBufferSizeSeconds = WMV_Custom_Video_PeakBufferSizeSeconds;
-            f.WMV_Custom_Video_Quality = WMV_Custom_Video_Quality;
-            f.WMV_Custom_Video_StreamPresent = WMV_Custom_Video_StreamPresent;
-            f.WMV_Custom_Video_SizeSameAsInput = WMV_Custom_Video_SizeSameAsInput;
-            f.WMV_Custom_Video_Smoothness = WMV_Custom_Video_Smoothness;
-            f.WMV_Custom_Video_TVSystem = WMV_Custom_Video_TVSystem;
-            f.WMV_Custom_Video_Width = WMV_Custom_Video_Width;
-            f.WMV_External_Profile_File_Name = WMV_External_Profile_File_Name;
-            f.WMV_Internal_Profile_Name = WMV_Internal_Profile_Name;
-            f.WMV_Mode = WMV_Mode;
-            f.WMV_V8_Profile_Name = WMV_V8_Profile_Name;
+            encoder.WMV_Custom_Audio_Codec = WMV_Custom_Audio_Codec;
+            encoder.WMV_Custom_Audio_Format = WMV_Custom_Audio_Format;
+            encoder.WMV_Custom_Audio_Mode = WMV_Custom_Audio_Mode;
+            encoder.WMV_Custom_Audio_PeakBitrate = WMV_Custom_Audio_PeakBitrate;
+            encoder.WMV_Custom_Audio_PeakBufferSize = WMV_Custom_Audio_PeakBufferSize;
+            encoder.WMV_Custom_Audio_LanguageID = WMV_Custom_Audio_LanguageID;
+            encoder.WMV_Custom_Audio_StreamPresent = WMV_Custom_Audio_StreamPresent;
+            encoder.WMV_Custom_Profile_Description = WMV_Custom_Profile_Description;
+            encoder.WMV_Custom_Profile_Language = WMV_Custom_Profile_Language;
+            encoder.WMV_Custom_Profile_Name = WMV_Custom_Profile_Name;
+            encoder.WMV_Custom_Video_Buffer_Size = WMV_Custom_Video_Buffer_Size;
+            encoder.WMV_Custom_Video_Buffer_UseDefault = WMV_Custom_Video_Buffer_UseDefault;
+            encoder.WMV_Custom_Video_Codec = WMV_Custom_Video_Codec;
+            encoder.WMV_Custom_Video_Bitrate = WMV_Custom_Video_Bitrate;
+            encoder.WMV_Custom_Video_FrameRate = WMV_Custom_Video_FrameRate;
+            encoder.WMV_Custom_Video_Height = WMV_Custom_Video_Height;
+            encoder.WMV_Custom_Video_KeyFrameInterval = WMV_Custom_Video_KeyFrameInterval;
+            encoder.WMV_Custom_Video_Mode = WMV_Custom_Video_Mode;
+            encoder.WMV_Custom_Video_PeakBitRate = WMV_Custom_Video_PeakBitRate;
+            encoder.WMV_Custom_Video_PeakBufferSizeSeconds = WMV_Custom_Video_PeakBufferSizeSeconds;
+            encoder.WMV_Custom_Video_Quality = WMV_Custom_Video_Quality;
+            encoder.WMV_Custom_Video_StreamPresent = WMV_Custom_Video_StreamPresent;
+            encoder.WMV_Custom_Video_SizeSameAsInput = WMV_Custom_Video_SizeSameAsInput;
+            encoder.WMV_Custom_Video_Smoothness = WMV_Custom_Video_Smoothness;
+            encoder.WMV_Custom_Video_TVSystem = WMV_Custom_Video_TVSystem;
+            encoder.WMV_Custom_Video_Width = WMV_Custom_Video_Width;
+            encoder.WMV_External_Profile_File_Name = WMV_External_Profile_File_Name;
+            encoder.WMV_Internal_Profile_Name = WMV_Internal_Profile_Name;
+            encoder.WMV_Mode = WMV_Mode;
+            encoder.WMV_V8_Profile_Name = WMV_V8_Profile_Name;
 
-            f.WMVCustomProfile = FWMVProfile;
-            f.WMVInternalProfilesData = FWMVInternalProfilesData;
-            f.WMVInternalProfilesNames = FWMVInternalProfiles;
-            f.WMV8Profiles = FWMV8Profiles;
+            encoder.WMVCustomProfile = FWMVProfile;
+            encoder.WMVInternalProfilesData = FWMVInternalProfilesData;
+            encoder.WMVInternalProfilesNames = FWMVInternalProfiles;
+            encoder.WMV8Profiles = FWMV8Profiles;
 
 
             // Audio counts as present only when a main audio pin exists and audio recording is on.
             // With a pin but no recording, the profile leaves audio out.
-            f.AudioPresent = (dsAudioOutputPin != null) && Audio_RecordAudio;
-            f.VideoPresent = dsVideoOutputPin != null;
+            encoder.AudioPresent = (dsAudioOutputPin != null) && Audio_RecordAudio;
+            encoder.VideoPresent = dsVideoOutputPin != null;
 
-            f.InputVideoWidth = VideoInWidth;
-            f.InputVideoHeight = VideoInHeight;
+            encoder.InputVideoWidth = VideoInWidth;
+            encoder.InputVideoHeight = VideoInHeight;
 
             // The field is set before init, so even if init fails dsWMEnc points at the new
             // encoder, not the one disposed above.
-            dsWMEnc = f;
+            dsWMEnc = encoder;
 
             // If init fails, parameters are never applied and video is never linked; the video pin
             // stays held.
