@@ -31,8 +31,8 @@ namespace VisioForge.VideoCapture
                 // release COM
                 try
                 {
-                    // This releases an audio input mixer left over from a previous session before
-                    // a new graph is built. Failures are ignored.
+                    // This releases an audio input mixer left over from a previous run before a
+                    // new graph is built. Failures are ignored.
                     DSHelper.ReleaseCOM(dsAudioInMixer);
                 }
                 catch
@@ -100,10 +100,10 @@ namespace VisioForge.VideoCapture
                 else
                 {
                     // Graph events are posted to the event worker's window handle under message id
-                    // 32897, so that worker has to own a live window before the graph runs. If
-                    // IMediaEventEx cannot be queried, the session carries on without event
-                    // notifications and only logs an error.
-                    FEventWorker.MediaEventEx.SetNotifyWindow(FEventWorker.Handle, 32897, IntPtr.Zero);
+                    // WM_GRAPHNOTIFY, so that worker has to own a live window before the graph
+                    // runs. If IMediaEventEx cannot be queried, the capture carries on without
+                    // event notifications and only logs an error.
+                    FEventWorker.MediaEventEx.SetNotifyWindow(FEventWorker.Handle, VFEventWorker.WM_GRAPHNOTIFY, IntPtr.Zero);
                 }
 
                 FEventWorker.OnDSEventCode += FEventWorker_OnDSEventCode;
@@ -873,13 +873,13 @@ namespace VisioForge.VideoCapture
                 {
                     Logger.Debug(Resources.Resources.Run);
 
-                    string filename3 = Debug_Dir + '\\' + Resources.Resources.DebugGrf_Filename.Replace("#", "capturemode");
+                    string debugFilename = Debug_Dir + '\\' + Resources.Resources.DebugGrf_Filename.Replace("#", "capturemode");
 
-                    FilterGraphTools.SaveGraphFile(dsFilterGraph, filename3);
+                    FilterGraphTools.SaveGraphFile(dsFilterGraph, debugFilename);
 
-                    filename3 = Debug_Dir + '\\' + Resources.Resources.DebugTXT_Filename.Replace("#", "capturemode");
+                    debugFilename = Debug_Dir + '\\' + Resources.Resources.DebugTXT_Filename.Replace("#", "capturemode");
 
-                    FilterGraphTools.SaveGraphAsText(dsFilterGraph, filename3);
+                    FilterGraphTools.SaveGraphAsText(dsFilterGraph, debugFilename);
                 }
 
                 Logger.Debug(Resources.Resources.Run);
