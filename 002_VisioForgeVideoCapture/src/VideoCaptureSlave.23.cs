@@ -84,7 +84,7 @@ namespace VisioForge.VideoCapture
             if (this.dsFFMPEG.Init(this.dsSharedCaptureGraph))
             {
                 this.dsFFMPEG.InitIntf();
-                ((DSBaseFilter) this.dsFFMPEG).ConnectInX(this.dsSharedCaptureGraph, 1, this.dsVideoOutputPin);
+                this.dsFFMPEG.ConnectInX(this.dsSharedCaptureGraph, 1, this.dsVideoOutputPin);
                 // Only the reference is released here, not the new connection. The audio path, by
                 // contrast, disconnects its pin as well.
                 DSHelper.ReleaseCOM(this.dsVideoOutputPin);
@@ -96,7 +96,6 @@ namespace VisioForge.VideoCapture
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void AddSBESource()
         {
-            string filename = null;
             if (this.dsSBESource != null)
             {
                 this.dsSBESource.Stop();
@@ -105,15 +104,14 @@ namespace VisioForge.VideoCapture
             this.dsSBESource = new DSSBESource {
                 VideoRenderer = this.Video_Renderer
             };
-            filename = null;
             // The playback graph file sits next to the output, with the same base name and a .grf
             // extension. For example, C:\rec\a.mpg gives C:\rec\a.grf.
-            filename = Path.Combine(Path.GetDirectoryName(this.Output_Filename), string.Format("{0}.grf", Path.GetFileNameWithoutExtension(this.Output_Filename)));
+            string filename = Path.Combine(Path.GetDirectoryName(this.Output_Filename), string.Format("{0}.grf", Path.GetFileNameWithoutExtension(this.Output_Filename)));
             // The source shares the encoder's RegKeyName, so dsSBEEncoder must already be built
             // before this runs. A nonzero result means failure: it is logged and playback does not
             // start.
-            int num = this.dsSBESource.Init(filename, null, this.dsSBEEncoder.RegKeyName, this.SBE_Player_Screen_Handle, this.SBE_Player_Screen_Width, this.SBE_Player_Screen_Height);
-            if (num == 0)
+            int hr = this.dsSBESource.Init(filename, null, this.dsSBEEncoder.RegKeyName, this.SBE_Player_Screen_Handle, this.SBE_Player_Screen_Width, this.SBE_Player_Screen_Height);
+            if (hr == 0)
             {
                 this.dsSBESource.Play(true);
             }
@@ -141,14 +139,14 @@ namespace VisioForge.VideoCapture
             if (this.dsSBEEncoder != null)
             {
                 this.dsSBEEncoder.Stop();
-                ((DSSimpleBaseFilter) this.dsSBEEncoder).Dispose();
+                this.dsSBEEncoder.Dispose();
                 this.dsSBEEncoder = null;
             }
             this.dsSBEEncoder = new DSSBEEncoder {
                 FileName = this.Output_Filename,
                 AudioEnabled = this.Audio_RecordAudio,
                 AudioSBEEnabled = false,
-                VideoSBEFormat = default(VFSBEOutputFormat)
+                VideoSBEFormat = VFSBEOutputFormat.MPEG2
             };
             this.Video_Codec = DSProperties.ID("SBE MPEG-2");
             this.dsSBEEncoder.VideoCodec = this.Video_Codec;
@@ -203,7 +201,7 @@ namespace VisioForge.VideoCapture
                 if (this.dsMSMPEG != null)
                 {
                     ClearMsMpegEncoder(this.dsMSMPEG);
-                    ((DSSimpleBaseFilter) this.dsMSMPEG).Dispose();
+                    this.dsMSMPEG.Dispose();
                     this.dsMSMPEG = null;
                 }
             }
