@@ -90,7 +90,7 @@ namespace VisioForge.VideoCapture
                 // Pins and mixer interfaces are plain COM pointers with no wrapper. Releasing them
                 // here drops this class's references before the filters that own them are
                 // disposed.
-                VisioForge.MediaFramework.DS.DSHelper.ReleaseCOM((object)dsAudioOutputPin);
+                VisioForge.MediaFramework.DS.DSHelper.ReleaseCOM(dsAudioOutputPin);
                 dsAudioOutputPin = null;
             }
             catch { }
@@ -99,7 +99,7 @@ namespace VisioForge.VideoCapture
 
             try
             {
-                VisioForge.MediaFramework.DS.DSHelper.ReleaseCOM((object)dsVideoOutputPin);
+                VisioForge.MediaFramework.DS.DSHelper.ReleaseCOM(dsVideoOutputPin);
                 dsVideoOutputPin = null;
             }
             catch { }
@@ -108,7 +108,7 @@ namespace VisioForge.VideoCapture
 
             try
             {
-                VisioForge.MediaFramework.DS.DSHelper.ReleaseCOM((object)dsAudioInMixer);
+                VisioForge.MediaFramework.DS.DSHelper.ReleaseCOM(dsAudioInMixer);
                 dsAudioInMixer = null;
             }
             catch { }
@@ -146,7 +146,7 @@ namespace VisioForge.VideoCapture
 
             try
             {
-                VisioForge.MediaFramework.DS.DSHelper.ReleaseCOM((object)dsMediaEvent);
+                VisioForge.MediaFramework.DS.DSHelper.ReleaseCOM(dsMediaEvent);
                 dsMediaEvent = null;
             }
             catch { }
@@ -191,7 +191,7 @@ namespace VisioForge.VideoCapture
 
             try
             {
-                VisioForge.MediaFramework.DS.DSHelper.ReleaseCOM((object)dsGMFBridge);
+                VisioForge.MediaFramework.DS.DSHelper.ReleaseCOM(dsGMFBridge);
                 dsGMFBridge = null;
             }
             catch { }
@@ -714,7 +714,7 @@ namespace VisioForge.VideoCapture
             {
                 // The renderer input and output pins are released before the capture sources and
                 // the main screen they connect.
-                VisioForge.MediaFramework.DS.DSHelper.ReleaseCOM((object)dsVideoRendererIn);
+                VisioForge.MediaFramework.DS.DSHelper.ReleaseCOM(dsVideoRendererIn);
                 dsVideoRendererIn = null;
             }
             catch { }
@@ -723,7 +723,7 @@ namespace VisioForge.VideoCapture
 
             try
             {
-                VisioForge.MediaFramework.DS.DSHelper.ReleaseCOM((object)dsVideoOutputRenPin);
+                VisioForge.MediaFramework.DS.DSHelper.ReleaseCOM(dsVideoOutputRenPin);
                 dsVideoOutputRenPin = null;
             }
             catch { }
