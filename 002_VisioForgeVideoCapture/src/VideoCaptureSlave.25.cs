@@ -74,7 +74,7 @@ namespace VisioForge.VideoCapture
 
             for (byte i = 0; i < this.FScreens.Count; i++)
             {
-                DSScreen screen = this.FScreens[(int)i];
+                DSScreen screen = this.FScreens[i];
                 // Each screen copies the main renderer's deinterlace, input size and renderer
                 // settings before its renderer is created, so the renderer is built with them.
                 screen.DeinterlaceMode = this.Video_Renderer_Deinterlace_Mode;
@@ -167,7 +167,7 @@ namespace VisioForge.VideoCapture
             Guid[] guidIn = new Guid[20];
             Guid[] guidOut = new Guid[6];
             IntPtr pointer = IntPtr.Zero;
-            ComTypes.IMoniker[] typArray = new ComTypes.IMoniker[1];
+            ComTypes.IMoniker[] monikers = new ComTypes.IMoniker[1];
 
             // The result list is emptied first. A kind with no matching filters therefore leaves
             // it empty instead of keeping stale names.
@@ -320,23 +320,23 @@ namespace VisioForge.VideoCapture
             {
                 // Next returns 0 only while it fetched a moniker, so the loop ends when the
                 // enumeration is exhausted.
-                while (enumMoniker.Next(1, typArray, pointer) == 0)
+                while (enumMoniker.Next(1, monikers, pointer) == 0)
                 {
-                    if (typArray[0] != null)
+                    if (monikers[0] != null)
                     {
                         Guid g = typeof(IPropertyBag).GUID;
 
-                        object displayFilterTemp;
+                        object bagObject;
 
                         // The moniker is bound to its property bag rather than to the filter,
                         // which reads the friendly name without creating the filter.
-                        typArray[0].BindToStorage(null, null, ref g, out displayFilterTemp);
+                        monikers[0].BindToStorage(null, null, ref g, out bagObject);
 
-                        var tpbag = displayFilterTemp as IPropertyBag;
-                        if (tpbag != null)
+                        var propertyBag = bagObject as IPropertyBag;
+                        if (propertyBag != null)
                         {
                             object val;
-                            tpbag.Read("FriendlyName", out val, null);
+                            propertyBag.Read("FriendlyName", out val, null);
                             string curName = val?.ToString();
                             // Only names that appear in the caller's list are kept, in enumeration
                             // order. Names the caller did not pass are dropped even if they match,
@@ -346,12 +346,12 @@ namespace VisioForge.VideoCapture
                                 filterNames.Add(curName);
                             }
 
-                            DSHelper.ReleaseCOM(tpbag);
+                            DSHelper.ReleaseCOM(propertyBag);
                         }
 
                         // Each fetched moniker is released before the next call to Next reuses the
                         // one-element array.
-                        DSHelper.ReleaseCOM(typArray);
+                        DSHelper.ReleaseCOM(monikers);
                     }
                 }
 
@@ -437,9 +437,9 @@ namespace VisioForge.VideoCapture
 
             if (!String.IsNullOrEmpty(device))
             {
-                VFCrossBarInputPin vfInId;
+                VFCrossBarInputPin vfInput;
                 VFCrossBarOutputPin vfOut;
-                int physicalType;
+                int routedInputIndex;
                 string inName;
 
                 int numOut, numIn;
@@ -460,16 +460,16 @@ namespace VisioForge.VideoCapture
                 dsMediaControl = this.dsFilterGraph as IMediaControl;
                 dsMediaEvent = this.dsFilterGraph as IMediaEvent;
 
-                IAMCrossbar dsQualityControl;
+                IAMCrossbar crossbarControl;
                 // The crossbar found for the device is returned through the out parameter. Null
                 // means the device has none, and result stays false.
-                vidCap.Init(tempFilterGraph, tempCaptureGraphBuilder, out dsQualityControl);
+                vidCap.Init(tempFilterGraph, tempCaptureGraphBuilder, out crossbarControl);
 
-                if (dsQualityControl != null)
+                if (crossbarControl != null)
                 {
                     result = true;
 
-                    dsQualityControl.get_PinCounts(out numOut, out numIn);
+                    crossbarControl.get_PinCounts(out numOut, out numIn);
 
                     inputNames.Clear();
 
@@ -477,11 +477,11 @@ namespace VisioForge.VideoCapture
                     // numeric suffix, so a second "Video Composite" becomes "Video Composite 2".
                     for (int i = 0; i < numIn; i++)
                     {
-                        vfInId = new VFCrossBarInputPin { PinIndex = i };
+                        vfInput = new VFCrossBarInputPin { PinIndex = i };
                         
-                        dsQualityControl.get_CrossbarPinInfo(true, i, out relatedIndex, out type);
+                        crossbarControl.get_CrossbarPinInfo(true, i, out relatedIndex, out type);
                         
-                        vfInId.RelatedPinIndex = relatedIndex;
+                        vfInput.RelatedPinIndex = relatedIndex;
 
                         inName = DSHelper.Crossbar_GetPhysicalPinName(type);
 
@@ -504,24 +504,24 @@ namespace VisioForge.VideoCapture
                             }
                         }
 
-                        vfInId.Name = inName;
+                        vfInput.Name = inName;
 
-                        crossbarInputs.Add(vfInId);
+                        crossbarInputs.Add(vfInput);
                     }
 
                     for (int o = 0; o < numOut; o++)
                     {
                         vfOut = new VFCrossBarOutputPin { PinIndex = o };
 
-                        dsQualityControl.get_CrossbarPinInfo(false, o, out relatedIndex, out type);
+                        crossbarControl.get_CrossbarPinInfo(false, o, out relatedIndex, out type);
 
                         vfOut.Name = DSHelper.Crossbar_GetPhysicalPinName(type);
                         vfOut.RelatedPinIndex = relatedIndex;
                         
                         // RoutedTo holds the index of the input pin currently routed to this
                         // output.
-                        dsQualityControl.get_IsRoutedTo(o, out physicalType);
-                        vfOut.RoutedTo = physicalType;
+                        crossbarControl.get_IsRoutedTo(o, out routedInputIndex);
+                        vfOut.RoutedTo = routedInputIndex;
 
                         crossbarOutputs.Add(vfOut.Name);
 
@@ -534,7 +534,7 @@ namespace VisioForge.VideoCapture
                         {
                             VFCrossBarInputPin vfIn = new VFCrossBarInputPin { PinIndex = i };
 
-                            dsQualityControl.get_CrossbarPinInfo(true, i, out relatedIndex, out type);
+                            crossbarControl.get_CrossbarPinInfo(true, i, out relatedIndex, out type);
                             vfIn.RelatedPinIndex = relatedIndex;
 
                             inName = DSHelper.Crossbar_GetPhysicalPinName(type);
@@ -561,9 +561,7 @@ namespace VisioForge.VideoCapture
                             // CanRoute returns 0 when the route is possible. Only those inputs are
                             // attached to the output, so InputPins lists the routes the caller can
                             // choose.
-                            int connection = dsQualityControl.CanRoute(o, i);
-
-                            if (connection == 0)
+                            if (crossbarControl.CanRoute(o, i) == 0)
                             {
                                 vfIn.CanRoute = true;
                                 vfIn.RealPinIndex = i;
@@ -579,7 +577,7 @@ namespace VisioForge.VideoCapture
                 // because only then were they used.
                 vidCap.Clear();
 
-                DSHelper.ReleaseCOM(dsQualityControl);
+                DSHelper.ReleaseCOM(crossbarControl);
             }
 
             // The temporary graph objects are created on every call, so they are released on
