@@ -24,109 +24,109 @@ namespace VisioForge.VideoCapture
                 string xml = SharedResources.DeviceProfiles();
                 XmlDocument document = new XmlDocument();
                 document.LoadXml(xml);
-                XmlNode node = document.SelectSingleNode(SettingsResolver.FeatureFlags.GetString(14552));
-                if (node == null)
+                XmlNode profilesNode = document.SelectSingleNode(SettingsResolver.FeatureFlags.GetString(14552));
+                if (profilesNode == null)
                 {
                     return;
                 }
 
-                for (int index = 0; index < node.ChildNodes.Count; index++)
+                for (int profileIndex = 0; profileIndex < profilesNode.ChildNodes.Count; profileIndex++)
                 {
                     DSDeviceProfile item = new DSDeviceProfile();
-                    XmlNode node2 = node.ChildNodes[index];
-                    if (node2 == null || node2.Attributes == null)
+                    XmlNode profileNode = profilesNode.ChildNodes[profileIndex];
+                    if (profileNode == null || profileNode.Attributes == null)
                     {
                         continue;
                     }
 
-                    item.OfficialName = node2.Attributes[SettingsResolver.FeatureFlags.GetString(14568)].Value;
-                    item.Device = node2.Attributes[SettingsResolver.FeatureFlags.GetString(14598)].Value;
-                    SetDeviceProfileId(item, node2.Attributes[SettingsResolver.FeatureFlags.GetString(14610)].Value);
-                    SetDeviceProfileTv(item, DSDeviceProfile.StringToBool(node2.Attributes[SettingsResolver.FeatureFlags.GetString(14618)].Value));
-                    SetDeviceProfileRadio(item, DSDeviceProfile.StringToBool(node2.Attributes[SettingsResolver.FeatureFlags.GetString(14626)].Value));
-                    SetDeviceProfileBda(item, DSDeviceProfile.StringToBool(node2.Attributes[SettingsResolver.FeatureFlags.GetString(14640)].Value));
-                    SetDeviceProfileMpeg2(item, DSDeviceProfile.StringToBool(node2.Attributes[SettingsResolver.FeatureFlags.GetString(14650)].Value));
-                    item.MCE = DSDeviceProfile.StringToBool(node2.Attributes[SettingsResolver.FeatureFlags.GetString(14666)].Value);
+                    item.OfficialName = profileNode.Attributes[SettingsResolver.FeatureFlags.GetString(14568)].Value;
+                    item.Device = profileNode.Attributes[SettingsResolver.FeatureFlags.GetString(14598)].Value;
+                    SetDeviceProfileId(item, profileNode.Attributes[SettingsResolver.FeatureFlags.GetString(14610)].Value);
+                    SetDeviceProfileTv(item, DSDeviceProfile.StringToBool(profileNode.Attributes[SettingsResolver.FeatureFlags.GetString(14618)].Value));
+                    SetDeviceProfileRadio(item, DSDeviceProfile.StringToBool(profileNode.Attributes[SettingsResolver.FeatureFlags.GetString(14626)].Value));
+                    SetDeviceProfileBda(item, DSDeviceProfile.StringToBool(profileNode.Attributes[SettingsResolver.FeatureFlags.GetString(14640)].Value));
+                    SetDeviceProfileMpeg2(item, DSDeviceProfile.StringToBool(profileNode.Attributes[SettingsResolver.FeatureFlags.GetString(14650)].Value));
+                    item.MCE = DSDeviceProfile.StringToBool(profileNode.Attributes[SettingsResolver.FeatureFlags.GetString(14666)].Value);
 
-                    XmlNode node3 = node2.SelectSingleNode(SettingsResolver.FeatureFlags.GetString(14676));
-                    if (node3 != null)
+                    XmlNode filtersNode = profileNode.SelectSingleNode(SettingsResolver.FeatureFlags.GetString(14676));
+                    if (filtersNode != null)
                     {
-                        XmlNode node4 = node3.SelectSingleNode(SettingsResolver.FeatureFlags.GetString(14694));
-                        if (node4 != null && node4.Attributes != null)
+                        XmlNode filterNode = filtersNode.SelectSingleNode(SettingsResolver.FeatureFlags.GetString(14694));
+                        if (filterNode != null && filterNode.Attributes != null)
                         {
-                            SetDeviceProfileTvTuner(item, node4.Attributes[SettingsResolver.FeatureFlags.GetString(14712)].Value);
+                            SetDeviceProfileTvTuner(item, filterNode.Attributes[SettingsResolver.FeatureFlags.GetString(14712)].Value);
                         }
 
-                        node4 = node3.SelectSingleNode(SettingsResolver.FeatureFlags.GetString(14724));
-                        if (node4 != null && node4.Attributes != null)
+                        filterNode = filtersNode.SelectSingleNode(SettingsResolver.FeatureFlags.GetString(14724));
+                        if (filterNode != null && filterNode.Attributes != null)
                         {
-                            SetDeviceProfileTvAudio(item, node4.Attributes[SettingsResolver.FeatureFlags.GetString(14742)].Value);
+                            SetDeviceProfileTvAudio(item, filterNode.Attributes[SettingsResolver.FeatureFlags.GetString(14742)].Value);
                         }
 
-                        node4 = node3.SelectSingleNode(SettingsResolver.FeatureFlags.GetString(14754));
-                        if (node4 != null && node4.Attributes != null)
+                        filterNode = filtersNode.SelectSingleNode(SettingsResolver.FeatureFlags.GetString(14754));
+                        if (filterNode != null && filterNode.Attributes != null)
                         {
-                            item.Crossbar = node4.Attributes[SettingsResolver.FeatureFlags.GetString(14774)].Value;
+                            item.Crossbar = filterNode.Attributes[SettingsResolver.FeatureFlags.GetString(14774)].Value;
                         }
 
-                        node4 = node3.SelectSingleNode(SettingsResolver.FeatureFlags.GetString(14786));
-                        if (node4 != null && node4.Attributes != null)
+                        filterNode = filtersNode.SelectSingleNode(SettingsResolver.FeatureFlags.GetString(14786));
+                        if (filterNode != null && filterNode.Attributes != null)
                         {
-                            SetDeviceProfileMux(item, node4.Attributes[SettingsResolver.FeatureFlags.GetString(14796)].Value);
+                            SetDeviceProfileMux(item, filterNode.Attributes[SettingsResolver.FeatureFlags.GetString(14796)].Value);
                         }
 
-                        node4 = node3.SelectSingleNode(SettingsResolver.FeatureFlags.GetString(14808));
-                        if (node4 != null && node4.Attributes != null)
+                        filterNode = filtersNode.SelectSingleNode(SettingsResolver.FeatureFlags.GetString(14808));
+                        if (filterNode != null && filterNode.Attributes != null)
                         {
-                            SetDeviceProfileVideoEncoder(item, node4.Attributes[SettingsResolver.FeatureFlags.GetString(14832)].Value);
+                            SetDeviceProfileVideoEncoder(item, filterNode.Attributes[SettingsResolver.FeatureFlags.GetString(14832)].Value);
                         }
 
-                        node4 = node3.SelectSingleNode(SettingsResolver.FeatureFlags.GetString(14844));
-                        if (node4 != null && node4.Attributes != null)
+                        filterNode = filtersNode.SelectSingleNode(SettingsResolver.FeatureFlags.GetString(14844));
+                        if (filterNode != null && filterNode.Attributes != null)
                         {
-                            item.AudioEncoder = node4.Attributes[SettingsResolver.FeatureFlags.GetString(14868)].Value;
+                            item.AudioEncoder = filterNode.Attributes[SettingsResolver.FeatureFlags.GetString(14868)].Value;
                         }
                     }
 
-                    XmlNode node5 = node2.SelectSingleNode(SettingsResolver.FeatureFlags.GetString(14880));
-                    if (node5 != null)
+                    XmlNode connectionsNode = profileNode.SelectSingleNode(SettingsResolver.FeatureFlags.GetString(14880));
+                    if (connectionsNode != null)
                     {
-                        for (int num = 0; num < node5.ChildNodes.Count; num++)
+                        for (int connectionIndex = 0; connectionIndex < connectionsNode.ChildNodes.Count; connectionIndex++)
                         {
-                            XmlNode node6 = node5.ChildNodes[num];
-                            if (node6.Attributes == null)
+                            XmlNode connectionNode = connectionsNode.ChildNodes[connectionIndex];
+                            if (connectionNode.Attributes == null)
                             {
                                 continue;
                             }
 
                             DSConnection connection = new DSConnection
                             {
-                                SrcFilter = node6.Attributes[SettingsResolver.FeatureFlags.GetString(14914)].Value,
-                                SrcPin = node6.Attributes[SettingsResolver.FeatureFlags.GetString(14938)].Value,
-                                DestFilter = node6.Attributes[SettingsResolver.FeatureFlags.GetString(14956)].Value,
-                                DestPin = node6.Attributes[SettingsResolver.FeatureFlags.GetString(14982)].Value
+                                SrcFilter = connectionNode.Attributes[SettingsResolver.FeatureFlags.GetString(14914)].Value,
+                                SrcPin = connectionNode.Attributes[SettingsResolver.FeatureFlags.GetString(14938)].Value,
+                                DestFilter = connectionNode.Attributes[SettingsResolver.FeatureFlags.GetString(14956)].Value,
+                                DestPin = connectionNode.Attributes[SettingsResolver.FeatureFlags.GetString(14982)].Value
                             };
                             item.ConnectionsEnc.Add(connection);
                         }
                     }
 
-                    node5 = node2.SelectSingleNode(SettingsResolver.FeatureFlags.GetString(15002));
-                    if (node5 != null)
+                    connectionsNode = profileNode.SelectSingleNode(SettingsResolver.FeatureFlags.GetString(15002));
+                    if (connectionsNode != null)
                     {
-                        for (int num2 = 0; num2 < node5.ChildNodes.Count; num2++)
+                        for (int connectionIndex = 0; connectionIndex < connectionsNode.ChildNodes.Count; connectionIndex++)
                         {
-                            XmlNode node6 = node5.ChildNodes[num2];
-                            if (node6.Attributes == null)
+                            XmlNode connectionNode = connectionsNode.ChildNodes[connectionIndex];
+                            if (connectionNode.Attributes == null)
                             {
                                 continue;
                             }
 
                             DSConnection connection = new DSConnection
                             {
-                                SrcFilter = node6.Attributes[SettingsResolver.FeatureFlags.GetString(15036)].Value,
-                                SrcPin = node6.Attributes[SettingsResolver.FeatureFlags.GetString(15060)].Value,
-                                DestFilter = node6.Attributes[SettingsResolver.FeatureFlags.GetString(15078)].Value,
-                                DestPin = node6.Attributes[SettingsResolver.FeatureFlags.GetString(15104)].Value
+                                SrcFilter = connectionNode.Attributes[SettingsResolver.FeatureFlags.GetString(15036)].Value,
+                                SrcPin = connectionNode.Attributes[SettingsResolver.FeatureFlags.GetString(15060)].Value,
+                                DestFilter = connectionNode.Attributes[SettingsResolver.FeatureFlags.GetString(15078)].Value,
+                                DestPin = connectionNode.Attributes[SettingsResolver.FeatureFlags.GetString(15104)].Value
                             };
                             item.ConnectionsSrc.Add(connection);
                         }
