@@ -278,9 +278,9 @@ namespace VisioForge.VideoCapture
             relatedOutputPin = string.Empty;
 
             // Both out values stay empty when the output pin is unknown or any lookup fails.
-            int j = FCrossbarOutputs.IndexOf(outputPin);
+            int outputIndex = FCrossbarOutputs.IndexOf(outputPin);
 
-            if (j == -1)
+            if (outputIndex == -1)
             {
                 return;
             }
@@ -289,11 +289,11 @@ namespace VisioForge.VideoCapture
             {
                 // The related output comes from the crossbar entry at the same index as the output
                 // name, so FCrossbar and FCrossbarOutputs must stay in the same order.
-                int i = FCrossbar[j].RelatedPinIndex;
+                int relatedOutputIndex = FCrossbar[outputIndex].RelatedPinIndex;
 
-                relatedOutputPin = FCrossbarOutputs[i];
+                relatedOutputPin = FCrossbarOutputs[relatedOutputIndex];
 
-                int j2 = -1;
+                int relatedInputIndex = -1;
                 int k = 0;
 
                 // Only the first input with a matching name is used.
@@ -301,7 +301,7 @@ namespace VisioForge.VideoCapture
                 {
                     if (FCrossbarInputs[k].Name == inputPin)
                     {
-                        j2 = GetCrossBarRelatedPinIndex(FCrossbarInputs[k]);
+                        relatedInputIndex = GetCrossBarRelatedPinIndex(FCrossbarInputs[k]);
                         break;
                     }
 
@@ -309,9 +309,9 @@ namespace VisioForge.VideoCapture
                 }
 
                 // A related index of -1 means no related input, and the out value stays empty.
-                if (j2 != -1)
+                if (relatedInputIndex != -1)
                 {
-                    relatedInputPin = FCrossbarInputs[j2].Name;
+                    relatedInputPin = FCrossbarInputs[relatedInputIndex].Name;
                 }
             }
             catch
@@ -518,7 +518,6 @@ namespace VisioForge.VideoCapture
 
             if (AForge_Motion_Detection_Enabled && FAFMotDet == null)
             {
-                VideoCaptureSlave slave = this;
                 VisioForge.MediaFramework.AForge.VisioForge.AFMotionDetector motionDetector
                     = new VisioForge.MediaFramework.AForge.VisioForge.AFMotionDetector();
                 SetMotionDetectorType(motionDetector, AForge_Motion_Detection_DetectorType);
@@ -534,7 +533,7 @@ namespace VisioForge.VideoCapture
                 SetMotionAmountToHighlight(motionDetector, AForge_Motion_Detection_MotionAmountToHighlight);
                 SetProcessorType(motionDetector, AForge_Motion_Detection_ProcessorType);
                 motionDetector.SuppressNoise = AForge_Motion_Detection_SuppressNoise;
-                slave.FAFMotDet = motionDetector;
+                FAFMotDet = motionDetector;
                 // Removing the handler before adding it keeps it from being attached twice to the
                 // same detector.
                 this.FAFMotDet.OnMotionDetection -= afMotionDetectionHandler;
