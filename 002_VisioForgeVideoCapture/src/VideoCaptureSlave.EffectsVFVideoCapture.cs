@@ -24,15 +24,15 @@ namespace VisioForge.VideoCapture
             {
                 for (int i = 0; i < this.FEffectList.Count; i++)
                 {
-                    VFVideoEffect t = this.FEffectList[i];
+                    VFVideoEffect item = this.FEffectList[i];
                     // Entries are matched by smp.ID alone. The first entry with this id is taken,
                     // and any later duplicates are left untouched.
-                    if (t.smp.ID != id)
+                    if (item.smp.ID != id)
                     {
                         continue;
                     }
 
-                    t.smp.Enabled = enabled;
+                    item.smp.Enabled = enabled;
                     // The live filter is pushed only while Status is NoSource, a non-null
                     // dsVideoEffects exists and its interface is available. In every other case
                     // only the stored entry changes.
@@ -41,7 +41,7 @@ namespace VisioForge.VideoCapture
                     {
                         // The whole smp block is handed over as the settings for the matching id,
                         // so every field of it is sent, not just Enabled.
-                        this.dsVideoEffects.EffectsIntf.effect_settings = t.smp;
+                        this.dsVideoEffects.EffectsIntf.effect_settings = item.smp;
                     }
 
                     // Returns after the first match. When no entry has this id, the method does
@@ -75,15 +75,15 @@ namespace VisioForge.VideoCapture
             // the live filter is told only in the NoSource state.
             try
             {
-                // The flag records whether an entry with this id was found. When it stays false, a
+                // found records whether an entry with this id exists. When it stays false, a
                 // new effect is created after the loop.
-                bool flag = false;
+                bool found = false;
                 for (int i = 0; i < this.FEffectList.Count; i++)
                 {
                     VFVideoEffect item = this.FEffectList[i];
                     if (item.smp.ID == id)
                     {
-                        flag = true;
+                        found = true;
                         // Setting ID again on the matched entry changes nothing, because it
                         // already equals id.
                         item.smp.ID = id;
@@ -111,32 +111,32 @@ namespace VisioForge.VideoCapture
                     }
                 }
 
-                if (flag)
+                if (found)
                 {
                     return;
                 }
 
                 // DefaultEffect fills every field first, so fields this effect type does not set
                 // still hold their defaults rather than leftovers.
-                VFVideoEffect effect2 = new VFVideoEffect();
-                DefaultEffect(ref effect2);
-                effect2.smp.ID = id;
-                effect2.smp.StartTime = startTime;
-                effect2.smp.StopTime = stopTime;
-                effect2.smp.Enabled = enabled;
-                effect2.smp.Type = (int)effect;
-                effect2.smp.AmountI = (int)amount;
-                effect2.smp.AmountD = amount;
+                VFVideoEffect newEffect = new VFVideoEffect();
+                DefaultEffect(ref newEffect);
+                newEffect.smp.ID = id;
+                newEffect.smp.StartTime = startTime;
+                newEffect.smp.StopTime = stopTime;
+                newEffect.smp.Enabled = enabled;
+                newEffect.smp.Type = (int)effect;
+                newEffect.smp.AmountI = (int)amount;
+                newEffect.smp.AmountD = amount;
                 // The effect is added to the list before any live push. It is stored even when no
                 // filter is present, and an exception in the push comes after the add.
-                this.FEffectList.Add(effect2);
+                this.FEffectList.Add(newEffect);
                 if ((Status == VFVideoCaptureStatus.NoSource) && (this.dsVideoEffects != null)
                     && this.dsVideoEffects.IntfAvailable)
                 {
                     // A new effect goes to the live filter through the effect property. An
                     // existing one is updated through effect_settings. Which of the two is used
                     // depends only on whether the id was already in the list.
-                    this.dsVideoEffects.EffectsIntf.effect += effect2.smp;
+                    this.dsVideoEffects.EffectsIntf.effect += newEffect.smp;
                 }
             }
             catch (Exception exception)
@@ -165,13 +165,13 @@ namespace VisioForge.VideoCapture
             // type codes and min/max go into MinI/MaxI.
             try
             {
-                bool flag = false;
+                bool found = false;
                 for (int i = 0; i < this.FEffectList.Count; i++)
                 {
                     VFVideoEffect item = this.FEffectList[i];
                     if (item.smp.ID == id)
                     {
-                        flag = true;
+                        found = true;
                         item.smp.ID = id;
                         item.smp.StartTime = startTime;
                         item.smp.StopTime = stopTime;
@@ -205,29 +205,29 @@ namespace VisioForge.VideoCapture
                     }
                 }
 
-                if (flag)
+                if (found)
                 {
                     return;
                 }
 
-                VFVideoEffect effect2 = new VFVideoEffect();
-                DefaultEffect(ref effect2);
-                effect2.smp.ID = id;
-                effect2.smp.StartTime = startTime;
-                effect2.smp.StopTime = stopTime;
-                effect2.smp.Enabled = enabled;
+                VFVideoEffect newEffect = new VFVideoEffect();
+                DefaultEffect(ref newEffect);
+                newEffect.smp.ID = id;
+                newEffect.smp.StartTime = startTime;
+                newEffect.smp.StopTime = stopTime;
+                newEffect.smp.Enabled = enabled;
                 if (secondMode)
                 {
-                    effect2.smp.Type = 8;
+                    newEffect.smp.Type = 8;
                 }
                 else
                 {
-                    effect2.smp.Type = 7;
+                    newEffect.smp.Type = 7;
                 }
 
-                effect2.smp.MinI = min;
-                effect2.smp.MaxI = max;
-                this.FEffectList.Add(effect2);
+                newEffect.smp.MinI = min;
+                newEffect.smp.MaxI = max;
+                this.FEffectList.Add(newEffect);
                 // This condition is the inverse of the push condition used elsewhere: it returns
                 // early unless the state is NoSource and the filter interface is available.
                 if ((Status != VFVideoCaptureStatus.NoSource) || (this.dsVideoEffects == null)
@@ -236,7 +236,7 @@ namespace VisioForge.VideoCapture
                     return;
                 }
 
-                this.dsVideoEffects.EffectsIntf.effect += effect2.smp;
+                this.dsVideoEffects.EffectsIntf.effect += newEffect.smp;
             }
             catch (Exception exception)
             {
@@ -263,13 +263,13 @@ namespace VisioForge.VideoCapture
             // secondMode.
             try
             {
-                bool flag = false;
+                bool found = false;
                 for (int i = 0; i < this.FEffectList.Count; i++)
                 {
                     VFVideoEffect item = this.FEffectList[i];
                     if (item.smp.ID == id)
                     {
-                        flag = true;
+                        found = true;
                         item.smp.ID = id;
                         item.smp.StartTime = startTime;
                         item.smp.StopTime = stopTime;
@@ -298,36 +298,36 @@ namespace VisioForge.VideoCapture
                     }
                 }
 
-                if (flag)
+                if (found)
                 {
                     return;
                 }
 
-                VFVideoEffect effect2 = new VFVideoEffect();
-                DefaultEffect(ref effect2);
-                effect2.smp.ID = id;
-                effect2.smp.StartTime = startTime;
-                effect2.smp.StopTime = stopTime;
-                effect2.smp.Enabled = enabled;
+                VFVideoEffect newEffect = new VFVideoEffect();
+                DefaultEffect(ref newEffect);
+                newEffect.smp.ID = id;
+                newEffect.smp.StartTime = startTime;
+                newEffect.smp.StopTime = stopTime;
+                newEffect.smp.Enabled = enabled;
                 if (secondMode)
                 {
-                    effect2.smp.Type = 12;
+                    newEffect.smp.Type = 12;
                 }
                 else
                 {
-                    effect2.smp.Type = 11;
+                    newEffect.smp.Type = 11;
                 }
 
-                effect2.smp.MinI = min;
-                effect2.smp.MaxI = max;
-                this.FEffectList.Add(effect2);
+                newEffect.smp.MinI = min;
+                newEffect.smp.MaxI = max;
+                this.FEffectList.Add(newEffect);
                 if ((Status != VFVideoCaptureStatus.NoSource) || (this.dsVideoEffects == null)
                     || !this.dsVideoEffects.IntfAvailable)
                 {
                     return;
                 }
 
-                this.dsVideoEffects.EffectsIntf.effect += effect2.smp;
+                this.dsVideoEffects.EffectsIntf.effect += newEffect.smp;
             }
             catch (Exception exception)
             {
@@ -354,13 +354,13 @@ namespace VisioForge.VideoCapture
             // secondMode.
             try
             {
-                bool flag = false;
+                bool found = false;
                 for (int i = 0; i < this.FEffectList.Count; i++)
                 {
                     VFVideoEffect item = this.FEffectList[i];
                     if (item.smp.ID == id)
                     {
-                        flag = true;
+                        found = true;
                         item.smp.ID = id;
                         item.smp.StartTime = startTime;
                         item.smp.StopTime = stopTime;
@@ -387,36 +387,36 @@ namespace VisioForge.VideoCapture
                     }
                 }
 
-                if (flag)
+                if (found)
                 {
                     return;
                 }
 
-                VFVideoEffect effect2 = new VFVideoEffect();
-                DefaultEffect(ref effect2);
-                effect2.smp.ID = id;
-                effect2.smp.StartTime = startTime;
-                effect2.smp.StopTime = stopTime;
-                effect2.smp.Enabled = enabled;
+                VFVideoEffect newEffect = new VFVideoEffect();
+                DefaultEffect(ref newEffect);
+                newEffect.smp.ID = id;
+                newEffect.smp.StartTime = startTime;
+                newEffect.smp.StopTime = stopTime;
+                newEffect.smp.Enabled = enabled;
                 if (secondMode)
                 {
-                    effect2.smp.Type = 10;
+                    newEffect.smp.Type = 10;
                 }
                 else
                 {
-                    effect2.smp.Type = 9;
+                    newEffect.smp.Type = 9;
                 }
 
-                effect2.smp.MinI = min;
-                effect2.smp.MaxI = max;
-                this.FEffectList.Add(effect2);
+                newEffect.smp.MinI = min;
+                newEffect.smp.MaxI = max;
+                this.FEffectList.Add(newEffect);
                 if ((Status != VFVideoCaptureStatus.NoSource) || (this.dsVideoEffects == null)
                     || !this.dsVideoEffects.IntfAvailable)
                 {
                     return;
                 }
 
-                this.dsVideoEffects.EffectsIntf.effect += effect2.smp;
+                this.dsVideoEffects.EffectsIntf.effect += newEffect.smp;
             }
             catch (Exception exception)
             {
@@ -444,13 +444,13 @@ namespace VisioForge.VideoCapture
             // fixed type code.
             try
             {
-                bool flag = false;
+                bool found = false;
                 for (int i = 0; i < this.FEffectList.Count; i++)
                 {
                     VFVideoEffect item = this.FEffectList[i];
                     if (item.smp.ID == id)
                     {
-                        flag = true;
+                        found = true;
                         item.smp.ID = id;
                         item.smp.StartTime = startTime;
                         item.smp.StopTime = stopTime;
@@ -469,28 +469,28 @@ namespace VisioForge.VideoCapture
                     }
                 }
 
-                if (flag)
+                if (found)
                 {
                     return;
                 }
 
-                VFVideoEffect effect2 = new VFVideoEffect();
-                DefaultEffect(ref effect2);
-                effect2.smp.ID = id;
-                effect2.smp.StartTime = startTime;
-                effect2.smp.StopTime = stopTime;
-                effect2.smp.Enabled = enabled;
-                effect2.smp.Type = 19;
-                effect2.smp.ScaleD = scale;
-                effect2.smp.TurbulenceI = turbulence;
-                this.FEffectList.Add(effect2);
+                VFVideoEffect newEffect = new VFVideoEffect();
+                DefaultEffect(ref newEffect);
+                newEffect.smp.ID = id;
+                newEffect.smp.StartTime = startTime;
+                newEffect.smp.StopTime = stopTime;
+                newEffect.smp.Enabled = enabled;
+                newEffect.smp.Type = 19;
+                newEffect.smp.ScaleD = scale;
+                newEffect.smp.TurbulenceI = turbulence;
+                this.FEffectList.Add(newEffect);
                 if ((Status != VFVideoCaptureStatus.NoSource) || (this.dsVideoEffects == null)
                     || !this.dsVideoEffects.IntfAvailable)
                 {
                     return;
                 }
 
-                this.dsVideoEffects.EffectsIntf.effect += effect2.smp;
+                this.dsVideoEffects.EffectsIntf.effect += newEffect.smp;
             }
             catch (Exception exception)
             {
@@ -517,13 +517,13 @@ namespace VisioForge.VideoCapture
             // follows Video_Effect_Ex.
             try
             {
-                bool flag = false;
+                bool found = false;
                 for (int i = 0; i < this.FEffectList.Count; i++)
                 {
                     VFVideoEffect item = this.FEffectList[i];
                     if (item.smp.ID == id)
                     {
-                        flag = true;
+                        found = true;
                         item.smp.ID = id;
                         item.smp.StartTime = startTime;
                         item.smp.StopTime = stopTime;
@@ -544,29 +544,29 @@ namespace VisioForge.VideoCapture
                     }
                 }
 
-                if (flag)
+                if (found)
                 {
                     return;
                 }
 
-                VFVideoEffect effect2 = new VFVideoEffect();
-                DefaultEffect(ref effect2);
-                effect2.smp.ID = id;
-                effect2.smp.StartTime = startTime;
-                effect2.smp.StopTime = stopTime;
-                effect2.smp.Enabled = enabled;
+                VFVideoEffect newEffect = new VFVideoEffect();
+                DefaultEffect(ref newEffect);
+                newEffect.smp.ID = id;
+                newEffect.smp.StartTime = startTime;
+                newEffect.smp.StopTime = stopTime;
+                newEffect.smp.Enabled = enabled;
                 // A new entry gets its type code only after DefaultEffect, so this value overrides
                 // whatever default type it set.
-                effect2.smp.Type = 27;
-                effect2.smp.FactorI = factor;
-                this.FEffectList.Add(effect2);
+                newEffect.smp.Type = 27;
+                newEffect.smp.FactorI = factor;
+                this.FEffectList.Add(newEffect);
                 if ((Status != VFVideoCaptureStatus.NoSource) || (this.dsVideoEffects == null)
                     || !this.dsVideoEffects.IntfAvailable)
                 {
                     return;
                 }
 
-                this.dsVideoEffects.EffectsIntf.effect += effect2.smp;
+                this.dsVideoEffects.EffectsIntf.effect += newEffect.smp;
             }
             catch (Exception exception)
             {
