@@ -33,7 +33,7 @@ namespace VisioForge.VideoCapture
             {
                 return id >= this.dsAudioEffects.Filters_Count()
                     ? 0
-                    : ((VFDSPFilter) this.dsAudioEffects[id]).GetEqualizer_Band(index);
+                    : this.dsAudioEffects[id].GetEqualizer_Band(index);
             }
             catch
             {
@@ -56,7 +56,7 @@ namespace VisioForge.VideoCapture
                 {
                     return;
                 }
-                ((VFDSPFilter)this.dsAudioEffects[id]).SetEqualizer_Band((int)((ushort)index), (int)((sbyte)value));
+                this.dsAudioEffects[id].SetEqualizer_Band((ushort)index, (sbyte)value);
             }
             catch (Exception ex)
             {
@@ -108,9 +108,9 @@ namespace VisioForge.VideoCapture
                 if (id >= this.dsAudioEffects.Filters_Count())
                 
                     return;
-                ((VFDSPFilter)this.dsAudioEffects[id]).Flanger_Delay = delay;
+                this.dsAudioEffects[id].Flanger_Delay = delay;
                 this.dsAudioEffects.Filters_Get(id).Flanger_Frequency = frequency;
-                ((VFDSPFilter)this.dsAudioEffects[id]).Flanger_Phase = phaseInvert;
+                this.dsAudioEffects[id].Flanger_Phase = phaseInvert;
                 this.dsAudioEffects.Filters_Get(id).Flanger_Separate = separate;
             }
             catch
@@ -126,7 +126,7 @@ namespace VisioForge.VideoCapture
                 if (id >= this.dsAudioEffects.Filters_Count())
                 
                     return;
-                ((VFDSPFilter)this.dsAudioEffects[id]).HighPass_CutOff = cutOff;
+                this.dsAudioEffects[id].HighPass_CutOff = cutOff;
                 this.dsAudioEffects.Filters_Get(id).HighPass_Separate = separate;
             }
             catch
@@ -149,7 +149,7 @@ namespace VisioForge.VideoCapture
                 {
                     return;
                 }
-                ((VFDSPFilter)this.dsAudioEffects[id]).LowPass_CutOff = cutOff;
+                this.dsAudioEffects[id].LowPass_CutOff = cutOff;
                 this.dsAudioEffects.Filters_Get(id).LowPass_Separate = separate;
             }
             catch
@@ -173,7 +173,7 @@ namespace VisioForge.VideoCapture
                     return;
                 }
                 this.dsAudioEffects.Filters_Get(id).Notch_CutOff = cutOff;
-                ((VFDSPFilter)this.dsAudioEffects[id]).Notch_Separate = separate;
+                this.dsAudioEffects[id].Notch_Separate = separate;
             }
             catch
             {
@@ -193,10 +193,10 @@ namespace VisioForge.VideoCapture
                 if (id >= this.dsAudioEffects.Filters_Count())
                 
                     return;
-                ((VFDSPFilter)this.dsAudioEffects[id]).ParametricEQ_Frequency = frequency;
+                this.dsAudioEffects[id].ParametricEQ_Frequency = frequency;
                 this.dsAudioEffects.Filters_Get(id).ParametricEQ_Gain = gain;
-                ((VFDSPFilter)this.dsAudioEffects[id]).ParametricEQ_Q = q;
-                ((VFDSPFilter)this.dsAudioEffects[id]).ParametricEQ_Separate = separate;
+                this.dsAudioEffects[id].ParametricEQ_Q = q;
+                this.dsAudioEffects[id].ParametricEQ_Separate = separate;
             }
             catch
             {
@@ -219,7 +219,7 @@ namespace VisioForge.VideoCapture
                     return;
                 }
                 this.dsAudioEffects.Filters_Get(id).PhaseInvert_Invert = invert;
-                ((VFDSPFilter)this.dsAudioEffects[id]).PhaseInvert_Separate = separate;
+                this.dsAudioEffects[id].PhaseInvert_Separate = separate;
             }
             catch
             {
@@ -241,7 +241,7 @@ namespace VisioForge.VideoCapture
                 this.dsAudioEffects.Filters_Get(id).Phaser_DryWetRatio = dryWetRatio;
                 this.dsAudioEffects.Filters_Get(id).Phaser_Feedback = feedback;
                 this.dsAudioEffects.Filters_Get(id).Phaser_Frequency = frequency;
-                ((VFDSPFilter)this.dsAudioEffects[id]).Phaser_Separate = separate;
+                this.dsAudioEffects[id].Phaser_Separate = separate;
                 this.dsAudioEffects.Filters_Get(id).Phaser_Stages = stages;
                 this.dsAudioEffects.Filters_Get(id).Phaser_StartPhase = startPhase;
             }
@@ -264,9 +264,9 @@ namespace VisioForge.VideoCapture
                 
                     return;
                 this.dsAudioEffects.Filters_Get(id).PitchScale_FFTSize = fftSize;
-                ((VFDSPFilter)this.dsAudioEffects[id]).PitchScale_Pitch = pitch;
+                this.dsAudioEffects[id].PitchScale_Pitch = pitch;
                 this.dsAudioEffects.Filters_Get(id).PitchScale_Quality = quality;
-                ((VFDSPFilter)this.dsAudioEffects[id]).PitchScale_Separate = separate;
+                this.dsAudioEffects[id].PitchScale_Separate = separate;
             }
             catch
             {
@@ -296,7 +296,7 @@ namespace VisioForge.VideoCapture
                 if (id >= this.dsAudioEffects.Filters_Count())
                 
                     return;
-                ((VFDSPFilter)this.dsAudioEffects[id]).Channel = channel;
+                this.dsAudioEffects[id].Channel = channel;
             }
             catch
             {
@@ -311,7 +311,7 @@ namespace VisioForge.VideoCapture
                 if (id >= this.dsAudioEffects.Filters_Count())
                 
                     return;
-                ((VFDSPFilter)this.dsAudioEffects[id]).Sound3D_Volume = volume;
+                this.dsAudioEffects[id].Sound3D_Volume = volume;
             }
             catch
             {
@@ -341,9 +341,9 @@ namespace VisioForge.VideoCapture
                 if (id >= this.dsAudioEffects.Filters_Count())
                 
                     return;
-                ((VFDSPFilter)this.dsAudioEffects[id]).TrebleEnhancer_Frequency = frequency;
+                this.dsAudioEffects[id].TrebleEnhancer_Frequency = frequency;
                 this.dsAudioEffects.Filters_Get(id).TrebleEnhancer_Separate = separate;
-                ((VFDSPFilter)this.dsAudioEffects[id]).TrebleEnhancer_Volume = volume;
+                this.dsAudioEffects[id].TrebleEnhancer_Volume = volume;
             }
             catch
             {
@@ -358,9 +358,9 @@ namespace VisioForge.VideoCapture
                 if (id >= this.dsAudioEffects.Filters_Count())
                 
                     return;
-                ((VFDSPFilter)this.dsAudioEffects[id]).TrueBass_Frequency = frequency;
+                this.dsAudioEffects[id].TrueBass_Frequency = frequency;
                 this.dsAudioEffects.Filters_Get(id).TrueBass_Separate = separate;
-                ((VFDSPFilter)this.dsAudioEffects[id]).TrueBass_Volume = volume;
+                this.dsAudioEffects[id].TrueBass_Volume = volume;
             }
             catch
             {
@@ -375,14 +375,14 @@ namespace VisioForge.VideoCapture
                 if (this.FDirect3D9 != null)
                 {
                     Marshal.ReleaseComObject(this.FDirect3D9);
-                    this.FDirect3D9 = (IDirect3D9)null;
+                    this.FDirect3D9 = null;
                 }
                 if (this.FDirect3DDevice == null)
                 {
                     return true;
                 }
                 Marshal.ReleaseComObject(this.FDirect3DDevice);
-                this.FDirect3DDevice = (IDirect3DDevice9)null;
+                this.FDirect3DDevice = null;
                 return true;
             }
             catch
@@ -445,7 +445,7 @@ namespace VisioForge.VideoCapture
                 try
                 {
                     graphics.DrawImage((Image)GetOsdBitmap(osdLayer), GetOsdLeft(osdLayer), GetOsdTop(osdLayer), GetOsdWidth(osdLayer), GetOsdHeight(osdLayer));
-                    Direct3D.FillD3DSurfaceFromBitmap((IDirect3DSurface9)osdLayer.OSD_Surface, ref osdBitmap);
+                    Direct3D.FillD3DSurfaceFromBitmap(osdLayer.OSD_Surface, ref osdBitmap);
                 }
                 finally
                 {
@@ -456,27 +456,27 @@ namespace VisioForge.VideoCapture
                 if (this.Video_Renderer == VFVideoRenderer.VideoMixingRenderer9)
 
                 {
-                    VMR9AlphaBitmap vmR9AlphaBitmap = new VMR9AlphaBitmap();
-                    vmR9AlphaBitmap.dwFlags = VMR9AlphaBitmapFlags.EntireDDS;
-                    vmR9AlphaBitmap.hdc = IntPtr.Zero;
-                    vmR9AlphaBitmap.pDDS = (IDirect3DSurface9)osdLayer.OSD_Surface;
-                    vmR9AlphaBitmap.clrSrcKey = Color.GreenYellow.ToArgb();
-                    vmR9AlphaBitmap.fAlpha = osdLayer.Transparency / 255f;
-                    vmR9AlphaBitmap.rSrc = new System.Drawing.Rectangle(0, 0, 0, 0);
-                    vmR9AlphaBitmap.rDest.left = 0;
-                    vmR9AlphaBitmap.rDest.top = 0;
-                    vmR9AlphaBitmap.rDest.right = 1;
-                    vmR9AlphaBitmap.rDest.bottom = 1;
+                    VMR9AlphaBitmap alphaBitmap = new VMR9AlphaBitmap();
+                    alphaBitmap.dwFlags = VMR9AlphaBitmapFlags.EntireDDS;
+                    alphaBitmap.hdc = IntPtr.Zero;
+                    alphaBitmap.pDDS = osdLayer.OSD_Surface;
+                    alphaBitmap.clrSrcKey = Color.GreenYellow.ToArgb();
+                    alphaBitmap.fAlpha = osdLayer.Transparency / 255f;
+                    alphaBitmap.rSrc = new System.Drawing.Rectangle(0, 0, 0, 0);
+                    alphaBitmap.rDest.left = 0;
+                    alphaBitmap.rDest.top = 0;
+                    alphaBitmap.rDest.right = 1;
+                    alphaBitmap.rDest.bottom = 1;
 
-                    IVMRMixerBitmap9 dsMainScreen = GetScreenVideoRenderer(this.dsMainScreen) as IVMRMixerBitmap9;
+                    IVMRMixerBitmap9 mixerBitmap = GetScreenVideoRenderer(this.dsMainScreen) as IVMRMixerBitmap9;
 
-                    if (dsMainScreen == null)
+                    if (mixerBitmap == null)
                     {
                         Logger.Error(Resources.Resources.Unable_to_get_VMR_9_Mixer_Bitmap_interface);
                         return true;
                     }
 
-                    int hr = dsMainScreen.SetAlphaBitmap(ref vmR9AlphaBitmap);
+                    int hr = mixerBitmap.SetAlphaBitmap(ref alphaBitmap);
 
                     if (hr != 0)
                     {
@@ -488,7 +488,7 @@ namespace VisioForge.VideoCapture
                     MFVideoAlphaBitmap bitmap = new MFVideoAlphaBitmap();
                     bitmap.GetBitmapFromDC = false;
                     bitmap.paras = new MFVideoAlphaBitmapParams();
-                    bitmap.surface = (IDirect3DSurface9) osdLayer.OSD_Surface;
+                    bitmap.surface = osdLayer.OSD_Surface;
                     bitmap.paras.clrSrcKey = Color.White.ToArgb();
                     bitmap.paras.fAlpha = osdLayer.Transparency / 255f;
 
