@@ -204,7 +204,7 @@ namespace VisioForge.VideoCapture
 						{
 							if (this.dsVideoEffects.IntfAvailable)
 							{
-								((IVFEffects45)this.dsVideoEffects.EffectsIntf).effect_settings = effect.smp;
+								this.dsVideoEffects.EffectsIntf.effect_settings = effect.smp;
 							}
 						}
 						break;
@@ -436,7 +436,7 @@ namespace VisioForge.VideoCapture
 						{
 							if (this.dsVideoEffects.IntfAvailable)
 							{
-								((IVFEffects45)this.dsVideoEffects.EffectsIntf).effect_settings = effect.smp;
+								this.dsVideoEffects.EffectsIntf.effect_settings = effect.smp;
 							}
 						}
 						break;
