@@ -72,7 +72,7 @@ namespace VisioForge.VideoCapture
                 // The field is cleared before GetOut so it never keeps a pin that has already been
                 // released.
                 dsVideoOutputPin = null;
-                ((DSBaseFilter)dsResize).GetOut(out dsVideoOutputPin);
+                dsResize.GetOut(out dsVideoOutputPin);
 
                 if (InitResizeInterface(dsResize))
                 {
@@ -155,7 +155,7 @@ namespace VisioForge.VideoCapture
                 DSHelper.ReleaseCOM(dsVideoOutputPin);
                 dsVideoOutputPin = null;
 
-                ((DSBaseFilter)dsRotate).GetOut(out dsVideoOutputPin);
+                dsRotate.GetOut(out dsVideoOutputPin);
 
                 if (InitResizeInterface(dsRotate))
                 {
@@ -233,7 +233,7 @@ namespace VisioForge.VideoCapture
                 {
                     ReleaseComObject(dsAudioOutputPin);
                     dsAudioOutputPin = null;
-                    ((DSBaseFilter)dsAudioSampleGrabberMain).GetOut(out dsAudioOutputPin);
+                    dsAudioSampleGrabberMain.GetOut(out dsAudioOutputPin);
                 }
                 else
                 {
