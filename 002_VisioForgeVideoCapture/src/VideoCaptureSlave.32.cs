@@ -95,10 +95,10 @@ namespace VisioForge.VideoCapture
         private delegate void ErrorEventDelegate(ErrorsEventArgs args);
 
         /// <summary>
-        /// Despite the 24 in its name, this delegate carries the pixel format as a separate
-        /// argument.
+        /// This delegate carries the pixel format as a separate argument, so it is not bound to
+        /// 24-bit frames.
         /// </summary>
-        private delegate void FrameBuffer24Delegate(IntPtr buffer, int bufferLen, int width, int height,
+        private delegate void FrameBufferDelegate(IntPtr buffer, int bufferLen, int width, int height,
             System.Drawing.Imaging.PixelFormat pixelFormat);
 
         /// <summary>
