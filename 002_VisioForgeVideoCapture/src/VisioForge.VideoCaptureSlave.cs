@@ -21,7 +21,6 @@ namespace VisioForge.VideoCapture
         {
             // Layers are dropped before the renderer is touched, so the list ends up empty even if
             // resetting the overlay fails or throws.
-            VMR9AlphaBitmap alphaBitmap = new VMR9AlphaBitmap();
             IVMRMixerBitmap9 imb = null;
 
             // Every layer index handed out earlier becomes invalid here.
@@ -50,8 +49,6 @@ namespace VisioForge.VideoCapture
                     alpha.rDest.right = 1;
                     alpha.rDest.bottom = 1;
 
-                    alphaBitmap = alpha;
-
                     // Returning here still leaves the layer list empty; only the renderer overlay
                     // stays as it was.
                     imb = dsMainScreen.dsVideoRenderer as IVMRMixerBitmap9;
@@ -61,7 +58,7 @@ namespace VisioForge.VideoCapture
                         return;
                     }
 
-                    hr = imb.SetAlphaBitmap(ref alphaBitmap);
+                    hr = imb.SetAlphaBitmap(ref alpha);
                     if (hr != 0)
                     {
                         Logger.Error(Resources.Resources.Unable_to_set_OSD_alpha_bitmap__VMR_9);
@@ -73,7 +70,7 @@ namespace VisioForge.VideoCapture
                     // the catch ignores it, so the method returns without logging.
                     MediaFoundation.EVR.IMFVideoMixerBitmap mfvimb = dsMainScreen.dsVideoRenderer as MediaFoundation.EVR.IMFVideoMixerBitmap;
 
-                    int hr = (int)mfvimb.ClearAlphaBitmap();
+                    int hr = mfvimb.ClearAlphaBitmap();
                     if (hr != 0)
                     {
                         Logger.Error((string)GetEvrAlphaBitmapErrorText());
@@ -149,8 +146,6 @@ namespace VisioForge.VideoCapture
                         alpha.rDest.right = 1;
                         alpha.rDest.bottom = 1;
 
-                        VMR9AlphaBitmap alphaBitmap = alpha;
-
                         IVMRMixerBitmap9 imb = dsMainScreen.dsVideoRenderer as IVMRMixerBitmap9;
                         if (imb == null)
                         {
@@ -160,7 +155,7 @@ namespace VisioForge.VideoCapture
                             return true;
                         }
 
-                        hr = imb.SetAlphaBitmap(ref alphaBitmap);
+                        hr = imb.SetAlphaBitmap(ref alpha);
                         if (hr != 0)
                         {
                             Logger.Error(Resources.Resources.Unable_to_set_OSD_alpha_bitmap__VMR_9);
@@ -327,9 +322,9 @@ namespace VisioForge.VideoCapture
             {
                 VFOSDLayer l = FOSDLayers[id];
 
-                // The cast hands back the layer's own Bitmap object, so drawing on or disposing it
+                // This hands back the layer's own Bitmap object, so drawing on or disposing it
                 // affects the layer itself.
-                bitmap = ((Bitmap)l.Bitmap);
+                bitmap = l.Bitmap;
             }
             catch
             {
