@@ -13,7 +13,7 @@ namespace MetadataResolution
             // Modules come from the type's own assembly, so element 0 is the manifest module;
             // every token resolved below must belong to that module's metadata. Any exception here
             // surfaces as TypeInitializationException on first use.
-            HostModuleHandle = ((Module)((object[])GetAssemblyModules(typeof(TokenResolver).Assembly))[0]).ModuleHandle;
+            HostModuleHandle = ((Module[])GetAssemblyModules(typeof(TokenResolver).Assembly))[0].ModuleHandle;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
