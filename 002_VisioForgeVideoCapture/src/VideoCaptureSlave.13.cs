@@ -121,11 +121,11 @@ namespace VisioForge.VideoCapture
                     }
                 }
 
-                // stoppedHandler is raised at the start of every Start, before the output check
+                // startingHandler is raised at the start of every Start, before the output check
                 // and before any graph is built.
-                if (stoppedHandler != null)
+                if (startingHandler != null)
                 {
-                    stoppedHandler(this, new EventArgs());
+                    startingHandler(this, new EventArgs());
                 }
 
                 if (Mode == VFVideoCaptureMode.VideoCapture || Mode == VFVideoCaptureMode.DVCapture || Mode == VFVideoCaptureMode.AudioCapture || Mode == VFVideoCaptureMode.ScreenCapture || Mode == VFVideoCaptureMode.IPCapture)
@@ -217,10 +217,10 @@ namespace VisioForge.VideoCapture
 
                 Logger.Debug("Stopping done");
                 FStopTuning = true;
-                // disconnectedHandler is raised only when the DIBitmap renderer is in use.
-                if (Video_Renderer == VFVideoRenderer.DIBitmap && disconnectedHandler != null)
+                // dibitmapRendererStoppedHandler is raised only when the DIBitmap renderer is in use.
+                if (Video_Renderer == VFVideoRenderer.DIBitmap && dibitmapRendererStoppedHandler != null)
                 {
-                    disconnectedHandler(this, new EventArgs());
+                    dibitmapRendererStoppedHandler(this, new EventArgs());
                 }
 
                 Logger.Debug("Destroying voice effects object");
@@ -331,11 +331,11 @@ namespace VisioForge.VideoCapture
             {
             }
 
-            // pausedHandler is outside the outer try, so it is raised even when teardown throws.
+            // stoppedHandler is outside the outer try, so it is raised even when teardown throws.
             // An exception from the handler itself is not caught here.
-            if (pausedHandler != null)
+            if (stoppedHandler != null)
             {
-                pausedHandler(this, new EventArgs());
+                stoppedHandler(this, new EventArgs());
             }
         }
 

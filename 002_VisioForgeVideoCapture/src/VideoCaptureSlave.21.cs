@@ -224,11 +224,11 @@ namespace VisioForge.VideoCapture
                 dsMainScreen = new DSScreen();
             }
 
-            // resumedHandler is raised before the screen settings below are filled in, so a
+            // mainScreenParametersHandler is raised before the screen settings below are filled in, so a
             // listener sees the old values.
-            if (resumedHandler != null)
+            if (mainScreenParametersHandler != null)
             {
-                resumedHandler(this, new EventArgs());
+                mainScreenParametersHandler(this, new EventArgs());
             }
 
             dsMainScreen.ForceRect = false;
@@ -291,11 +291,11 @@ namespace VisioForge.VideoCapture
                         // room for those extra inputs.
                         InitScreenRenderer(dsMainScreen, dsFilterGraph, FPIPDevices.Count);
 
-                        // For the WPF renderer the completed event fires here, right after the
-                        // renderer is set up.
-                        if (Video_Renderer == VFVideoRenderer.WPF && completedHandler != null)
+                        // For the WPF renderer the renderer-ready event fires here, right after
+                        // the renderer is set up.
+                        if (Video_Renderer == VFVideoRenderer.WPF && wpfRendererReadyHandler != null)
                         {
-                            completedHandler(this, new EventArgs());
+                            wpfRendererReadyHandler(this, new EventArgs());
                         }
                     }
 

@@ -107,7 +107,7 @@ namespace VisioForge.VideoCapture
                 }
 
                 FEventWorker.OnDSEventCode += FEventWorker_OnDSEventCode;
-                FEventWorker.OnDeviceLost += startedHandler;
+                FEventWorker.OnDeviceLost += deviceLostHandler;
 
                 Logger.Debug(Resources.Resources.Configuring_graph);
                 // In separate-capture mode, the capture modes get a second graph joined through a

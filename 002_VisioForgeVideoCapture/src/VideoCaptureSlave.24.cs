@@ -27,7 +27,7 @@ namespace VisioForge.VideoCapture
                 // Unsubscribe before ClearEventWorker, so a device-lost or graph event raised
                 // while the worker shuts down can't call back into this half-cleared instance.
                 FEventWorker.OnDSEventCode -= FEventWorker_OnDSEventCode;
-                FEventWorker.OnDeviceLost -= startedHandler;
+                FEventWorker.OnDeviceLost -= deviceLostHandler;
                 ClearEventWorker(FEventWorker);
             }
             catch { }

@@ -361,7 +361,7 @@ namespace VisioForge.VideoCapture
                     // Handlers are detached before the worker is disposed, so no late device event
                     // calls back into this object.
                     FEventWorker.OnDSEventCode -= new EventHandler<DSEventCodeEventArgs>(FEventWorker_OnDSEventCode);
-                    FEventWorker.OnDeviceLost -= startedHandler;
+                    FEventWorker.OnDeviceLost -= deviceLostHandler;
                     ClearEventWorker(FEventWorker);
                     FEventWorker.Dispose();
                     FEventWorker = null;
@@ -489,9 +489,9 @@ namespace VisioForge.VideoCapture
                     if (WPFMap != IntPtr.Zero)
                     {
                         CopyFrameMemory(WPFMap, e.Buffer, e.BufferLen);
-                        if (connectedHandler != null)
+                        if (wpfFrameHandler != null)
                         {
-                            connectedHandler(this, new EventArgs());
+                            wpfFrameHandler(this, new EventArgs());
                         }
                     }
                 }

@@ -83,9 +83,9 @@ namespace VisioForge.VideoCapture
         }
 
         /// <summary>Raised when the WPF renderer is set up (VideoInWidth/VideoInHeight known): the host sets WPFMap.</summary>
-        internal event EventHandler<EventArgs> OnWPFRendererReady { add { completedHandler += value; } remove { completedHandler -= value; } }
+        internal event EventHandler<EventArgs> OnWPFRendererReady { add { wpfRendererReadyHandler += value; } remove { wpfRendererReadyHandler -= value; } }
 
         /// <summary>Raised after a frame was copied into WPFMap.</summary>
-        internal event EventHandler<EventArgs> OnWPFFrame { add { connectedHandler += value; } remove { connectedHandler -= value; } }
+        internal event EventHandler<EventArgs> OnWPFFrame { add { wpfFrameHandler += value; } remove { wpfFrameHandler -= value; } }
     }
 }

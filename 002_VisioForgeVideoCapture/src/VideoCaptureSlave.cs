@@ -28,19 +28,19 @@ namespace VisioForge.VideoCapture
         /// it must be null-checked or copied before it is invoked.
         /// </summary>
         private EventHandler<ErrorsEventArgs> errorsHandler;
-        private EventHandler<EventArgs> startedHandler;
+        private EventHandler<EventArgs> deviceLostHandler;
         private EventHandler<AudioFrameBufferEventArgs> audioFrameBufferHandler;
         private EventHandler<VideoFrameBufferEventArgs> videoFrameBufferHandler;
         private EventHandler<VideoFrameBitmapEventArgs> videoFrameBitmapHandler;
         private EventHandler<VUMeterEventArgs> audioVuMeterHandler;
         private EventHandler<MotionDetectionEventArgs> motionDetectedHandler;
         private EventHandler<TVTunerTuneChannelsEventArgs> tuneChannelsHandler;
+        private EventHandler<EventArgs> startingHandler;
         private EventHandler<EventArgs> stoppedHandler;
-        private EventHandler<EventArgs> pausedHandler;
-        private EventHandler<EventArgs> resumedHandler;
-        private EventHandler<EventArgs> completedHandler;
-        private EventHandler<EventArgs> connectedHandler;
-        private EventHandler<EventArgs> disconnectedHandler;
+        private EventHandler<EventArgs> mainScreenParametersHandler;
+        private EventHandler<EventArgs> wpfRendererReadyHandler;
+        private EventHandler<EventArgs> wpfFrameHandler;
+        private EventHandler<EventArgs> dibitmapRendererStoppedHandler;
         private EventHandler<AFMotionDetectionEventArgs> afMotionDetectionHandler;
 
         private string debugDir = null;
