@@ -215,7 +215,7 @@ namespace VisioForge.VideoCapture
 		/// <returns>Video codecs list</returns>
 		public List<string> Video_Codecs()
         {
-            return this.FFVideoCodecs;
+            return this.FVideoCodecs;
         }
 
         /// <summary>

@@ -345,7 +345,7 @@ namespace VisioForge.VideoCapture
                 {
                     #region Codecs
 
-                    FFVideoCodecs.Clear();
+                    FVideoCodecs.Clear();
                     dsVideoCodecs = DsDevice.GetDevicesOfCat(FilterCategory.VideoCompressorCategory);
                     foreach (DsDevice device in dsVideoCodecs)
                     {
@@ -353,7 +353,7 @@ namespace VisioForge.VideoCapture
                         // The match is ordinal and case-sensitive.
                         if (device.Name.IndexOf("AVI Compressor", System.StringComparison.Ordinal) == -1)
                         {
-                            FFVideoCodecs.Add(device.Name);
+                            FVideoCodecs.Add(device.Name);
                         }
                     }
 

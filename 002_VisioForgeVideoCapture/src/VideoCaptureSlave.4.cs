@@ -239,7 +239,7 @@ namespace VisioForge.VideoCapture
             FVideoRendererDeinterlaceModes = new List<string>();
 
             FAudioCodecs = new List<string>();
-            FFVideoCodecs = new List<string>();
+            FVideoCodecs = new List<string>();
 
             FDSFilters = new List<string>();
 

@@ -310,12 +310,12 @@ namespace VisioForge.VideoCapture
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return this.cameraName;
+				return this.customOutputAudioCodec;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				this.cameraName = value;
+				this.customOutputAudioCodec = value;
 			}
 		}
 		public bool Custom_Output_Audio_Codec_Use_Filters_Category
@@ -523,12 +523,12 @@ namespace VisioForge.VideoCapture
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return this.dvWidescreen;
+				return this.frameSaveResize;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				this.dvWidescreen = value;
+				this.frameSaveResize = value;
 			}
 		}
 		/// <summary>
@@ -539,12 +539,12 @@ namespace VisioForge.VideoCapture
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return this.dvAudioBitrate;
+				return this.frameSaveResizeHeight;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				this.dvAudioBitrate = value;
+				this.frameSaveResizeHeight = value;
 			}
 		}
 		public int Frame_Save_Resize_Width
@@ -552,12 +552,12 @@ namespace VisioForge.VideoCapture
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return this.dvChannelCount;
+				return this.frameSaveResizeWidth;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				this.dvChannelCount = value;
+				this.frameSaveResizeWidth = value;
 			}
 		}
 		/// <summary>
@@ -568,12 +568,12 @@ namespace VisioForge.VideoCapture
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return this.dvVolumeLevel;
+				return this.frameSaveZoomRatio;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				this.dvVolumeLevel = value;
+				this.frameSaveZoomRatio = value;
 			}
 		}
 		public VFIPSource IP_Camera_Type
@@ -653,12 +653,12 @@ namespace VisioForge.VideoCapture
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return this.ipBufferingEnabled;
+				return this.ipCameraFfmpegCapture;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				this.ipBufferingEnabled = value;
+				this.ipCameraFfmpegCapture = value;
 			}
 		}
 		/// <summary>
@@ -670,12 +670,12 @@ namespace VisioForge.VideoCapture
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return this.ipBufferSize;
+				return this.ipCameraWidth;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				this.ipBufferSize = value;
+				this.ipCameraWidth = value;
 			}
 		}
 		public int IP_Camera_Height
@@ -696,12 +696,12 @@ namespace VisioForge.VideoCapture
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return this.ipAuthEnabled;
+				return this.ipCameraDebugEnabled;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				this.ipAuthEnabled = value;
+				this.ipCameraDebugEnabled = value;
 			}
 		}
 		public string IP_Camera_Debug_Filename
