@@ -430,10 +430,10 @@ namespace VisioForge.VideoCapture
                     IPin pinOut;
 
                     pinOut = DSHelper.GetPinWithMediaTypeAndSubtype(dsBDASource.dsMPEGDemux.Filter, PinDirection.Output, majorTypes, minorTypes);
-                    ProcessDemuxOutputPin(pinOut);
+                    DisconnectDemuxOutputPin(pinOut);
                     DSHelper.ReleaseCOM(pinOut);
 
-                    // Filters left unconnected after the demux output pin is processed are
+                    // Filters left unconnected after the demux output pin is disconnected are
                     // removed, so that the renderer and effects filter can be added to a trimmed
                     // graph.
                     DSHelper.KillNotConnectedFilters(dsFilterGraph, false, true, true);

@@ -66,7 +66,7 @@ namespace VisioForge.VideoCapture
 					// Same pattern as the video pin: release the old reference, then take a free
 					// audio output pin from the capture sink.
 					ReleaseComObject(this.dsAudioOutputPin);
-					this.dsAudioOutputPin = (IPin)GetFreePinByMediaType2(this.dsGMFCaptureGraphSink.Filter, PinDirection.Output, MediaType.Audio);
+					this.dsAudioOutputPin = (IPin)GetFreePinWithMediaType(this.dsGMFCaptureGraphSink.Filter, PinDirection.Output, MediaType.Audio);
 					if (this.dsAudioOutputPin == null)
 					{
 						LogError(Logger, UnableToGetGmfAudioOutputPinText());

@@ -73,7 +73,7 @@ namespace VisioForge.VideoCapture
 
             if (this.Debug_Mode)
             {
-                Logger.Debug(GetVideoDeviceInitDoneMessage2());
+                Logger.Debug(GetVideoDeviceInitDoneMessage());
             }
 
             // Routes are applied in list order, before InitDevice applies the capture format. The
@@ -97,7 +97,7 @@ namespace VisioForge.VideoCapture
 
             if (this.Debug_Mode)
             {
-                Logger.Debug(GetVideoDeviceInitDoneMessage());
+                Logger.Debug(GetVideoDeviceInitDeviceDoneMessage());
             }
 
             // For DV sources the input size is taken from the device here. Other devices get it

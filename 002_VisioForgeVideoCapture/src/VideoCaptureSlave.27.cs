@@ -419,7 +419,7 @@ namespace VisioForge.VideoCapture
             {
                 if (dsVUMeter != null)
                 {
-                    ComputeVuMeterFft(dsVUMeter, e.Buffer, e.BufferLen);
+                    ProcessVuMeterBuffer(dsVUMeter, e.Buffer, e.BufferLen);
                 }
             }
 

@@ -545,8 +545,8 @@ namespace VisioForge.VideoCapture
         }
 
         /// <summary>
-        /// The mixer bitmap interface of the screen, used with SetAlphaBitmap2 and
-        /// ClearAlphaBitmap2.
+        /// The mixer bitmap interface of the screen, used with SetEvrAlphaBitmap and
+        /// ClearEvrAlphaBitmap.
         /// </summary>
         internal static object GetMixerBitmap(object screen)
         {
@@ -557,7 +557,7 @@ namespace VisioForge.VideoCapture
         /// Returns the raw result code from the mixer so callers can detect failure and log
         /// GetEvrAlphaBitmapErrorText.
         /// </summary>
-        internal static int SetAlphaBitmap2(object mixerBitmap, object bitmap)
+        internal static int SetEvrAlphaBitmap(object mixerBitmap, object bitmap)
         {
             return ((IMFVideoMixerBitmap)mixerBitmap).SetAlphaBitmap((MFVideoAlphaBitmap)bitmap);
         }
@@ -591,7 +591,7 @@ namespace VisioForge.VideoCapture
         /// Returns the raw result code of ClearAlphaBitmap; a failure is reported to the caller and
         /// not thrown.
         /// </summary>
-        internal static int ClearAlphaBitmap2(object mixerBitmap)
+        internal static int ClearEvrAlphaBitmap(object mixerBitmap)
         {
             return ((IMFVideoMixerBitmap)mixerBitmap).ClearAlphaBitmap();
         }

@@ -618,7 +618,7 @@ namespace VisioForge.VideoCapture
         /// Returns a pin of the given direction and major type that is not connected yet, or
         /// whatever the helper gives when none exists.
         /// </summary>
-        internal static object GetFreePinByMediaType2(object filter, PinDirection direction, Guid mediaType)
+        internal static object GetFreePinWithMediaType(object filter, PinDirection direction, Guid mediaType)
         {
             return DSHelper.GetFreePinWithMediaType((IBaseFilter)filter, direction, mediaType);
         }

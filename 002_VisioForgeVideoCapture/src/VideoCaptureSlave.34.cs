@@ -102,7 +102,7 @@ namespace VisioForge.VideoCapture
         }
 
         /// <summary>Breaks the connection of a demultiplexer output pin, so the chain behind it becomes unconnected.</summary>
-        internal static void ProcessDemuxOutputPin(object pin)
+        internal static void DisconnectDemuxOutputPin(object pin)
         {
             DSHelper.DisconnectPin((IPin)pin);
         }
@@ -220,7 +220,7 @@ namespace VisioForge.VideoCapture
         #region Frame and audio steps
 
         /// <summary>Feeds an audio buffer to the VU meter, which raises the levels it measures.</summary>
-        internal static void ComputeVuMeterFft(object meter, IntPtr buffer, int bufferLen)
+        internal static void ProcessVuMeterBuffer(object meter, IntPtr buffer, int bufferLen)
         {
             ((VUMeter)meter).Process(buffer, bufferLen);
         }

@@ -504,7 +504,7 @@ namespace VisioForge.VideoCapture
                     };
                     bitmap.paras.dwFlags = MFVideoAlphaBitmapFlags.EntireDDS | MFVideoAlphaBitmapFlags.Alpha;
 
-                    int hr = SetAlphaBitmap2(GetMixerBitmap(this.dsMainScreen), bitmap);
+                    int hr = SetEvrAlphaBitmap(GetMixerBitmap(this.dsMainScreen), bitmap);
 
                     if (hr != 0)
                     {

@@ -576,7 +576,7 @@ namespace VisioForge.VideoCapture
             ((DSVideoCaptureSource)source).DevicePath = (string)value;
         }
 
-        internal static object GetVideoDeviceInitDoneMessage2()
+        internal static object GetVideoDeviceInitDoneMessage()
         {
             return Resources.Resources.Video_capture_device_Init___done;
         }

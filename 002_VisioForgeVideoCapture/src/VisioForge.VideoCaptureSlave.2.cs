@@ -167,7 +167,7 @@ namespace VisioForge.VideoCapture
         /// The resource text is returned as object, so callers must cast it to string if they need
         /// string members.
         /// </summary>
-        internal static object GetVideoDeviceInitDoneMessage()
+        internal static object GetVideoDeviceInitDeviceDoneMessage()
         {
             return Resources.Resources.Video_capture_device_InitDevice___done;
         }
@@ -583,11 +583,11 @@ namespace VisioForge.VideoCapture
         }
 
         /// <summary>
-        /// The renderer is passed through as an int, with no range check here.
+        /// The number of extra streams is passed through as an int, with no range check here.
         /// </summary>
-        internal static void InitScreenRenderer(object screen, object graph, int renderer)
+        internal static void InitScreenRenderer(object screen, object graph, int extraStreams)
         {
-            ((DSScreen)screen).Init_Renderer((IFilterGraph2)graph, renderer);
+            ((DSScreen)screen).Init_Renderer((IFilterGraph2)graph, extraStreams);
         }
 
         internal static void InitScreenNone(object screen, object graph)
@@ -610,10 +610,9 @@ namespace VisioForge.VideoCapture
         }
 
         /// <summary>
-        /// The number 2 in the name is part of the name only. The method does the same work as
-        /// SetNotifyWindow on the interface.
+        /// The method does the same work as SetNotifyWindow on the interface.
         /// </summary>
-        internal static int SetNotifyWindow2(object mediaEvent, IntPtr windowHandle, int message, IntPtr instanceData)
+        internal static int SetNotifyWindow(object mediaEvent, IntPtr windowHandle, int message, IntPtr instanceData)
         {
             // The result code from SetNotifyWindow is returned unchanged. The window handle,
             // message number and instance data are passed through as given, so the caller decides
