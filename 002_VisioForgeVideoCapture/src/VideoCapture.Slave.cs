@@ -34,10 +34,10 @@ namespace VisioForge.VideoCapture
                     return result;
                 }
 
-                // A name is only looked up while the engine is not running (vcsStarted), as the
+                // A name is only looked up while the engine is not running (Stopped), as the
                 // other device queries do: the temporary graph is built in the engine's graph
                 // fields. While it runs, and when no device is set, an empty string is returned.
-                if (this.Status != VFVideoCaptureStatus.vcsStarted)
+                if (this.Status != VFVideoCaptureStatus.Stopped)
                 {
                     return result;
                 }

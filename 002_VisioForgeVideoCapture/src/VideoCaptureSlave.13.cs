@@ -101,7 +101,7 @@ namespace VisioForge.VideoCapture
                     // A capture that is already running is stopped first, so a second Start
                     // restarts capture rather than stacking graphs. A failure while stopping is
                     // ignored and Start continues.
-                    if (Status == VFVideoCaptureStatus.vcsWorking)
+                    if (Status == VFVideoCaptureStatus.Started)
                     {
                         Stop();
                     }
@@ -185,9 +185,9 @@ namespace VisioForge.VideoCapture
             try
             {
                 LogDebug(Logger, "Stopping...");
-                // Status is set to vcsStopped before any teardown, so the status already reads
+                // Status is set to Stopped before any teardown, so the status already reads
                 // stopped even if a later step throws.
-                Status = VFVideoCaptureStatus.vcsStopped;
+                Status = VFVideoCaptureStatus.Stopped;
 
                 try
                 {
@@ -418,9 +418,9 @@ namespace VisioForge.VideoCapture
             try
             {
                 int inputIndex = -1;
-                // Routing changes are refused while the status is vcsWorking; the caller must call
+                // Routing changes are refused while the status is Started; the caller must call
                 // Stop first.
-                if (Status == VFVideoCaptureStatus.vcsWorking)
+                if (Status == VFVideoCaptureStatus.Started)
                 {
                     Logger.Error(Resources.Resources.You_must_stop_capturing_before_applying_crossbar_parameters);
                     return false;

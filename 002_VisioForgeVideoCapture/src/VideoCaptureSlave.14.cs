@@ -42,9 +42,9 @@ namespace VisioForge.VideoCapture
                         return false;
                     }
 
-                    if (this.Status != VFVideoCaptureStatus.vcsStarted)
+                    if (this.Status != VFVideoCaptureStatus.Stopped)
                     {
-                        // Crossbar data is read only while the engine status is vcsStarted.
+                        // Crossbar data is read only while the engine status is Stopped.
                         return false;
                     }
 
@@ -293,7 +293,7 @@ namespace VisioForge.VideoCapture
                     return;
                 }
 
-                if (this.Status != VFVideoCaptureStatus.vcsStarted)
+                if (this.Status != VFVideoCaptureStatus.Stopped)
                 {
                     return;
                 }
@@ -364,7 +364,7 @@ namespace VisioForge.VideoCapture
                     return;
                 }
 
-                if (this.Status != VFVideoCaptureStatus.vcsStarted)
+                if (this.Status != VFVideoCaptureStatus.Stopped)
                 {
                     return;
                 }

@@ -411,9 +411,9 @@ namespace VisioForge.VideoCapture
                         }
                     }
 
-                    // The kernel is rebuilt while the engine is Free (running); otherwise Start
+                    // The kernel is rebuilt while the engine is Started (running); otherwise Start
                     // builds it from the effects.
-                    if (this.Status == VFVideoCaptureStatus.Free)
+                    if (this.Status == VFVideoCaptureStatus.Started)
                     {
                         this.dsOpenCL.UpdateKernel();
                     }
@@ -481,7 +481,7 @@ namespace VisioForge.VideoCapture
                     effect.Enabled = enabled;
                     effect.Parameters.Clear();
                     effect.Parameters.Add(parameter);
-                    if (this.Status == VFVideoCaptureStatus.Free)
+                    if (this.Status == VFVideoCaptureStatus.Started)
                     {
                         this.dsOpenCL.UpdateKernel();
                     }
@@ -543,7 +543,7 @@ namespace VisioForge.VideoCapture
                     effect.Enabled = enabled;
                     effect.Parameters.Clear();
                     effect.Parameters.Add(parameter);
-                    if (this.Status == VFVideoCaptureStatus.Free)
+                    if (this.Status == VFVideoCaptureStatus.Started)
                     {
                         this.dsOpenCL.UpdateKernel();
                     }

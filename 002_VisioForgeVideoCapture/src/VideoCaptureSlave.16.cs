@@ -30,8 +30,8 @@ namespace VisioForge.VideoCapture
                     effect.Enabled = enabled;
 
                     // The effect keeps its parameters. The kernel is rebuilt while the engine is
-                    // Free (running); otherwise Start builds it from the effects.
-                    if (Status == VFVideoCaptureStatus.Free)
+                    // Started (running); otherwise Start builds it from the effects.
+                    if (Status == VFVideoCaptureStatus.Started)
                     {
                         dsOpenCL.UpdateKernel();
                     }

@@ -940,9 +940,9 @@ namespace VisioForge.VideoCapture
                 Logger.Debug(Resources.Resources.Call_OnStart);
                 Logger.Debug(Resources.Resources.Run_was_successful);
 
-                // The status becomes Preview whenever no exception was thrown and Run did not
+                // The status becomes Started whenever no exception was thrown and Run did not
                 // return a negative result.
-                Status = VFVideoCaptureStatus.Preview;
+                Status = VFVideoCaptureStatus.Started;
 
                 try
                 {

@@ -450,8 +450,8 @@ namespace VisioForge.VideoCapture
                     return;
                 }
 
-                // Both GPU effects and WPF output are skipped unless Status equals Free.
-                if (Status != VFVideoCaptureStatus.Free)
+                // Both GPU effects and WPF output are skipped unless Status equals Started.
+                if (Status != VFVideoCaptureStatus.Started)
                 {
                     return;
                 }

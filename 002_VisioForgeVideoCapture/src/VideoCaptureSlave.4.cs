@@ -436,7 +436,7 @@ namespace VisioForge.VideoCapture
             // has no effect while ResizeOrCrop stays disabled.
             Video_Resize_LetterBox = true;
 
-            Status = VFVideoCaptureStatus.Usual;
+            Status = VFVideoCaptureStatus.Stopped;
             Network_Streaming_Enabled = false;
 
             Network_Streaming_WMV_Profile_FileName = string.Empty;

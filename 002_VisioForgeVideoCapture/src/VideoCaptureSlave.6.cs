@@ -197,7 +197,7 @@ namespace VisioForge.VideoCapture
 				return;
 			}
 
-			if (ReadStatus(slave) != VFVideoCaptureStatus.Free)
+			if (ReadStatus(slave) != VFVideoCaptureStatus.Started)
 			{
 				Logger.Error(Resources.Resources.You_must_use_Preview_mode_for_this_function);
 				return;

@@ -52,7 +52,7 @@ namespace VisioForge.VideoCapture
 						// A running capture with an available effects interface gets the new
 						// settings straight away through effect_settings. Otherwise the change is
 						// stored only in the list.
-						if ((Status != VFVideoCaptureStatus.vcsStart || dsVideoEffects == null) == false)
+						if ((Status != VFVideoCaptureStatus.Started || dsVideoEffects == null) == false)
 						{
 							if ((dsVideoEffects == null || dsVideoEffects.IntfAvailable == false) == false)
 							{
@@ -82,7 +82,7 @@ namespace VisioForge.VideoCapture
 					// The effect is added to the list before it is pushed to the filter, so if the
 					// push throws, the list still holds it and the exception is only logged.
 					FEffectList.Add(newEffect);
-					if (this.Status == VFVideoCaptureStatus.vcsStart && dsVideoEffects != null && dsVideoEffects.IntfAvailable == true)
+					if (this.Status == VFVideoCaptureStatus.Started && dsVideoEffects != null && dsVideoEffects.IntfAvailable == true)
 						this.dsVideoEffects.EffectsIntf.effect += newEffect.smp;
 				}
 			}
@@ -123,7 +123,7 @@ namespace VisioForge.VideoCapture
 
 						// The list entry has already been changed, so a failed push leaves the list
 						// and the running filter out of step.
-						if ((Status != VFVideoCaptureStatus.vcsStart || (dsVideoEffects == null || dsVideoEffects.IntfAvailable == false)) == false)
+						if ((Status != VFVideoCaptureStatus.Started || (dsVideoEffects == null || dsVideoEffects.IntfAvailable == false)) == false)
 							this.dsVideoEffects.EffectsIntf.effect_settings = (vEf.smp);
 						break;
 					}
@@ -143,7 +143,7 @@ namespace VisioForge.VideoCapture
 					FEffectList.Add(newEffect);
 					// A new effect goes to the live filter through the effect setter. An existing
 					// one goes through effect_settings instead.
-					if ((this.Status == VFVideoCaptureStatus.vcsStart && dsVideoEffects != null && dsVideoEffects.IntfAvailable == true))
+					if ((this.Status == VFVideoCaptureStatus.Started && dsVideoEffects != null && dsVideoEffects.IntfAvailable == true))
 						this.dsVideoEffects.EffectsIntf.effect += newEffect.smp;
 				}
 			}
@@ -179,7 +179,7 @@ namespace VisioForge.VideoCapture
 						vEf.smp.StartTime = startTime;
 						vEf.smp.StopTime = stopTime;
 						vEf.smp.Type = 32;
-						if ((Status != VFVideoCaptureStatus.vcsStart || dsVideoEffects == null) == false)
+						if ((Status != VFVideoCaptureStatus.Started || dsVideoEffects == null) == false)
 						{
 							if ((dsVideoEffects == null || dsVideoEffects.IntfAvailable == false) == false)
 							{
@@ -202,7 +202,7 @@ namespace VisioForge.VideoCapture
 					newEffect.smp.StopTime = stopTime;
 					newEffect.smp.Type = 32;
 					FEffectList.Add(newEffect);
-					if (this.Status == VFVideoCaptureStatus.vcsStart && dsVideoEffects != null && dsVideoEffects.IntfAvailable == true)
+					if (this.Status == VFVideoCaptureStatus.Started && dsVideoEffects != null && dsVideoEffects.IntfAvailable == true)
 						this.dsVideoEffects.EffectsIntf.effect += newEffect.smp;
 				}
 			}
@@ -239,7 +239,7 @@ namespace VisioForge.VideoCapture
 						vEf.smp.Type = 34;
 						vEf.smp.DeintTriangleWeight = weight;
 
-						if ((Status != VFVideoCaptureStatus.vcsStart || dsVideoEffects == null || (dsVideoEffects != null && dsVideoEffects.IntfAvailable == false)) == false)
+						if ((Status != VFVideoCaptureStatus.Started || dsVideoEffects == null || (dsVideoEffects != null && dsVideoEffects.IntfAvailable == false)) == false)
 							dsVideoEffects.EffectsIntf.effect_settings = (vEf.smp);
 						break;
 					}
@@ -257,7 +257,7 @@ namespace VisioForge.VideoCapture
 					newEffect.smp.Type = 34;
 					newEffect.smp.DeintTriangleWeight = weight;
 					FEffectList.Add(newEffect);
-					if (this.Status == VFVideoCaptureStatus.vcsStart && dsVideoEffects != null && dsVideoEffects.IntfAvailable == true)
+					if (this.Status == VFVideoCaptureStatus.Started && dsVideoEffects != null && dsVideoEffects.IntfAvailable == true)
 						this.dsVideoEffects.EffectsIntf.effect += newEffect.smp;
 				}
 			}
@@ -295,7 +295,7 @@ namespace VisioForge.VideoCapture
 						vEf.smp.Type = 31;
 						vEf.smp.DenoiseAdaptiveThreshold = threshold;
 						vEf.smp.DenoiseAdaptiveBlurMode = blurMode;
-						if ((Status != VFVideoCaptureStatus.vcsStart || dsVideoEffects == null || (dsVideoEffects != null && dsVideoEffects.IntfAvailable == false)) == false)
+						if ((Status != VFVideoCaptureStatus.Started || dsVideoEffects == null || (dsVideoEffects != null && dsVideoEffects.IntfAvailable == false)) == false)
 							dsVideoEffects.EffectsIntf.effect_settings = (vEf.smp);
 						break;
 					}
@@ -316,7 +316,7 @@ namespace VisioForge.VideoCapture
 					newEffect.smp.DenoiseAdaptiveBlurMode = blurMode;
 
 					FEffectList.Add(newEffect);
-					if (this.Status == VFVideoCaptureStatus.vcsStart && dsVideoEffects != null && dsVideoEffects.IntfAvailable == true)
+					if (this.Status == VFVideoCaptureStatus.Started && dsVideoEffects != null && dsVideoEffects.IntfAvailable == true)
 						this.dsVideoEffects.EffectsIntf.effect += newEffect.smp;
 				}
 			}
@@ -367,7 +367,7 @@ namespace VisioForge.VideoCapture
 						vEf.smp.DenoiseCAST.GaussianThresholdY = 12;
 						vEf.smp.DenoiseCAST.GaussianThresholdUV = 6;
 
-						if ((Status != VFVideoCaptureStatus.vcsStart || dsVideoEffects == null || (dsVideoEffects != null && dsVideoEffects.IntfAvailable == false)) == false)
+						if ((Status != VFVideoCaptureStatus.Started || dsVideoEffects == null || (dsVideoEffects != null && dsVideoEffects.IntfAvailable == false)) == false)
 							dsVideoEffects.EffectsIntf.effect_settings = (vEf.smp);
 						break;
 					}
@@ -397,7 +397,7 @@ namespace VisioForge.VideoCapture
 					newEffect.smp.DenoiseCAST.GaussianThresholdUV = 6;
 
 					FEffectList.Add(newEffect);
-					if (this.Status == VFVideoCaptureStatus.vcsStart && dsVideoEffects != null && dsVideoEffects.IntfAvailable == true)
+					if (this.Status == VFVideoCaptureStatus.Started && dsVideoEffects != null && dsVideoEffects.IntfAvailable == true)
 						this.dsVideoEffects.EffectsIntf.effect += newEffect.smp;
 				}
 			}

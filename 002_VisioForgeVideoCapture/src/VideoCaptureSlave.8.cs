@@ -48,10 +48,10 @@ namespace VisioForge.VideoCapture
                         item.smp.DenoiseCAST.GaussianThresholdUV = gaussianThresholdUv;
                         item.smp.DenoiseCAST.HistoryWeight = historyWeight;
 
-                        // The new settings reach the running filter only while Status is vcsWorking
-                        // and the effects interface is available. Otherwise only the stored entry changes,
+                        // The new settings reach the running filter only while Status is Started and
+                        // the effects interface is available. Otherwise only the stored entry changes,
                         // and the list is the only record of it.
-                        if (Status == VFVideoCaptureStatus.vcsWorking && dsVideoEffects != null && dsVideoEffects.IntfAvailable)
+                        if (Status == VFVideoCaptureStatus.Started && dsVideoEffects != null && dsVideoEffects.IntfAvailable)
                         {
                             dsVideoEffects.EffectsIntf.effect_settings = item.smp;
                         }
@@ -88,7 +88,7 @@ namespace VisioForge.VideoCapture
 
                     // The effect stays in FEffectList even when it is not pushed here. A stopped
                     // or not-yet-built graph therefore still keeps it in the list.
-                    if (Status != VFVideoCaptureStatus.vcsWorking || dsVideoEffects == null || !dsVideoEffects.IntfAvailable)
+                    if (Status != VFVideoCaptureStatus.Started || dsVideoEffects == null || !dsVideoEffects.IntfAvailable)
                         return;
                     // On add, the effect is added to the filter with +=. On update, the matching
                     // entry's settings are replaced through effect_settings instead.
@@ -144,7 +144,7 @@ namespace VisioForge.VideoCapture
                         item.smp.GraphicalLogo.ColorKey = 0;
                         item.smp.GraphicalLogo.UseColorKey = false;
 
-                        if (Status == VFVideoCaptureStatus.vcsWorking && dsVideoEffects != null && dsVideoEffects.IntfAvailable)
+                        if (Status == VFVideoCaptureStatus.Started && dsVideoEffects != null && dsVideoEffects.IntfAvailable)
                         {
                             this.dsVideoEffects.EffectsIntf.effect_settings = item.smp;
                         }
@@ -173,7 +173,7 @@ namespace VisioForge.VideoCapture
 
                     FEffectList.Add(effect);
 
-                    if (Status != VFVideoCaptureStatus.vcsWorking || dsVideoEffects == null || !dsVideoEffects.IntfAvailable)
+                    if (Status != VFVideoCaptureStatus.Started || dsVideoEffects == null || !dsVideoEffects.IntfAvailable)
                         return;
                     dsVideoEffects.EffectsIntf.effect += effect.smp;
                 }
@@ -243,7 +243,7 @@ namespace VisioForge.VideoCapture
                         item.smp.GraphicalLogo.ColorKey = colorKey.ToArgb();
                         item.smp.GraphicalLogo.UseColorKey = useColorKey;
 
-                        if (Status == VFVideoCaptureStatus.vcsWorking && dsVideoEffects != null && dsVideoEffects.IntfAvailable)
+                        if (Status == VFVideoCaptureStatus.Started && dsVideoEffects != null && dsVideoEffects.IntfAvailable)
                         {
                             dsVideoEffects.EffectsIntf.effect_settings = item.smp;
                         }
@@ -281,7 +281,7 @@ namespace VisioForge.VideoCapture
 
                     FEffectList.Add(effect);
 
-                    if (Status != VFVideoCaptureStatus.vcsWorking || dsVideoEffects == null || !dsVideoEffects.IntfAvailable)
+                    if (Status != VFVideoCaptureStatus.Started || dsVideoEffects == null || !dsVideoEffects.IntfAvailable)
                         return;
                     this.dsVideoEffects.EffectsIntf.effect += effect.smp;
                 }
@@ -303,7 +303,7 @@ namespace VisioForge.VideoCapture
         {
             try
             {
-                if (Status == VFVideoCaptureStatus.vcsWorking && dsVideoEffects != null && dsVideoEffects.IntfAvailable)
+                if (Status == VFVideoCaptureStatus.Started && dsVideoEffects != null && dsVideoEffects.IntfAvailable)
                 {
                     // The filter is told to drop the ID before the local entry goes. If the call
                     // throws, the catch skips the list removal, so the entry stays listed.
@@ -374,7 +374,7 @@ namespace VisioForge.VideoCapture
                         // Background color is stored even when transparentBg is true.
                         item.smp.TextLogo.BGColor = backgroundColor.ToArgb();
 
-                        if (Status == VFVideoCaptureStatus.vcsWorking && dsVideoEffects != null && dsVideoEffects.IntfAvailable)
+                        if (Status == VFVideoCaptureStatus.Started && dsVideoEffects != null && dsVideoEffects.IntfAvailable)
                         {
                             dsVideoEffects.EffectsIntf.effect_settings = item.smp;
                         }
@@ -408,8 +408,8 @@ namespace VisioForge.VideoCapture
                     FEffectList.Add(effect);
 
                     // Same condition as in the other methods, split in two. When Status is not
-                    // vcsWorking the effect stays only in the list.
-                    if (Status != VFVideoCaptureStatus.vcsWorking)
+                    // Started the effect stays only in the list.
+                    if (Status != VFVideoCaptureStatus.Started)
                         return;
                     // добавляем к видео обработчику
                     if (dsVideoEffects != null && dsVideoEffects.IntfAvailable)

@@ -33,10 +33,10 @@ namespace VisioForge.VideoCapture
                     }
 
                     item.smp.Enabled = enabled;
-                    // The live filter is pushed only while Status is NoSource, a non-null
+                    // The live filter is pushed only while Status is Started, a non-null
                     // dsVideoEffects exists and its interface is available. In every other case
                     // only the stored entry changes.
-                    if ((Status == VFVideoCaptureStatus.NoSource) && (this.dsVideoEffects != null)
+                    if ((Status == VFVideoCaptureStatus.Started) && (this.dsVideoEffects != null)
                         && this.dsVideoEffects.IntfAvailable)
                     {
                         // The whole smp block is handed over as the settings for the matching id,
@@ -72,7 +72,7 @@ namespace VisioForge.VideoCapture
         public void Video_Effect_Ex(int id, int startTime, int stopTime, bool enabled, VFVideoEffectType effect, double amount)
         {
             // Updates the entry with this id if one exists, otherwise adds a new one. Either way
-            // the live filter is told only in the NoSource state.
+            // the live filter is told only in the Started state.
             try
             {
                 // found records whether an entry with this id exists. When it stays false, a
@@ -97,7 +97,7 @@ namespace VisioForge.VideoCapture
                         item.smp.AmountI = (int)amount;
                         item.smp.AmountD = amount;
                         // Leaving the loop here skips the live push but keeps the list update.
-                        if ((Status != VFVideoCaptureStatus.NoSource) || (this.dsVideoEffects == null))
+                        if ((Status != VFVideoCaptureStatus.Started) || (this.dsVideoEffects == null))
                         {
                             break;
                         }
@@ -130,7 +130,7 @@ namespace VisioForge.VideoCapture
                 // The effect is added to the list before any live push. It is stored even when no
                 // filter is present, and an exception in the push comes after the add.
                 this.FEffectList.Add(newEffect);
-                if ((Status == VFVideoCaptureStatus.NoSource) && (this.dsVideoEffects != null)
+                if ((Status == VFVideoCaptureStatus.Started) && (this.dsVideoEffects != null)
                     && this.dsVideoEffects.IntfAvailable)
                 {
                     // A new effect goes to the live filter through the effect property. An
@@ -191,7 +191,7 @@ namespace VisioForge.VideoCapture
                         // here.
                         item.smp.MinI = min;
                         item.smp.MaxI = max;
-                        if ((Status != VFVideoCaptureStatus.NoSource) || (this.dsVideoEffects == null))
+                        if ((Status != VFVideoCaptureStatus.Started) || (this.dsVideoEffects == null))
                         {
                             break;
                         }
@@ -229,8 +229,8 @@ namespace VisioForge.VideoCapture
                 newEffect.smp.MaxI = max;
                 this.FEffectList.Add(newEffect);
                 // This condition is the inverse of the push condition used elsewhere: it returns
-                // early unless the state is NoSource and the filter interface is available.
-                if ((Status != VFVideoCaptureStatus.NoSource) || (this.dsVideoEffects == null)
+                // early unless the state is Started and the filter interface is available.
+                if ((Status != VFVideoCaptureStatus.Started) || (this.dsVideoEffects == null)
                     || !this.dsVideoEffects.IntfAvailable)
                 {
                     return;
@@ -287,7 +287,7 @@ namespace VisioForge.VideoCapture
                         item.smp.MaxI = max;
                         // All three checks are joined into one early break, which has the same
                         // effect as the nested checks in the blue filter.
-                        if ((Status != VFVideoCaptureStatus.NoSource) || (this.dsVideoEffects == null)
+                        if ((Status != VFVideoCaptureStatus.Started) || (this.dsVideoEffects == null)
                             || !this.dsVideoEffects.IntfAvailable)
                         {
                             break;
@@ -321,7 +321,7 @@ namespace VisioForge.VideoCapture
                 newEffect.smp.MinI = min;
                 newEffect.smp.MaxI = max;
                 this.FEffectList.Add(newEffect);
-                if ((Status != VFVideoCaptureStatus.NoSource) || (this.dsVideoEffects == null)
+                if ((Status != VFVideoCaptureStatus.Started) || (this.dsVideoEffects == null)
                     || !this.dsVideoEffects.IntfAvailable)
                 {
                     return;
@@ -376,7 +376,7 @@ namespace VisioForge.VideoCapture
 
                         item.smp.MinI = min;
                         item.smp.MaxI = max;
-                        if ((Status != VFVideoCaptureStatus.NoSource) || (this.dsVideoEffects == null)
+                        if ((Status != VFVideoCaptureStatus.Started) || (this.dsVideoEffects == null)
                             || !this.dsVideoEffects.IntfAvailable)
                         {
                             break;
@@ -410,7 +410,7 @@ namespace VisioForge.VideoCapture
                 newEffect.smp.MinI = min;
                 newEffect.smp.MaxI = max;
                 this.FEffectList.Add(newEffect);
-                if ((Status != VFVideoCaptureStatus.NoSource) || (this.dsVideoEffects == null)
+                if ((Status != VFVideoCaptureStatus.Started) || (this.dsVideoEffects == null)
                     || !this.dsVideoEffects.IntfAvailable)
                 {
                     return;
@@ -460,7 +460,7 @@ namespace VisioForge.VideoCapture
                         item.smp.TurbulenceI = turbulence;
                         // The push condition is written positively here, which gives the same
                         // outcome as the break form in the filter methods.
-                        if ((Status == VFVideoCaptureStatus.NoSource) && (this.dsVideoEffects != null)
+                        if ((Status == VFVideoCaptureStatus.Started) && (this.dsVideoEffects != null)
                             && this.dsVideoEffects.IntfAvailable)
                         {
                             this.dsVideoEffects.EffectsIntf.effect_settings = item.smp;
@@ -484,7 +484,7 @@ namespace VisioForge.VideoCapture
                 newEffect.smp.ScaleD = scale;
                 newEffect.smp.TurbulenceI = turbulence;
                 this.FEffectList.Add(newEffect);
-                if ((Status != VFVideoCaptureStatus.NoSource) || (this.dsVideoEffects == null)
+                if ((Status != VFVideoCaptureStatus.Started) || (this.dsVideoEffects == null)
                     || !this.dsVideoEffects.IntfAvailable)
                 {
                     return;
@@ -533,7 +533,7 @@ namespace VisioForge.VideoCapture
                         // existing entry keep whatever they held before, including values left
                         // from a different type when an id is reused.
                         item.smp.FactorI = factor;
-                        if ((Status != VFVideoCaptureStatus.NoSource) || (this.dsVideoEffects == null)
+                        if ((Status != VFVideoCaptureStatus.Started) || (this.dsVideoEffects == null)
                             || !this.dsVideoEffects.IntfAvailable)
                         {
                             break;
@@ -560,7 +560,7 @@ namespace VisioForge.VideoCapture
                 newEffect.smp.Type = 27;
                 newEffect.smp.FactorI = factor;
                 this.FEffectList.Add(newEffect);
-                if ((Status != VFVideoCaptureStatus.NoSource) || (this.dsVideoEffects == null)
+                if ((Status != VFVideoCaptureStatus.Started) || (this.dsVideoEffects == null)
                     || !this.dsVideoEffects.IntfAvailable)
                 {
                     return;

@@ -76,7 +76,7 @@ namespace VisioForge.VideoCapture
 					effect.smp.TextLogo.Transp = 0;
 					// The live filter is touched only while capturing and only when its interface
 					// is available. Otherwise the change is kept in FEffectList alone.
-					if (Status == VFVideoCaptureStatus.vcsCapturing && this.dsVideoEffects != null && this.dsVideoEffects.IntfAvailable)
+					if (Status == VFVideoCaptureStatus.Started && this.dsVideoEffects != null && this.dsVideoEffects.IntfAvailable)
 					{
 						this.dsVideoEffects.EffectsIntf.effect_settings = effect.smp;
 					}
@@ -111,7 +111,7 @@ namespace VisioForge.VideoCapture
 					// A new entry is handed to the filter through AddEffectListener rather than by
 					// assigning effect_settings, which is how the update path sends an existing
 					// entry.
-					if (Status == VFVideoCaptureStatus.vcsCapturing && this.dsVideoEffects != null && this.dsVideoEffects.IntfAvailable)
+					if (Status == VFVideoCaptureStatus.Started && this.dsVideoEffects != null && this.dsVideoEffects.IntfAvailable)
 					{
 						AddEffectListener(this.dsVideoEffects.EffectsIntf, newEffect.smp);
 					}
@@ -158,7 +158,7 @@ namespace VisioForge.VideoCapture
 						effect.smp.TextLogo.OuterBorderSize = outerSize;
 						// The filter is pushed the whole settings block, not just the border
 						// fields, so every stored field is resent on each change.
-						if (Status == VFVideoCaptureStatus.vcsCapturing && this.dsVideoEffects != null)
+						if (Status == VFVideoCaptureStatus.Started && this.dsVideoEffects != null)
 						{
 							if (this.dsVideoEffects.IntfAvailable)
 							{
@@ -200,7 +200,7 @@ namespace VisioForge.VideoCapture
 						effect.smp.TextLogo.GradientMode = (int)mode;
 						effect.smp.TextLogo.GradientColor1 = color1.ToArgb();
 						effect.smp.TextLogo.GradientColor2 = color2.ToArgb();
-						if (Status == VFVideoCaptureStatus.vcsCapturing && this.dsVideoEffects != null)
+						if (Status == VFVideoCaptureStatus.Started && this.dsVideoEffects != null)
 						{
 							if (this.dsVideoEffects.IntfAvailable)
 							{
@@ -249,7 +249,7 @@ namespace VisioForge.VideoCapture
 							effect.smp.TextLogo.RectWidth = 0;
 							effect.smp.TextLogo.RectHeight = 0;
 						}
-						if (Status == VFVideoCaptureStatus.vcsCapturing && this.dsVideoEffects != null)
+						if (Status == VFVideoCaptureStatus.Started && this.dsVideoEffects != null)
 						{
 							if (this.dsVideoEffects.IntfAvailable)
 							{
@@ -289,7 +289,7 @@ namespace VisioForge.VideoCapture
 						// for a later call that enables it.
 						effect.smp.TextLogo.DateMode = enabled;
 						effect.smp.TextLogo.DateMask = mask;
-						if (Status == VFVideoCaptureStatus.vcsCapturing && this.dsVideoEffects != null)
+						if (Status == VFVideoCaptureStatus.Started && this.dsVideoEffects != null)
 						{
 							if (this.dsVideoEffects.IntfAvailable)
 							{
@@ -327,7 +327,7 @@ namespace VisioForge.VideoCapture
 					{
 						effect.smp.TextLogo.RotationMode = (int)rotationMode;
 						effect.smp.TextLogo.FlipMode = (int)flipMode;
-						if (Status == VFVideoCaptureStatus.vcsCapturing)
+						if (Status == VFVideoCaptureStatus.Started)
 						{
 							if (this.dsVideoEffects != null)
 							{
@@ -383,7 +383,7 @@ namespace VisioForge.VideoCapture
 						// Colours are stored as ARGB integers from Color.ToArgb, so the alpha
 						// channel of the passed colour is kept.
 						effect.smp.TextLogo.BGShapeColor = color.ToArgb();
-						if (Status == VFVideoCaptureStatus.vcsCapturing && this.dsVideoEffects != null && this.dsVideoEffects.IntfAvailable)
+						if (Status == VFVideoCaptureStatus.Started && this.dsVideoEffects != null && this.dsVideoEffects.IntfAvailable)
 						{
 							this.dsVideoEffects.EffectsIntf.effect_settings = effect.smp;
 						}
@@ -432,7 +432,7 @@ namespace VisioForge.VideoCapture
 						effect.smp.TextLogo.Antialiasing = (int)antialiasing;
 						// The drawing mode enum is stored in the DrawQuality field.
 						effect.smp.TextLogo.DrawQuality = (int)drawMode;
-						if (Status == VFVideoCaptureStatus.vcsCapturing && this.dsVideoEffects != null)
+						if (Status == VFVideoCaptureStatus.Started && this.dsVideoEffects != null)
 						{
 							if (this.dsVideoEffects.IntfAvailable)
 							{
@@ -470,7 +470,7 @@ namespace VisioForge.VideoCapture
 						// The value is stored unchanged, with no range check.
 						// Video_Effects_Text_Logo resets it to 0 on every call.
 						effect.smp.TextLogo.Transp = transparency;
-						if (Status == VFVideoCaptureStatus.vcsCapturing)
+						if (Status == VFVideoCaptureStatus.Started)
 						{
 							if (this.dsVideoEffects != null && this.dsVideoEffects.IntfAvailable)
 							{
