@@ -35,7 +35,7 @@ namespace VisioForge.VideoCapture
 					if (vEf.smp.ID == id)
 					{
 						found = true;
-						vEf.smp.Enabled = (enabled) ? true : false;
+						vEf.smp.Enabled = enabled;
 						// StartTime and StopTime are stored without any check, so a stop time
 						// earlier than the start time is accepted as is.
 						vEf.smp.StartTime = startTime;
@@ -65,13 +65,13 @@ namespace VisioForge.VideoCapture
 
 				if (found == false)
 				{
-					newEffect = (new VFVideoEffect());
+					newEffect = new VFVideoEffect();
 
 					// DefaultEffect runs first so that fields this method does not set start from
 					// defaults; calling it after the assignments below would overwrite them.
 					DefaultEffect(ref newEffect);
 					newEffect.smp.ID = id;
-					newEffect.smp.Enabled = (enabled) ? true : false;
+					newEffect.smp.Enabled = enabled;
 					newEffect.smp.StartTime = startTime;
 					newEffect.smp.StopTime = stopTime;
 					newEffect.smp.Type = 33;
@@ -135,7 +135,7 @@ namespace VisioForge.VideoCapture
 
 					DefaultEffect(ref newEffect);
 					newEffect.smp.ID = id;
-					newEffect.smp.Enabled = (enabled) ? true : false;
+					newEffect.smp.Enabled = enabled;
 					newEffect.smp.StartTime = startTime;
 					newEffect.smp.StopTime = stopTime;
 					newEffect.smp.Type = 35;
@@ -379,7 +379,7 @@ namespace VisioForge.VideoCapture
 
 					DefaultEffect(ref newEffect);
 					newEffect.smp.ID = id;
-					newEffect.smp.Enabled = (enabled) ? true : false;
+					newEffect.smp.Enabled = enabled;
 					newEffect.smp.StartTime = startTime;
 					newEffect.smp.StopTime = stopTime;
 					newEffect.smp.Type = 30;
